@@ -1,0 +1,5 @@
+using Elvelio.NkmShared;
+
+namespace Elvelio.NkmShared
+{
+}

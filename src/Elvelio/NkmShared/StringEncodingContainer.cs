@@ -1,0 +1,5 @@
+using Hnx8.ReadJEnc;
+
+namespace Elvelio.NkmShared
+{
+}
