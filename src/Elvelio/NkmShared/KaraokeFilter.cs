@@ -280,7 +280,7 @@ namespace Elvelio.NkmShared
             for (var i = 0; i < mProjectSettings.KaraokeStyles.Count; ++i)
             {
                 var style = mProjectSettings.KaraokeStyles[i];
-                if (style.Kind != LyricsLineKind.SingLine)
+                if (style.Kind != LyricsLineKind.Lyrics)
                 {
                     continue;
                 }
@@ -289,11 +289,11 @@ namespace Elvelio.NkmShared
                 var layout = mProjectSettings.KaraokeLayouts[style.KaraokeLayoutIndex];
 
                 var partCharSizes = NkmCommon.CreateFontCharSizes(font);
-                var lyricsCharSize = partCharSizes[(int)CharType.Normal];
-                var rubyCharSize = partCharSizes[(int)CharType.Ruby];
+                var lyricsCharSize = partCharSizes[(int)FontFaceTabs.LyricKanji];
+                var rubyCharSize = partCharSizes[(int)FontFaceTabs.RubyKanji];
                 var partEdgeSizes = NkmCommon.CreateFontEdgeSizes(font);
-                var lyricsEdgeSize = partEdgeSizes[(int)CharType.Normal];
-                var rubyEdgeSize = partEdgeSizes[(int)CharType.Ruby];
+                var lyricsEdgeSize = partEdgeSizes[(int)FontFaceTabs.LyricKanji];
+                var rubyEdgeSize = partEdgeSizes[(int)FontFaceTabs.RubyKanji];
 
                 // A continuous line goes on from where the previous line ended. It reuses that
                 // line's top, bottom, interval and ruby settings. If the first SingLine is
@@ -412,7 +412,7 @@ namespace Elvelio.NkmShared
             for (var i = 0; i < mProjectSettings.KaraokeStyles.Count; ++i)
             {
                 var style = mProjectSettings.KaraokeStyles[i];
-                if (style.Kind != LyricsLineKind.SingLine || mProjectSettings.KaraokeLayouts[style.KaraokeLayoutIndex].Continuous)
+                if (style.Kind != LyricsLineKind.Lyrics || mProjectSettings.KaraokeLayouts[style.KaraokeLayoutIndex].Continuous)
                 {
                     continue;
                 }
@@ -424,7 +424,7 @@ namespace Elvelio.NkmShared
             for (var i = 0; i < mProjectSettings.KaraokeStyles.Count; ++i)
             {
                 var style = mProjectSettings.KaraokeStyles[i];
-                if (style.Kind != LyricsLineKind.SingLine)
+                if (style.Kind != LyricsLineKind.Lyrics)
                 {
                     mAllShadowLyricsGraphicsPaths.Add(null);
                     mAllShadowRubyGraphicsPaths.Add(null);
@@ -468,7 +468,7 @@ namespace Elvelio.NkmShared
             var smartHorizon = mProjectSettings.KaraokeLayouts[mProjectSettings.KaraokeStyles[oLineIndex].KaraokeLayoutIndex].SmartHorizon;
             int left, right, width;
             GetStringWidthWithContinuous(oLineIndex, out left, out right, out width);
-            var lyricsCharSize = NkmCommon.CreateFontCharSizes(mProjectSettings.KaraokeFonts[mProjectSettings.KaraokeStyles[oLineIndex].KaraokeFontIndex])[(int)CharType.Normal];
+            var lyricsCharSize = NkmCommon.CreateFontCharSizes(mProjectSettings.KaraokeFonts[mProjectSettings.KaraokeStyles[oLineIndex].KaraokeFontIndex])[(int)FontFaceTabs.LyricKanji];
             switch (smartHorizon)
             {
                 case SmartHorizon.Single:
@@ -516,7 +516,7 @@ namespace Elvelio.NkmShared
                                 {
                                     break;
                                 }
-                                if (mProjectSettings.KaraokeStyles[i].Kind != LyricsLineKind.SingLine ||
+                                if (mProjectSettings.KaraokeStyles[i].Kind != LyricsLineKind.Lyrics ||
                                     mProjectSettings.KaraokeLayouts[mProjectSettings.KaraokeStyles[i].KaraokeLayoutIndex].Continuous)
                                 {
                                     continue;
@@ -566,7 +566,7 @@ namespace Elvelio.NkmShared
         private int CalcLyricsTop(KaraokeFont oKaraokeFont, KaraokeLayout oKaraokeLayout)
         {
             var lyricsTop = 0;
-            var lyricsCharSize = NkmCommon.CreateFontCharSizes(oKaraokeFont)[(int)CharType.Normal];
+            var lyricsCharSize = NkmCommon.CreateFontCharSizes(oKaraokeFont)[(int)FontFaceTabs.LyricKanji];
 
             switch (oKaraokeLayout.VerticalAlignment)
             {
@@ -638,15 +638,15 @@ namespace Elvelio.NkmShared
             var width = 0;
             for (++oLineIndex; oLineIndex < mProjectSettings.KaraokeStyles.Count; ++oLineIndex)
             {
-                if (mProjectSettings.KaraokeStyles[oLineIndex].Kind != LyricsLineKind.SingLine ||
+                if (mProjectSettings.KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Lyrics ||
                     !mProjectSettings.KaraokeLayouts[mProjectSettings.KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous)
                 {
                     break;
                 }
                 var style = mProjectSettings.KaraokeStyles[oLineIndex];
                 var lyricsInterval = mProjectSettings.KaraokeLayouts[style.KaraokeLayoutIndex].LyricsInterval;
-                var lyricsCharSize = NkmCommon.CreateFontCharSizes(mProjectSettings.KaraokeFonts[style.KaraokeFontIndex])[(int)CharType.Normal];
-                var lyricsEdgeSize = NkmCommon.CreateFontEdgeSizes(mProjectSettings.KaraokeFonts[style.KaraokeFontIndex])[(int)CharType.Normal];
+                var lyricsCharSize = NkmCommon.CreateFontCharSizes(mProjectSettings.KaraokeFonts[style.KaraokeFontIndex])[(int)FontFaceTabs.LyricKanji];
+                var lyricsEdgeSize = NkmCommon.CreateFontEdgeSizes(mProjectSettings.KaraokeFonts[style.KaraokeFontIndex])[(int)FontFaceTabs.LyricKanji];
                 width += NkmCommon.StringWidthBeforeRubySlide(mAllLyricsGraphicsPaths[oLineIndex], 0, mAllLyricsGraphicsPaths[oLineIndex].Count, lyricsInterval) + lyricsInterval;
                 width += lyricsEdgeSize / 2;
             }
@@ -667,7 +667,7 @@ namespace Elvelio.NkmShared
             // 歌詞とルビの文字パスを作っておく
             foreach (var style in mProjectSettings.KaraokeStyles)
             {
-                if (style.Kind != LyricsLineKind.SingLine)
+                if (style.Kind != LyricsLineKind.Lyrics)
                 {
                     mAllLyricsGraphicsPaths.Add(null);
                     mAllRubyGraphicsPaths.Add(null);
@@ -759,7 +759,7 @@ namespace Elvelio.NkmShared
                 for (var i = 0; i < mProjectSettings.KaraokeStyles.Count; ++i)
                 {
                     var style = mProjectSettings.KaraokeStyles[i];
-                    if (style.Kind != LyricsLineKind.SingLine ||
+                    if (style.Kind != LyricsLineKind.Lyrics ||
                         sampleTime < style.ShowBeginTime || style.ShowEndTime <= sampleTime)
                     {
                         continue;
@@ -898,7 +898,7 @@ namespace Elvelio.NkmShared
             // 継続行の場合は継続行全体を平行移動する
             for (var li = oLineIndex; li <= lastContinuous; ++li)
             {
-                if (mProjectSettings.KaraokeStyles[li].Kind != LyricsLineKind.SingLine)
+                if (mProjectSettings.KaraokeStyles[li].Kind != LyricsLineKind.Lyrics)
                 {
                     continue;
                 }

@@ -85,7 +85,7 @@ namespace Elvelio.NkmShared
             int tLyricsWakatiBaseIndex = 0;
             if (oIsRuby)
             {
-                tLyricsWakatiBaseIndex = (int)FontFaceTabs.RubyWakati;
+                tLyricsWakatiBaseIndex = (int)FontFaceTabs.RubyKanji;
             }
 
             int tEmHeight = oFontFamilies[tLyricsWakatiBaseIndex].GetCellAscent(oFontStyles[tLyricsWakatiBaseIndex]);
@@ -128,7 +128,7 @@ namespace Elvelio.NkmShared
                     {
                         // Inner keeps the image's own width and centres it vertically within the
                         // base character size.
-                        case EmojiLayout.Inner:
+                        case EmojiLayout.Fix:
                             tGraphicsPath.CharWidth = tGraphicsPath.EmojiInfo.BeforeImage.Width;
                             tGraphicsPath.TopOffset = (oCharSizes[tLyricsWakatiBaseIndex] - tGraphicsPath.EmojiInfo.BeforeImage.Height) / 2 + oEdgeSizes[tLyricsWakatiBaseIndex] / 2;
                             break;
@@ -329,9 +329,9 @@ namespace Elvelio.NkmShared
 
         public static FontFamily[] CreateFontFamilies(KaraokeFont oKaraokeFont)
         {
-            FontFamily[] tFontFamilies = new FontFamily[(int)FontFaceTabs.FontFaceTabCount];
+            FontFamily[] tFontFamilies = new FontFamily[(int)FontFaceTabs.End];
 
-            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.FontFaceTabCount; tFontFaceTabIndex++)
+            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.End; tFontFaceTabIndex++)
             {
                 tFontFamilies[tFontFaceTabIndex] = new FontFamily(FontNameIncludeFollow(oKaraokeFont, tFontFaceTabIndex));
             }
@@ -341,9 +341,9 @@ namespace Elvelio.NkmShared
 
         public static int[] CreateFontCharSizes(KaraokeFont oKaraokeFont)
         {
-            int[] tFontCharSizes = new int[(int)FontFaceTabs.FontFaceTabCount];
+            int[] tFontCharSizes = new int[(int)FontFaceTabs.End];
 
-            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.FontFaceTabCount; tFontFaceTabIndex++)
+            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.End; tFontFaceTabIndex++)
             {
                 tFontCharSizes[tFontFaceTabIndex] = FontCharSizeIncludeFollow(oKaraokeFont, tFontFaceTabIndex);
             }
@@ -353,9 +353,9 @@ namespace Elvelio.NkmShared
 
         public static int[] CreateFontEdgeSizes(KaraokeFont oKaraokeFont)
         {
-            int[] tFontEdgeSizes = new int[(int)FontFaceTabs.FontFaceTabCount];
+            int[] tFontEdgeSizes = new int[(int)FontFaceTabs.End];
 
-            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.FontFaceTabCount; tFontFaceTabIndex++)
+            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.End; tFontFaceTabIndex++)
             {
                 tFontEdgeSizes[tFontFaceTabIndex] = FontEdgeSizeIncludeFollow(oKaraokeFont, tFontFaceTabIndex);
             }
@@ -365,9 +365,9 @@ namespace Elvelio.NkmShared
 
         public static FontStyle[] CreateFontStyles(KaraokeFont oKaraokeFont)
         {
-            FontStyle[] tFontStyles = new FontStyle[(int)FontFaceTabs.FontFaceTabCount];
+            FontStyle[] tFontStyles = new FontStyle[(int)FontFaceTabs.End];
 
-            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.FontFaceTabCount; tFontFaceTabIndex++)
+            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.End; tFontFaceTabIndex++)
             {
                 tFontStyles[tFontFaceTabIndex] = FontStyleIncludeFollow(oKaraokeFont, tFontFaceTabIndex);
             }
@@ -381,9 +381,9 @@ namespace Elvelio.NkmShared
         /// </summary>
         public static Pen[] CreatePens(KaraokeFont oKaraokeFont, int[] oEdgeSizes, float oScale, int oTop, int oBottom, ColorTabs oBeforeColorTab, ColorTabs oAfterColorTab)
         {
-            Pen[] tPens = new Pen[(int)FontFaceTabs.FontFaceTabCount * 2];
+            Pen[] tPens = new Pen[(int)FontFaceTabs.End * 2];
 
-            for (int tPosFontFaceTabIndex = 0; tPosFontFaceTabIndex < (int)FontFaceTabs.FontFaceTabCount; tPosFontFaceTabIndex++)
+            for (int tPosFontFaceTabIndex = 0; tPosFontFaceTabIndex < (int)FontFaceTabs.End; tPosFontFaceTabIndex++)
             {
                 int tWidth = (int)(Math.Ceiling(oEdgeSizes[tPosFontFaceTabIndex] * oScale));
 
@@ -512,7 +512,7 @@ namespace Elvelio.NkmShared
                     int tLyricsWakatiBaseIndex = 0;
                     if (oIsRuby)
                     {
-                        tLyricsWakatiBaseIndex = (int)FontFaceTabs.RubyWakati;
+                        tLyricsWakatiBaseIndex = (int)FontFaceTabs.RubyKanji;
                     }
 
                     int tType = DetectCharType(oGraphicsPaths[tIndex].Char[0], tLyricsWakatiBaseIndex) * 2;
@@ -1010,7 +1010,7 @@ namespace Elvelio.NkmShared
             int tSize;
             while ((tSize = oKaraokeFont.FontInfos[oFontFaceTabIndex].CharSize) <= 0)
             {
-                if (oFontFaceTabIndex == (int)FontFaceTabs.Lyrics)
+                if (oFontFaceTabIndex == (int)FontFaceTabs.LyricKanji)
                 {
                     tSize = (int)PointToPixel(Control.DefaultFont.SizeInPoints);
                     break;
@@ -1031,7 +1031,7 @@ namespace Elvelio.NkmShared
             int tSize = 1;
             while ((tSize = oKaraokeFont.FontInfos[oFontFaceTabIndex].EdgeSize) < 0)
             {
-                if (oFontFaceTabIndex == (int)FontFaceTabs.Lyrics)
+                if (oFontFaceTabIndex == (int)FontFaceTabs.LyricKanji)
                 {
                     tSize = 1;
                     break;
@@ -1048,7 +1048,7 @@ namespace Elvelio.NkmShared
             string tName;
             while (string.IsNullOrEmpty(tName = oKaraokeFont.FontInfos[oFontFaceTabIndex].FontName))
             {
-                if (oFontFaceTabIndex == (int)FontFaceTabs.Lyrics)
+                if (oFontFaceTabIndex == (int)FontFaceTabs.LyricKanji)
                 {
                     tName = Control.DefaultFont.Name;
                     break;
@@ -1068,7 +1068,7 @@ namespace Elvelio.NkmShared
         {
             while (string.IsNullOrEmpty(oKaraokeFont.FontInfos[oFontFaceTabIndex].FontName))
             {
-                if (oFontFaceTabIndex == (int)FontFaceTabs.Lyrics)
+                if (oFontFaceTabIndex == (int)FontFaceTabs.LyricKanji)
                 {
                     return Control.DefaultFont.Style;
                 }

@@ -118,7 +118,7 @@ namespace Elvelio.NkmShared
             for (; oLineIndex < KaraokeStyles.Count; oLineIndex++)
             {
                 // 継続レイアウトの行のみ継続行と判断する。
-                if (KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Normal &&
+                if (KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics &&
                     KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous)
                 {
                     result = oLineIndex;
@@ -152,7 +152,7 @@ namespace Elvelio.NkmShared
                     break;
                 }
 
-                if (KaraokeStyles[oTopLineIndex].Kind == LyricsLineKind.Normal &&
+                if (KaraokeStyles[oTopLineIndex].Kind == LyricsLineKind.Lyrics &&
                     !KaraokeLayouts[KaraokeStyles[oTopLineIndex].KaraokeLayoutIndex].Continuous)
                 {
                     result++;
@@ -257,7 +257,7 @@ namespace Elvelio.NkmShared
             for (; oLineIndex >= 0; oLineIndex--)
             {
                 if (KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Empty &&
-                    (KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Normal ||
+                    (KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Lyrics ||
                      !KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))
                 {
                     break;
@@ -301,7 +301,7 @@ namespace Elvelio.NkmShared
                     break;
                 }
 
-                if (KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Normal &&
+                if (KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics &&
                     !KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous)
                 {
                     // The loop keeps going after a match, so the earliest qualifying line wins.

@@ -801,7 +801,7 @@ namespace Elvelio.NkmShared {
                     MainForm.mCurrentProjectSettings.KaraokeStyles.Add(new KaraokeStyle());
                     break;
                 }
-                if (MainForm.mCurrentProjectSettings.KaraokeStyles[oIndex].Kind == LyricsLineKind.Karaoke ||
+                if (MainForm.mCurrentProjectSettings.KaraokeStyles[oIndex].Kind == LyricsLineKind.Lyrics ||
                         MainForm.mCurrentProjectSettings.KaraokeStyles[oIndex].Kind == LyricsLineKind.Empty) {
                     break;
                 }
@@ -827,7 +827,7 @@ namespace Elvelio.NkmShared {
             MainForm.DataGridViewLyrics.Rows.Clear();
             for (int iStyle = 0; iStyle < MainForm.mCurrentProjectSettings.KaraokeStyles.Count; iStyle++) {
                 KaraokeStyle wKaraokeStyle = MainForm.mCurrentProjectSettings.KaraokeStyles[iStyle];
-                if (wKaraokeStyle.Kind != LyricsLineKind.Karaoke) {
+                if (wKaraokeStyle.Kind != LyricsLineKind.Lyrics) {
                     continue;
                 }
                 List<string> wCombiningCharacters = NkmCommon.StringToCombiningCharacters(wKaraokeStyle.PlainText,  MainForm.mCurrentProjectSettings.EmojiInfos);

@@ -184,7 +184,7 @@ namespace Elvelio.NkmShared
                 // Any kind other than Normal passes this check, including Empty. Empty rows are
                 // hidden, so they are normally not selectable.
                 if (aSelectedRow < 0 ||
-                    this.MainForm.mCurrentProjectSettings.KaraokeStyles[aSelectedRow].Kind == LyricsLineKind.Normal)
+                    this.MainForm.mCurrentProjectSettings.KaraokeStyles[aSelectedRow].Kind == LyricsLineKind.Lyrics)
                 {
                     throw new Exception("削除したい区切りの行を選択して下さい。");
                 }
@@ -755,7 +755,7 @@ namespace Elvelio.NkmShared
                     throw new Exception("区切りは連続して配置できません。");
                 }
 
-                if (this.MainForm.mCurrentProjectSettings.KaraokeStyles[aSelectedRow].Kind == LyricsLineKind.Normal)
+                if (this.MainForm.mCurrentProjectSettings.KaraokeStyles[aSelectedRow].Kind == LyricsLineKind.Lyrics)
                 {
                     KaraokeStyle aKaraokeStyle = new KaraokeStyle();
                     aKaraokeStyle.Kind = oLyricsLineKind;
@@ -1003,7 +1003,7 @@ namespace Elvelio.NkmShared
                     (this.MainForm.mCurrentProjectSettings.KaraokeStyles[aRow].Kind != LyricsLineKind.Empty);
 
                 // 区切りかどうか。
-                if (this.MainForm.mCurrentProjectSettings.KaraokeStyles[aRow].Kind == LyricsLineKind.Normal)
+                if (this.MainForm.mCurrentProjectSettings.KaraokeStyles[aRow].Kind == LyricsLineKind.Lyrics)
                 {
                     // 通常行の表示。
 

@@ -184,10 +184,10 @@ namespace Elvelio.NkmShared
         {
             // Combo index i must equal (int)DestFormat, because the format is read back by casting
             // SelectedIndex. DEST_FORMAT_NAMES and DEST_FORMAT_EXTS must follow the same order.
-            for (int i = 0; i < (int)DestFormat.Max; ++i)
+            for (int i = 0; i < (int)DestFormat.End; ++i)
             {
                 string lName = NkmCommon.DEST_FORMAT_NAMES[i];
-                if (i == (int)DestFormat.WMV)
+                if (i == (int)DestFormat.UnCompressedAvi)
                 {
                     lName += "（通常はこちらを選択して下さい）";
                 }
@@ -198,7 +198,7 @@ namespace Elvelio.NkmShared
             MainForm.LabelUploadInfo3.Text = "ニコカラメーカーは、お住まいの国・地域の法令を確認の上、正しくお使い下さい。";
 
             string lDialogFilter = String.Empty;
-            for (int i = 0; i < (int)DestFormat.Max; ++i)
+            for (int i = 0; i < (int)DestFormat.End; ++i)
             {
                 // Each format adds "name|*ext|". Ending with the all-files pair leaves no trailing
                 // separator.

@@ -170,7 +170,7 @@ namespace Elvelio.NkmShared.Ver462
                 // KaraokeLayoutIndex inside KaraokeLayouts. An out-of-range index on a Normal line
                 // throws ArgumentOutOfRangeException from the list indexer. The same holds in the
                 // other three line-scanning methods.
-                if ((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Normal) && (KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))
+                if ((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics) && (KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))
                 {
                     ret = oLineIndex;
                     continue;
@@ -205,7 +205,7 @@ namespace Elvelio.NkmShared.Ver462
                 {
                     break;
                 }
-                else if ((KaraokeStyles[oTopLineIndex].Kind == LyricsLineKind.Normal) && (!KaraokeLayouts[KaraokeStyles[oTopLineIndex].KaraokeLayoutIndex].Continuous))
+                else if ((KaraokeStyles[oTopLineIndex].Kind == LyricsLineKind.Lyrics) && (!KaraokeLayouts[KaraokeStyles[oTopLineIndex].KaraokeLayoutIndex].Continuous))
                 {
                     ret += 1;
                 }
@@ -249,7 +249,7 @@ namespace Elvelio.NkmShared.Ver462
             {
                 // Empty lines and continuous Normal lines are skipped. The first other line stops
                 // the walk, including page and paragraph breaks.
-                if ((KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Empty) && (!((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Normal) && (KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))))
+                if ((KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Empty) && (!((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics) && (KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))))
                 {
                     break;
                 }
@@ -302,7 +302,7 @@ namespace Elvelio.NkmShared.Ver462
                 {
                     break;
                 }
-                else if ((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Normal) && (!KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))
+                else if ((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics) && (!KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))
                 {
                     ret = oLineIndex;
                     continue;
