@@ -1,0 +1,80 @@
+using NicoKaraMaker;
+
+namespace Elvelio.NkmShared
+{
+    /// <summary>
+    /// メインウィンドウの各タブを管理するクラスの基底クラス
+    /// </summary>
+    public class TabPageManager
+    {
+        /// <summary>メインウィンドウ </summary>
+        public FormNicoKaraMaker MainForm { get; private set; }
+        /// <summary>管理するタブ </summary>
+        public TabPageManagerIndex TargetPageIndex { get; private set; }
+        /// <summary>表示内容の更新が必要か </summary>
+        public bool Invalidated { get; set; }
+
+        public TabPageManager(FormNicoKaraMaker oMainForm, TabPageManagerIndex oTargetPageIndex)
+        {
+            this.MainForm = oMainForm;
+            this.TargetPageIndex = oTargetPageIndex;
+            this.Invalidated = true;
+        }
+
+        /// <summary>
+        /// タブのコンポーネントを作成する（起動時に 1 回だけ呼ばれる）
+        /// </summary>
+        public virtual void CreateComponents()
+        {
+        }
+
+        /// <summary>
+        /// タブが選択された
+        /// </summary>
+        public virtual void Activated()
+        {
+            if (this.Invalidated)
+            {
+                UpdateComponents();
+            }
+        }
+
+        /// <summary>
+        /// タブの選択が外れた
+        /// </summary>
+        public virtual void Deactivated()
+        {
+        }
+
+        /// <summary>
+        /// タブの設定を確認する（問題があれば例外を投げる）
+        /// </summary>
+        public virtual void CheckProjectSettings()
+        {
+        }
+
+        /// <summary>
+        /// 次にタブが選択された時に表示内容を更新する
+        /// </summary>
+        public void Invalidate()
+        {
+            this.Invalidated = true;
+        }
+
+        /// <summary>
+        /// プロジェクトが変更されたかを設定する
+        /// </summary>
+        public void SetDirty(bool oIsDirty)
+        {
+            this.MainForm.mIsDirty = oIsDirty;
+        }
+
+        /// <summary>
+        /// 表示内容を更新する
+        /// </summary>
+        protected virtual void UpdateComponents()
+        {
+            this.Invalidated = false;
+        }
+    }
+}
