@@ -133,6 +133,31 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
+        public void GradientBlendsAndMilleFeuilleBandsThroughTheMarkers()
+        {
+            BrushInfo tBrushInfo = new BrushInfo();
+            tBrushInfo.GradientColors = new List<Color> { Color.Red, Color.Lime, Color.Blue };
+            tBrushInfo.GradientPositions = new List<float> { 0.0F, 0.5F, 1.0F };
+            Func<BrushType, int, Color> tPaint = (oType, oY) =>
+            {
+                tBrushInfo.Type = oType;
+                using (Bitmap tBitmap = new Bitmap(1, 100))
+                using (Graphics tGraphics = Graphics.FromImage(tBitmap))
+                using (Brush tBrush = tBrushInfo.CreateBrush(0, 100))
+                {
+                    tGraphics.FillRectangle(tBrush, 0, 0, 1, 100);
+                    return tBitmap.GetPixel(0, oY);
+                }
+            };
+
+            Color tGradientMiddle = tPaint(BrushType.Gradient, 25);
+            Assert.True(tGradientMiddle.R > 60 && tGradientMiddle.G > 60, tGradientMiddle.ToString());
+            Assert.Equal(Color.Red.ToArgb(), tPaint(BrushType.MilleFeuille, 45).ToArgb());
+            Assert.Equal(Color.Lime.ToArgb(), tPaint(BrushType.MilleFeuille, 55).ToArgb());
+            Assert.Equal(Color.Lime.ToArgb(), tPaint(BrushType.MilleFeuille, 95).ToArgb());
+        }
+
+        [Fact]
         public void OldProjectFileIsConverted()
         {
             Elvelio.NkmShared.Ver462.ProjectSettings tOld = new Elvelio.NkmShared.Ver462.ProjectSettings(true);
