@@ -54,9 +54,10 @@ namespace NicoKaraMaker
             mTabPageManagers[(int)TabPageManagerIndex.Ruby] = new TabPageRubyManager(this, TabPageManagerIndex.Ruby);
             mTabPageManagers[(int)TabPageManagerIndex.Font] = new TabPageFontManager(this, TabPageManagerIndex.Font);
             mTabPageManagers[(int)TabPageManagerIndex.Layout] = new TabPageLayoutManager(this, TabPageManagerIndex.Layout);
-            mTabPageManagers[(int)TabPageManagerIndex.Style] = new TabPageStyleManager(this, TabPageManagerIndex.Style);
-            mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
-            mTabPageManagers[(int)TabPageManagerIndex.Write] = new TabPageWriteManager(this, TabPageManagerIndex.Write);
+            // 一時的: Style / Preview / Write の管理クラスは依存クラスが main に入るまで基底クラスで代用
+            mTabPageManagers[(int)TabPageManagerIndex.Style] = new TabPageManager(this, TabPageManagerIndex.Style); // new TabPageStyleManager(this, TabPageManagerIndex.Style);
+            mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPageManager(this, TabPageManagerIndex.Preview); // new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
+            mTabPageManagers[(int)TabPageManagerIndex.Write] = new TabPageManager(this, TabPageManagerIndex.Write); // new TabPageWriteManager(this, TabPageManagerIndex.Write);
             foreach (TabPageManager tTabPageManager in mTabPageManagers)
             {
                 tTabPageManager.CreateComponents();
@@ -78,7 +79,7 @@ namespace NicoKaraMaker
             {
                 return;
             }
-            WriteManager().SaveProjectIfNamed();
+            // 一時的: WriteManager().SaveProjectIfNamed();
         }
 
         /// <summary>
@@ -95,7 +96,7 @@ namespace NicoKaraMaker
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation))
             {
                 case DialogResult.Yes:
-                    return WriteManager().SaveProjectIfNamed();
+                    return DialogResult.Cancel; // 一時的: WriteManager().SaveProjectIfNamed();
                 case DialogResult.No:
                     return DialogResult.OK;
                 default:
@@ -309,7 +310,6 @@ namespace NicoKaraMaker
             UpdateMenuItems();
 
             mPrevTabIndex = TabControlMain.SelectedIndex;
-            ButtonNext.Enabled = true;
             WelcomeManager().NewProject(false, false);
         }
 
@@ -334,6 +334,7 @@ namespace NicoKaraMaker
             DataGridViewLyrics.SelectionChanged += tRubyManager.DataGridViewLyrics_SelectionChanged;
             TextBoxRuby.KeyDown += tRubyManager.TextBoxRuby_KeyDown;
 
+            /* 一時的: TabPageStyleManager / TabPageWriteManager が入るまで
             TabPageStyleManager tStyleManager = (TabPageStyleManager)mTabPageManagers[(int)TabPageManagerIndex.Style];
             ButtonAutoBreak.Click += tStyleManager.ButtonAutoBreak_Click;
             ButtonAutoStyle.Click += tStyleManager.ButtonAutoStyle_Click;
@@ -354,6 +355,7 @@ namespace NicoKaraMaker
             ComboBoxDestFormat.SelectedIndexChanged += tWriteManager.ComboBoxDestFormat_SelectedIndexChanged;
             LinkLabelUploadInfo2.LinkClicked += tWriteManager.LinkLabelUploadInfo2_LinkClicked;
             TextBoxDestMoviePath.TextChanged += tWriteManager.TextBoxDestMoviePath_TextChanged;
+            */
         }
 
         /// <summary>
@@ -426,12 +428,12 @@ namespace NicoKaraMaker
 
         private void ToolStripMenuItemSaveProject_Click(object oSender, EventArgs oEventArgs)
         {
-            WriteManager().SaveProjectIfNamed();
+            // 一時的: WriteManager().SaveProjectIfNamed();
         }
 
         private void ToolStripMenuItemSaveProjectAs_Click(object oSender, EventArgs oEventArgs)
         {
-            WriteManager().SaveProjectAs();
+            // 一時的: WriteManager().SaveProjectAs();
         }
 
         private void ToolStripMenuItemUseBooster_Click(object oSender, EventArgs oEventArgs)
@@ -456,9 +458,11 @@ namespace NicoKaraMaker
             return (TabPageWelcomeManager)mTabPageManagers[(int)TabPageManagerIndex.Welcome];
         }
 
+        /* 一時的: TabPageWriteManager が入るまで
         private TabPageWriteManager WriteManager()
         {
             return (TabPageWriteManager)mTabPageManagers[(int)TabPageManagerIndex.Write];
         }
+        */
     }
 }

@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Elvelio.NkmShared;
+using Xunit;
+
+namespace NicoKaraMaker.Tests
+{
+    [Collection("Serial")]
+    public class MainWindowTests : IDisposable
+    {
+        private readonly string mDir;
+        private readonly FormNicoKaraMaker mForm;
+
+        public MainWindowTests()
+        {
+            mDir = Path.Combine(Path.GetTempPath(), "MainWindowTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(mDir);
+            // As Program.Main creates it; message boxes go to the log only.
+            mForm = new FormNicoKaraMaker();
+            mForm.mLogWriter.ShowsMessageBox = false;
+            mForm.Show();
+            Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            mForm.Dispose();
+            Directory.Delete(mDir, true);
+        }
+
+        /// <summary>
+        /// Answers the next file dialog with oPath. Mono's file dialog is a modal form whose
+        /// editable combo box holds the file name; its accept button then closes it with OK.
+        /// </summary>
+        private static void AnswerFileDialog(string oPath)
+        {
+            Timer tTimer = new Timer { Interval = 100 };
+            tTimer.Tick += (oSender, oArgs) =>
+            {
+                Form tDialog = Application.OpenForms.Cast<Form>().LastOrDefault(oForm => oForm.Modal);
+                if (tDialog == null)
+                {
+                    return;
+                }
+                tTimer.Dispose();
+                tDialog.Controls.OfType<ComboBox>().First(oBox => oBox.DropDownStyle == ComboBoxStyle.DropDown).Text = oPath;
+                ((Button)tDialog.AcceptButton).PerformClick();
+            };
+            tTimer.Start();
+        }
+
+        private static Button ButtonWithToolTip(FormNicoKaraMaker oForm, TabPage oPage, string oToolTip)
+        {
+            return oPage.Controls.OfType<Button>().First(oButton => oForm.ToolTipMain.GetToolTip(oButton) == oToolTip);
+        }
+
+        private string WriteFile(string oName, string oText)
+        {
+            string tPath = Path.Combine(mDir, oName);
+            File.WriteAllText(tPath, oText, new UTF8Encoding(true));
+            return tPath;
+        }
+
+        /// <summary>
+        /// Chooses the movie and the lyrics on the Source tab and goes on with "次へ".
+        /// </summary>
+        private void SetSource(string oLyrics)
+        {
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
+            mForm.TextBoxSourceMoviePath.Text = WriteFile("movie.avi", "RIFF");
+            mForm.TextBoxLyricsPath.Text = WriteFile("lyrics.txt", oLyrics);
+            mForm.ButtonNext.PerformClick();
+        }
+
+        private int[] SelectedColumns(int oRow)
+        {
+            return mForm.DataGridViewLyrics.SelectedCells.Cast<DataGridViewCell>()
+                    .Where(oCell => oCell.RowIndex == oRow).Select(oCell => oCell.ColumnIndex).ToArray();
+        }
+
+        [Fact]
+        public void StartsWithEightTabsAndANewProject()
+        {
+            Assert.Equal(new[] { mForm.TabPageWelcome, mForm.TabPageSource, mForm.TabPageRuby, mForm.TabPageFont,
+                    mForm.TabPageLayout, mForm.TabPageStyle, mForm.TabPagePreview, mForm.TabPageWrite },
+                    mForm.TabControlMain.TabPages.Cast<TabPage>());
+            Assert.Equal(10, mForm.mCurrentProjectSettings.KaraokeFonts.Count);
+            Assert.Equal(10, mForm.mCurrentProjectSettings.KaraokeLayouts.Count);
+            Assert.StartsWith("新規プロジェクト - ニコカラメーカー", mForm.Text);
+            Assert.Equal("新規プロジェクトを作成しました。", mForm.LabelProjectInfo.Text);
+            Assert.Contains(mForm.mLogWriter.LogInfos, oInfo => oInfo.Message.StartsWith("OS："));
+        }
+
+        [Fact]
+        public void SourceCheckRefusesAMissingLyricsFile()
+        {
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
+            mForm.TextBoxSourceMoviePath.Text = WriteFile("movie.avi", "RIFF");
+            mForm.TextBoxLyricsPath.Text = Path.Combine(mDir, "none.txt");
+            mForm.ButtonNext.PerformClick();
+
+            Assert.Equal((int)TabPageManagerIndex.Source, mForm.TabControlMain.SelectedIndex);
+            Assert.Contains("none.txt が存在しません", mForm.mLogWriter.LogInfos.Last().Message);
+        }
+
+        [Fact]
+        public void RubySetOnTheRubyTabReachesRubyInfosAndTheGrid()
+        {
+            SetSource("[00:01:00]空[00:02:00]を[00:03:00]見[00:04:00]る[00:05:00]\r\n");
+            Assert.Equal((int)TabPageManagerIndex.Ruby, mForm.TabControlMain.SelectedIndex);
+            // Activating the tab selects the first kanji (lyrics row 1, column 0).
+            Assert.Equal(new[] { 0 }, SelectedColumns(1));
+
+            mForm.TextBoxRuby.Text = "そら";
+            mForm.ButtonSetRuby.PerformClick();
+
+            RubyInfo tRubyInfo = Assert.Single(mForm.mCurrentProjectSettings.RubyInfos);
+            Assert.Equal("空", tRubyInfo.Kanji);
+            Assert.Equal("そら", tRubyInfo.Ruby);
+            Assert.Equal("そら", mForm.DataGridViewLyrics.Rows[0].Cells[0].Value);
+            Assert.True(mForm.IsRubyDirty());
+            // Setting moves on to the next kanji.
+            Assert.Equal(new[] { 2 }, SelectedColumns(1));
+            mForm.SetRubyDirty(false);
+        }
+
+        [Fact]
+        public void FontAndLayoutSettingsAreSavedToAFileAndOpenedAgain()
+        {
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Font);
+            mForm.mCurrentProjectSettings.KaraokeFonts[0].Name = "保存したフォント";
+            AnswerFileDialog(Path.Combine(mDir, "font.nkmf"));
+            ButtonWithToolTip(mForm, mForm.TabControlFont.TabPages[0], "字幕フォント設定に名前を付けて保存").PerformClick();
+            mForm.TabControlFont.SelectedIndex = 1;
+            AnswerFileDialog(Path.Combine(mDir, "font.nkmf"));
+            ButtonWithToolTip(mForm, mForm.TabControlFont.TabPages[1], "字幕フォント設定を開く").PerformClick();
+
+            Assert.Equal("保存したフォント", mForm.mCurrentProjectSettings.KaraokeFonts[1].Name);
+            Assert.Equal("保存したフォント", mForm.TabControlFont.TabPages[1].Text);
+
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Layout);
+            mForm.mCurrentProjectSettings.KaraokeLayouts[0].HorizontalMargin = 123;
+            AnswerFileDialog(Path.Combine(mDir, "layout.nkml"));
+            ButtonWithToolTip(mForm, mForm.TabControlLayout.TabPages[0], "字幕位置設定に名前を付けて保存").PerformClick();
+            mForm.TabControlLayout.SelectedIndex = 1;
+            AnswerFileDialog(Path.Combine(mDir, "layout.nkml"));
+            ButtonWithToolTip(mForm, mForm.TabControlLayout.TabPages[1], "字幕位置設定を開く").PerformClick();
+
+            Assert.Equal(123, mForm.mCurrentProjectSettings.KaraokeLayouts[1].HorizontalMargin);
+            Assert.DoesNotContain(mForm.mLogWriter.LogInfos, oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error);
+            mForm.mIsDirty = false;
+        }
+    }
+}
