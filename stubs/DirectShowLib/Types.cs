@@ -21,6 +21,7 @@ namespace DirectShowLib
     public enum EventCode
     {
         Complete = 0x01,
+        ErrorAbort = 0x03,
         Time = 0x04,
     }
 
