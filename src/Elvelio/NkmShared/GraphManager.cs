@@ -650,7 +650,11 @@ namespace Elvelio.NkmShared
             }
             finally
             {
-                Marshal.ReleaseComObject(lEnum);
+                // The DirectShow stand-in's objects are plain .NET objects, not COM ones.
+                if (Marshal.IsComObject(lEnum))
+                {
+                    Marshal.ReleaseComObject(lEnum);
+                }
             }
         }
 
@@ -673,7 +677,11 @@ namespace Elvelio.NkmShared
             }
             finally
             {
-                Marshal.ReleaseComObject(lMediaTypeEnum);
+                // The DirectShow stand-in's objects are plain .NET objects, not COM ones.
+                if (Marshal.IsComObject(lMediaTypeEnum))
+                {
+                    Marshal.ReleaseComObject(lMediaTypeEnum);
+                }
             }
         }
 

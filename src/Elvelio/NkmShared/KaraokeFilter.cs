@@ -830,7 +830,7 @@ namespace Elvelio.NkmShared
                 {
                     // Example: out.png with "D4" at frame 12 becomes out_0012.png in the same
                     // folder.
-                    mOffScreenBitmap.Save(Path.GetDirectoryName(mProjectSettings.DestMoviePath) + "\\" + Path.GetFileNameWithoutExtension(mProjectSettings.DestMoviePath) + "_" + mNumDrawnFrames.ToString(mNumDrawnFramesFormat) + Path.GetExtension(mProjectSettings.DestMoviePath));
+                    mOffScreenBitmap.Save(Path.Combine(Path.GetDirectoryName(mProjectSettings.DestMoviePath), Path.GetFileNameWithoutExtension(mProjectSettings.DestMoviePath) + "_" + mNumDrawnFrames.ToString(mNumDrawnFramesFormat) + Path.GetExtension(mProjectSettings.DestMoviePath)));
                 }
 
                 using (var g = Graphics.FromImage(bitmap))
