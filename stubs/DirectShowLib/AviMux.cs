@@ -159,7 +159,14 @@ namespace DirectShowLib
             this.mWriter = null;
             if (lWriter != null)
             {
-                lWriter.Close();
+                try
+                {
+                    lWriter.Close();
+                }
+                catch (IOException)
+                {
+                    // The streaming thread has already reported the failed write (ErrorAbort).
+                }
             }
         }
     }
@@ -220,21 +227,26 @@ namespace DirectShowLib
 
         public void Close()
         {
-            EndRiff();
-            Patch(this.mAvihTotalFramesPos, this.mFirstRiffFrames);
-            Patch(this.mStrhLengthPos, this.mTotalFrames);
-            Patch(this.mDmlhPos, this.mTotalFrames);
-            this.mFile.Position = this.mSuperIndexPos;
-            this.mOut.Write(this.mSuperIndex.Count);
-            this.mFile.Position += 16;
-            foreach (long[] lEntry in this.mSuperIndex)
+            try
             {
-                this.mOut.Write(lEntry[0]);
-                this.mOut.Write((int)lEntry[1]);
-                this.mOut.Write((int)lEntry[2]);
+                EndRiff();
+                Patch(this.mAvihTotalFramesPos, this.mFirstRiffFrames);
+                Patch(this.mStrhLengthPos, this.mTotalFrames);
+                Patch(this.mDmlhPos, this.mTotalFrames);
+                this.mFile.Position = this.mSuperIndexPos;
+                this.mOut.Write(this.mSuperIndex.Count);
+                this.mFile.Position += 16;
+                foreach (long[] lEntry in this.mSuperIndex)
+                {
+                    this.mOut.Write(lEntry[0]);
+                    this.mOut.Write((int)lEntry[1]);
+                    this.mOut.Write((int)lEntry[2]);
+                }
             }
-            this.mOut.Flush();
-            this.mFile.Dispose();
+            finally
+            {
+                this.mFile.Dispose();
+            }
         }
 
         private void WriteHeaders()

@@ -213,9 +213,10 @@ namespace DirectShowLib
             get { return FrameStart(this.FrameCount); }
         }
 
+        /// <summary>Rounded up, so that FrameAt(FrameStart(n)) is n.</summary>
         public long FrameStart(int oFrame)
         {
-            return oFrame * 10000000L * this.Scale / this.Rate;
+            return (oFrame * 10000000L * this.Scale + this.Rate - 1) / this.Rate;
         }
 
         public int FrameAt(long oTime)

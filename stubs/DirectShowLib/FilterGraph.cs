@@ -152,7 +152,15 @@ namespace DirectShowLib
             {
                 return Hr.FILE_NOT_FOUND;
             }
-            FileSourceFilter lSource = new FileSourceFilter(oFileName);
+            FileSourceFilter lSource;
+            try
+            {
+                lSource = new FileSourceFilter(oFileName);
+            }
+            catch (Exception oEx)
+            {
+                return oEx.HResult < 0 ? oEx.HResult : Hr.E_FAIL;
+            }
             ((IFilterGraph2)this).AddFilter(lSource, oFilterName);
             oFilter = lSource;
             return Hr.S_OK;
@@ -402,15 +410,14 @@ namespace DirectShowLib
                 {
                     return Hr.S_FALSE;
                 }
-                this.mStepRemaining = oFrames;
                 // A stopped graph is paused first (showing the frame at the current position),
                 // then steps from there.
                 int lResult = this.mState == FilterState.Stopped ? Pause() : Hr.S_OK;
                 if (lResult < 0)
                 {
-                    this.mStepRemaining = 0;
                     return lResult;
                 }
+                this.mStepRemaining = oFrames;
                 Monitor.PulseAll(this.mLock);
                 return Hr.S_OK;
             }
@@ -668,7 +675,7 @@ namespace DirectShowLib
                 {
                     return;
                 }
-                if (!this.mUseClock)
+                if (!this.mUseClock && oEndTime > this.mLastRendered)
                 {
                     this.mLastRendered = oEndTime;
                 }

@@ -68,7 +68,7 @@ namespace DirectShowLib
         public Guid majorType;
         public Guid subType;
         public Guid formatType;
-        public int formatSize;
+        internal int formatSize;
         public IntPtr formatPtr;
     }
 
@@ -98,7 +98,7 @@ namespace DirectShowLib
     {
         public static readonly Guid Avi = new Guid("e436eb88-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid RGB24 = new Guid("e436eb7d-524f-11ce-9f53-0020af0ba770");
-        public static readonly Guid RGB32 = new Guid("e436eb7e-524f-11ce-9f53-0020af0ba770");
+        internal static readonly Guid RGB32 = new Guid("e436eb7e-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid ARGB32 = new Guid("773c9ac0-3274-11d0-b724-00aa006c1a01");
         public static readonly Guid PCM = new Guid("00000001-0000-0010-8000-00aa00389b71");
     }

@@ -26,23 +26,32 @@ namespace NicoKaraMaker.Tests
             Directory.Delete(this.mDir, true);
         }
 
-        /// <summary>A blue 320x240 uncompressed AVI of 10 frames at 5 fps, made with ffmpeg.</summary>
+        private static string Run(string oTool, string oArguments)
+        {
+            ProcessStartInfo tInfo = new ProcessStartInfo(oTool, "-v error " + oArguments);
+            tInfo.UseShellExecute = false;
+            tInfo.RedirectStandardOutput = true;
+            tInfo.RedirectStandardError = true;
+            using (Process tProcess = Process.Start(tInfo))
+            {
+                string tOutput = tProcess.StandardOutput.ReadToEnd();
+                string tError = tProcess.StandardError.ReadToEnd();
+                tProcess.WaitForExit();
+                Assert.True(tProcess.ExitCode == 0, oTool + " " + oArguments + "\n" + tError);
+                return tOutput.Trim();
+            }
+        }
+
+        /// <summary>A blue 320x240 uncompressed AVI of 10 frames at 5 fps with a red band at the bottom, made with ffmpeg.</summary>
         private string MakeSourceAvi()
         {
             string tPath = Path.Combine(this.mDir, "source.avi");
-            ProcessStartInfo tInfo = new ProcessStartInfo("ffmpeg",
-                "-loglevel error -y -f lavfi -i color=c=blue:size=320x240:rate=5:duration=2 -c:v rawvideo -pix_fmt bgr24 \"" + tPath + "\"");
-            tInfo.UseShellExecute = false;
-            using (Process tProcess = Process.Start(tInfo))
-            {
-                tProcess.WaitForExit();
-                Assert.Equal(0, tProcess.ExitCode);
-            }
+            Run("ffmpeg", "-y -f lavfi -i color=c=blue:size=320x240:rate=5:duration=2 -vf drawbox=y=200:h=40:color=red:t=fill -c:v rawvideo -pix_fmt bgr24 \"" + tPath + "\"");
             return tPath;
         }
 
         /// <summary>Writes as the Write tab does: graph, karaoke data, run until complete.</summary>
-        private string[] Write(DestFormat oDestFormat)
+        private string[] Write(DestFormat oDestFormat, string oDestName = "out.png")
         {
             ProjectSettings tProject = new ProjectSettings(true);
             KaraokeStyle tStyle = NkmCommon.AnalyzeLyricsLine("[00:00:20]あいう[00:01:60]", 0);
@@ -52,7 +61,7 @@ namespace NicoKaraMaker.Tests
             tStyle.ShowEndTime = 2000;
             tProject.KaraokeStyles.Add(tStyle);
             tProject.SourceMoviePath = MakeSourceAvi();
-            tProject.DestMoviePath = Path.Combine(this.mDir, "out.png");
+            tProject.DestMoviePath = Path.Combine(this.mDir, oDestName);
             tProject.DestFormat = oDestFormat;
 
             LogWriter tLogWriter = new LogWriter("GraphManagerTests") { ShowsMessageBox = false };
@@ -104,8 +113,36 @@ namespace NicoKaraMaker.Tests
                     }
                 }
                 Assert.True(tBlue.A == 255 && tBlue.B > 200 && tBlue.R < 50, "the video shows: " + tBlue);
+                Assert.True(tFirst.GetPixel(0, 230).R > 200, "the video is upright");
                 Assert.True(tLyrics > 100, "lyrics pixels changed by the wipe: " + tLyrics);
                 Assert.True(tMiddleAsFirst > 0 && tMiddleAsLast > 0, "half way the wipe has passed part of the line");
+            }
+        }
+
+        [Fact]
+        public void UncompressedAviHasEveryFrameWithTheLyricsDrawnIn()
+        {
+            Write(DestFormat.UnCompressedAvi, "out.avi");
+            string tAvi = Path.Combine(this.mDir, "out.avi");
+            Assert.Equal("320,240,10", Run("ffprobe", "-count_frames -select_streams v -show_entries stream=width,height,nb_read_frames -of csv=p=0 \"" + tAvi + "\""));
+            string tLast = Path.Combine(this.mDir, "last.png");
+            Run("ffmpeg", "-y -i \"" + tAvi + "\" -vf \"select='eq(n,9)'\" -vframes 1 \"" + tLast + "\"");
+            using (Bitmap tImage = new Bitmap(tLast))
+            {
+                int tUpper = 0, tLower = 0;
+                for (int y = 0; y < 200; y++)
+                {
+                    for (int x = 0; x < 320; x++)
+                    {
+                        Color tPixel = tImage.GetPixel(x, y);
+                        bool tLyrics = tPixel.R > 100 || tPixel.G > 100;
+                        tUpper += tLyrics && y < 120 ? 1 : 0;
+                        tLower += tLyrics && y >= 120 ? 1 : 0;
+                    }
+                }
+                // Upright: the line in the upper half, the red band at the bottom.
+                Assert.True(tUpper > 100 && tLower == 0, "lyrics pixels over the blue video: " + tUpper + " above, " + tLower + " below");
+                Assert.True(tImage.GetPixel(0, 230).R > 200, "the video is upright");
             }
         }
 

@@ -715,8 +715,8 @@ namespace Elvelio.NkmShared
         // オフスクリーン用のリソースを作る
         private void CreateResources()
         {
-            // Format32bppArgb で作成する
-            mOffScreenBitmap = new Bitmap(mReducedWidth, mReducedHeight, PixelFormat.Format32bppArgb);
+            // Format32bppPArgb で作成する（Mono の GDI+ は Argb に描画した後の RotateFlip を反映しない）
+            mOffScreenBitmap = new Bitmap(mReducedWidth, mReducedHeight, PixelFormat.Format32bppPArgb);
             mOffScreenGraphics = Graphics.FromImage(mOffScreenBitmap);
             mOffScreenGraphics.SmoothingMode = SmoothingMode.HighQuality;
             mOffScreenGraphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
@@ -727,7 +727,9 @@ namespace Elvelio.NkmShared
         {
             // The offscreen bitmap is already in buffer row order from the end of DrawLyrics, so
             // it is copied without a flip.
-            using (var bitmap = new Bitmap(mReducedWidth, mReducedHeight, mReducedStride, PixelFormat.Format32bppArgb, oBuffer))
+            // The frame is opaque, so premultiplied ARGB holds the same bytes; Mono's GDI+ writes
+            // drawing back into a caller's buffer only for this format.
+            using (var bitmap = new Bitmap(mReducedWidth, mReducedHeight, mReducedStride, PixelFormat.Format32bppPArgb, oBuffer))
             using (var g = Graphics.FromImage(bitmap))
             {
                 g.DrawImage(mOffScreenBitmap, 0, 0, mReducedWidth, mReducedHeight);
@@ -737,7 +739,9 @@ namespace Elvelio.NkmShared
         // 現在の時刻に合わせて、フレームに字幕を重ね書きする
         private void DrawLyrics(double oSampleTime, IntPtr oBuffer)
         {
-            using (var bitmap = new Bitmap(mReducedWidth, mReducedHeight, mReducedStride, PixelFormat.Format32bppArgb, oBuffer))
+            // The frame is opaque, so premultiplied ARGB holds the same bytes; Mono's GDI+ writes
+            // drawing back into a caller's buffer only for this format.
+            using (var bitmap = new Bitmap(mReducedWidth, mReducedHeight, mReducedStride, PixelFormat.Format32bppPArgb, oBuffer))
             {
                 if (NkmCommon.IsArgbPngOut(mProjectSettings, IsPreview) && mProjectSettings.DestFormat == DestFormat.ArgbPngOnlyJimaku)
                 {
@@ -830,7 +834,11 @@ namespace Elvelio.NkmShared
                 {
                     // Example: out.png with "D4" at frame 12 becomes out_0012.png in the same
                     // folder.
-                    mOffScreenBitmap.Save(Path.Combine(Path.GetDirectoryName(mProjectSettings.DestMoviePath), Path.GetFileNameWithoutExtension(mProjectSettings.DestMoviePath) + "_" + mNumDrawnFrames.ToString(mNumDrawnFramesFormat) + Path.GetExtension(mProjectSettings.DestMoviePath)));
+                    // The PNG is saved from an Argb copy, so translucent edges keep their colour.
+                    using (var png = new Bitmap(mOffScreenBitmap))
+                    {
+                        png.Save(Path.Combine(Path.GetDirectoryName(mProjectSettings.DestMoviePath), Path.GetFileNameWithoutExtension(mProjectSettings.DestMoviePath) + "_" + mNumDrawnFrames.ToString(mNumDrawnFramesFormat) + Path.GetExtension(mProjectSettings.DestMoviePath)));
+                    }
                 }
 
                 using (var g = Graphics.FromImage(bitmap))
