@@ -537,11 +537,6 @@ namespace DirectShowLib
             }
         }
 
-        internal bool IsFlushing
-        {
-            get { return this.mFlushing; }
-        }
-
         private AviSplitterFilter FindSplitter()
         {
             foreach (Filter lFilter in this.mFilters)
