@@ -48,7 +48,6 @@ namespace NicoKaraMaker
             // ListBoxAddOns
             // 
             this.ListBoxAddOns.FormattingEnabled = true;
-            this.ListBoxAddOns.ItemHeight = 12;
             this.ListBoxAddOns.Location = new System.Drawing.Point(16, 40);
             this.ListBoxAddOns.Name = "ListBoxAddOns";
             this.ListBoxAddOns.Size = new System.Drawing.Size(200, 232);
