@@ -54,8 +54,8 @@ namespace NicoKaraMaker
             mTabPageManagers[(int)TabPageManagerIndex.Ruby] = new TabPageRubyManager(this, TabPageManagerIndex.Ruby);
             mTabPageManagers[(int)TabPageManagerIndex.Font] = new TabPageFontManager(this, TabPageManagerIndex.Font);
             mTabPageManagers[(int)TabPageManagerIndex.Layout] = new TabPageLayoutManager(this, TabPageManagerIndex.Layout);
-            // 一時的: Style / Preview / Write の管理クラスは依存クラスが main に入るまで基底クラスで代用
-            mTabPageManagers[(int)TabPageManagerIndex.Style] = new TabPageManager(this, TabPageManagerIndex.Style); // new TabPageStyleManager(this, TabPageManagerIndex.Style);
+            mTabPageManagers[(int)TabPageManagerIndex.Style] = new TabPageStyleManager(this, TabPageManagerIndex.Style);
+            // 一時的: Preview / Write の管理クラスは依存クラスが main に入るまで基底クラスで代用
             mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPageManager(this, TabPageManagerIndex.Preview); // new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
             mTabPageManagers[(int)TabPageManagerIndex.Write] = new TabPageManager(this, TabPageManagerIndex.Write); // new TabPageWriteManager(this, TabPageManagerIndex.Write);
             foreach (TabPageManager tTabPageManager in mTabPageManagers)
@@ -334,7 +334,6 @@ namespace NicoKaraMaker
             DataGridViewLyrics.SelectionChanged += tRubyManager.DataGridViewLyrics_SelectionChanged;
             TextBoxRuby.KeyDown += tRubyManager.TextBoxRuby_KeyDown;
 
-            /* 一時的: TabPageStyleManager / TabPageWriteManager が入るまで
             TabPageStyleManager tStyleManager = (TabPageStyleManager)mTabPageManagers[(int)TabPageManagerIndex.Style];
             ButtonAutoBreak.Click += tStyleManager.ButtonAutoBreak_Click;
             ButtonAutoStyle.Click += tStyleManager.ButtonAutoStyle_Click;
@@ -346,6 +345,8 @@ namespace NicoKaraMaker
             DataGridViewStyle.CellValueChanged += tStyleManager.DataGridViewStyle_CellValueChanged;
             DataGridViewStyle.EditingControlShowing += tStyleManager.DataGridViewStyle_EditingControlShowing;
             DataGridViewStyle.SortCompare += tStyleManager.DataGridViewStyle_SortCompare;
+
+            /* 一時的: TabPageWriteManager が入るまで
 
             TabPageWriteManager tWriteManager = WriteManager();
             ButtonBrowseDestMovie.Click += tWriteManager.ButtonBrowseDestMovie_Click;

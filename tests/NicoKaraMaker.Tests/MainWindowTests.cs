@@ -128,6 +128,32 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
+        public void PageBreakIsInsertedAndDeletedOnTheStyleTab()
+        {
+            SetSource("[00:01:00]一[00:02:00]\r\n[00:03:00]二[00:04:00]\r\n[00:05:00]三[00:06:00]\r\n");
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Style);
+            var tStyles = mForm.mCurrentProjectSettings.KaraokeStyles;
+            // The default breaks are in by now; a lyrics line after a lyrics line takes one more.
+            int tLine = tStyles.FindIndex(1, oStyle => oStyle.Kind == LyricsLineKind.Lyrics);
+            Assert.Equal(LyricsLineKind.Lyrics, tStyles[tLine - 1].Kind);
+            string tText = tStyles[tLine].PlainText;
+            int tCount = tStyles.Count;
+
+            mForm.DataGridViewStyle.ClearSelection();
+            mForm.DataGridViewStyle.Rows[tLine].Cells[(int)TabPageStyleManager.StyleColumns.Lyrics].Selected = true;
+            mForm.ButtonPageBreak.PerformClick();
+            Assert.Equal(LyricsLineKind.PageBreak, tStyles[tLine].Kind);
+            Assert.Equal("（ページ区切り）", mForm.DataGridViewStyle.Rows[tLine].Cells[(int)TabPageStyleManager.StyleColumns.Lyrics].Value);
+
+            mForm.DataGridViewStyle.ClearSelection();
+            mForm.DataGridViewStyle.Rows[tLine].Cells[(int)TabPageStyleManager.StyleColumns.Lyrics].Selected = true;
+            mForm.ButtonDeleteBreak.PerformClick();
+            Assert.Equal(tCount, tStyles.Count);
+            Assert.Equal(tText, tStyles[tLine].PlainText);
+            Assert.Equal(tText, mForm.DataGridViewStyle.Rows[tLine].Cells[(int)TabPageStyleManager.StyleColumns.Lyrics].Value);
+        }
+
+        [Fact]
         public void FontAndLayoutSettingsAreSavedToAFileAndOpenedAgain()
         {
             mForm.SelectTabControlMain((int)TabPageManagerIndex.Font);
