@@ -56,7 +56,7 @@ namespace NicoKaraMaker
             mTabPageManagers[(int)TabPageManagerIndex.Layout] = new TabPageLayoutManager(this, TabPageManagerIndex.Layout);
             // 一時的: Style / Preview / Write の管理クラスは依存クラスが main に入るまで基底クラスで代用
             mTabPageManagers[(int)TabPageManagerIndex.Style] = new TabPageManager(this, TabPageManagerIndex.Style); // new TabPageStyleManager(this, TabPageManagerIndex.Style);
-            mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPageManager(this, TabPageManagerIndex.Preview); // new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
+            mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
             mTabPageManagers[(int)TabPageManagerIndex.Write] = new TabPageManager(this, TabPageManagerIndex.Write); // new TabPageWriteManager(this, TabPageManagerIndex.Write);
             foreach (TabPageManager tTabPageManager in mTabPageManagers)
             {
