@@ -55,9 +55,8 @@ namespace NicoKaraMaker
             mTabPageManagers[(int)TabPageManagerIndex.Font] = new TabPageFontManager(this, TabPageManagerIndex.Font);
             mTabPageManagers[(int)TabPageManagerIndex.Layout] = new TabPageLayoutManager(this, TabPageManagerIndex.Layout);
             mTabPageManagers[(int)TabPageManagerIndex.Style] = new TabPageStyleManager(this, TabPageManagerIndex.Style);
-            // 一時的: Preview / Write の管理クラスは依存クラスが main に入るまで基底クラスで代用
-            mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPageManager(this, TabPageManagerIndex.Preview); // new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
-            mTabPageManagers[(int)TabPageManagerIndex.Write] = new TabPageManager(this, TabPageManagerIndex.Write); // new TabPageWriteManager(this, TabPageManagerIndex.Write);
+            mTabPageManagers[(int)TabPageManagerIndex.Preview] = new TabPagePreviewManager(this, TabPageManagerIndex.Preview);
+            mTabPageManagers[(int)TabPageManagerIndex.Write] = new TabPageWriteManager(this, TabPageManagerIndex.Write);
             foreach (TabPageManager tTabPageManager in mTabPageManagers)
             {
                 tTabPageManager.CreateComponents();
@@ -79,7 +78,7 @@ namespace NicoKaraMaker
             {
                 return;
             }
-            // 一時的: WriteManager().SaveProjectIfNamed();
+            WriteManager().SaveProjectIfNamed();
         }
 
         /// <summary>
@@ -96,7 +95,7 @@ namespace NicoKaraMaker
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation))
             {
                 case DialogResult.Yes:
-                    return DialogResult.Cancel; // 一時的: WriteManager().SaveProjectIfNamed();
+                    return WriteManager().SaveProjectIfNamed();
                 case DialogResult.No:
                     return DialogResult.OK;
                 default:
@@ -346,7 +345,6 @@ namespace NicoKaraMaker
             DataGridViewStyle.EditingControlShowing += tStyleManager.DataGridViewStyle_EditingControlShowing;
             DataGridViewStyle.SortCompare += tStyleManager.DataGridViewStyle_SortCompare;
 
-            /* 一時的: TabPageWriteManager が入るまで
 
             TabPageWriteManager tWriteManager = WriteManager();
             ButtonBrowseDestMovie.Click += tWriteManager.ButtonBrowseDestMovie_Click;
@@ -356,7 +354,6 @@ namespace NicoKaraMaker
             ComboBoxDestFormat.SelectedIndexChanged += tWriteManager.ComboBoxDestFormat_SelectedIndexChanged;
             LinkLabelUploadInfo2.LinkClicked += tWriteManager.LinkLabelUploadInfo2_LinkClicked;
             TextBoxDestMoviePath.TextChanged += tWriteManager.TextBoxDestMoviePath_TextChanged;
-            */
         }
 
         /// <summary>
@@ -429,12 +426,12 @@ namespace NicoKaraMaker
 
         private void ToolStripMenuItemSaveProject_Click(object oSender, EventArgs oEventArgs)
         {
-            // 一時的: WriteManager().SaveProjectIfNamed();
+            WriteManager().SaveProjectIfNamed();
         }
 
         private void ToolStripMenuItemSaveProjectAs_Click(object oSender, EventArgs oEventArgs)
         {
-            // 一時的: WriteManager().SaveProjectAs();
+            WriteManager().SaveProjectAs();
         }
 
         private void ToolStripMenuItemUseBooster_Click(object oSender, EventArgs oEventArgs)
@@ -459,11 +456,9 @@ namespace NicoKaraMaker
             return (TabPageWelcomeManager)mTabPageManagers[(int)TabPageManagerIndex.Welcome];
         }
 
-        /* 一時的: TabPageWriteManager が入るまで
         private TabPageWriteManager WriteManager()
         {
             return (TabPageWriteManager)mTabPageManagers[(int)TabPageManagerIndex.Write];
         }
-        */
     }
 }

@@ -11,12 +11,14 @@ namespace NicoKaraMaker.Tests
     [Collection("Serial")]
     public class MainWindowTests : IDisposable
     {
+        private readonly string mRoot;
         private readonly string mDir;
         private readonly FormNicoKaraMaker mForm;
 
         public MainWindowTests()
         {
-            mDir = Path.Combine(Path.GetTempPath(), "MainWindowTests_" + Guid.NewGuid().ToString("N"));
+            mRoot = Path.Combine(Path.GetTempPath(), "MainWindowTests_" + Guid.NewGuid().ToString("N"));
+            mDir = Path.Combine(mRoot, "project");
             Directory.CreateDirectory(mDir);
             // As Program.Main creates it; message boxes go to the log only.
             mForm = new FormNicoKaraMaker();
@@ -28,7 +30,7 @@ namespace NicoKaraMaker.Tests
         public void Dispose()
         {
             mForm.Dispose();
-            Directory.Delete(mDir, true);
+            Directory.Delete(mRoot, true);
         }
 
         /// <summary>
@@ -95,6 +97,37 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
+        public void SavedProjectOpensAgainWithItsPathsAndSettings()
+        {
+            SetSource("[00:01:00]空[00:02:00]\r\n");
+            mForm.mCurrentProjectSettings.KaraokeFonts[2].Name = "変えたフォント";
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Write);
+            mForm.TextBoxDestMoviePath.Text = Path.Combine(mRoot, "out.avi");
+            AnswerFileDialog(Path.Combine(mDir, "project.nkmp"));
+            mForm.ButtonSaveProject.PerformClick();
+            Assert.False(mForm.mIsDirty);
+
+            // The folder moves with its files: only the relative paths still lead to them.
+            string tMoved = Path.Combine(mRoot, "moved");
+            Directory.Move(mDir, tMoved);
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Welcome);
+            AnswerFileDialog(Path.Combine(tMoved, "project.nkmp"));
+            mForm.ButtonOpenProject.PerformClick();
+
+            Assert.Equal(Path.Combine(tMoved, "project.nkmp"), mForm.mCurrentProjectSettings.ProjectPath);
+            Assert.Equal(Path.Combine(tMoved, "movie.avi"), mForm.mCurrentProjectSettings.SourceMoviePath);
+            Assert.Equal(Path.Combine(tMoved, "lyrics.txt"), mForm.mCurrentProjectSettings.LyricsPath);
+            Assert.Equal(Path.Combine(mRoot, "out.avi"), mForm.mCurrentProjectSettings.DestMoviePath);
+            Assert.Equal("変えたフォント", mForm.mCurrentProjectSettings.KaraokeFonts[2].Name);
+            Assert.Equal("空", mForm.mCurrentProjectSettings.KaraokeStyles[0].PlainText);
+            Assert.Equal("project.nkmp を開きました。", mForm.LabelProjectInfo.Text);
+            Assert.StartsWith("project.nkmp - ", mForm.Text);
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
+            Assert.Equal(Path.Combine(tMoved, "movie.avi"), mForm.TextBoxSourceMoviePath.Text);
+            Directory.Move(tMoved, mDir);
+        }
+
+        [Fact]
         public void SourceCheckRefusesAMissingLyricsFile()
         {
             mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
@@ -151,6 +184,23 @@ namespace NicoKaraMaker.Tests
             Assert.Equal(tCount, tStyles.Count);
             Assert.Equal(tText, tStyles[tLine].PlainText);
             Assert.Equal(tText, mForm.DataGridViewStyle.Rows[tLine].Cells[(int)TabPageStyleManager.StyleColumns.Lyrics].Value);
+        }
+
+        [Fact]
+        public void WriteRefusesAnEmptyOutputPathOrTheSourceMovie()
+        {
+            SetSource("[00:01:00]空[00:02:00]\r\n");
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Write);
+
+            mForm.TextBoxDestMoviePath.Text = "";
+            mForm.ButtonWrite.PerformClick();
+            Assert.Equal("動画出力できません：\n出力先を指定して下さい。", mForm.mLogWriter.LogInfos.Last(oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error).Message);
+
+            mForm.TextBoxDestMoviePath.Text = mForm.mCurrentProjectSettings.SourceMoviePath;
+            mForm.ButtonWrite.PerformClick();
+            Assert.Contains("元動画と出力先ファイルには", mForm.mLogWriter.LogInfos.Last(oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error).Message);
+            Assert.True(File.Exists(mForm.mCurrentProjectSettings.SourceMoviePath));
+            mForm.mIsDirty = false;
         }
 
         [Fact]
