@@ -29,6 +29,9 @@ namespace NicoKaraMaker.Tests
 
         public void Dispose()
         {
+            // A changed project would ask to be saved in a message box.
+            mForm.mIsDirty = false;
+            mForm.SetRubyDirty(false);
             mForm.Dispose();
             Directory.Delete(mRoot, true);
         }
@@ -140,7 +143,7 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
-        public void RubySetOnTheRubyTabReachesRubyInfosAndTheGrid()
+        public void RubySetOnTheRubyTabReachesRubyInfosTheGridAndTheLyricsFile()
         {
             SetSource("[00:01:00]空[00:02:00]を[00:03:00]見[00:04:00]る[00:05:00]\r\n");
             Assert.Equal((int)TabPageManagerIndex.Ruby, mForm.TabControlMain.SelectedIndex);
@@ -154,10 +157,15 @@ namespace NicoKaraMaker.Tests
             Assert.Equal("空", tRubyInfo.Kanji);
             Assert.Equal("そら", tRubyInfo.Ruby);
             Assert.Equal("そら", mForm.DataGridViewLyrics.Rows[0].Cells[0].Value);
-            Assert.True(mForm.IsRubyDirty());
             // Setting moves on to the next kanji.
             Assert.Equal(new[] { 2 }, SelectedColumns(1));
-            mForm.SetRubyDirty(false);
+
+            // Saving the project writes the ruby into the lyrics file.
+            Assert.True(mForm.IsRubyDirty());
+            AnswerFileDialog(Path.Combine(mDir, "project.nkmp"));
+            ((TabPageWriteManager)mForm.mTabPageManagers[(int)TabPageManagerIndex.Write]).ButtonSaveProject_Click(null, null);
+            Assert.Contains("@Ruby1=空,そら,", File.ReadAllText(mForm.mCurrentProjectSettings.LyricsPath));
+            Assert.False(mForm.IsRubyDirty());
         }
 
         [Fact]
@@ -200,7 +208,6 @@ namespace NicoKaraMaker.Tests
             mForm.ButtonWrite.PerformClick();
             Assert.Contains("元動画と出力先ファイルには", mForm.mLogWriter.LogInfos.Last(oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error).Message);
             Assert.True(File.Exists(mForm.mCurrentProjectSettings.SourceMoviePath));
-            mForm.mIsDirty = false;
         }
 
         [Fact]
@@ -227,7 +234,6 @@ namespace NicoKaraMaker.Tests
 
             Assert.Equal(123, mForm.mCurrentProjectSettings.KaraokeLayouts[1].HorizontalMargin);
             Assert.DoesNotContain(mForm.mLogWriter.LogInfos, oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error);
-            mForm.mIsDirty = false;
         }
     }
 }

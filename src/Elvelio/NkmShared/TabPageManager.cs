@@ -62,11 +62,15 @@ namespace Elvelio.NkmShared
         }
 
         /// <summary>
-        /// プロジェクトが変更されたかを設定する
+        /// プロジェクトが変更されたかを設定する（未変更ならルビの変更も残っていない）
         /// </summary>
         public void SetDirty(bool oIsDirty)
         {
             this.MainForm.mIsDirty = oIsDirty;
+            if (!oIsDirty)
+            {
+                this.MainForm.SetRubyDirty(false);
+            }
         }
 
         /// <summary>
