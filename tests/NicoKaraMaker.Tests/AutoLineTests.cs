@@ -1,168 +1,174 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Elvelio.NkmShared;
-using NicoKaraMaker;
 using Xunit;
 
 namespace NicoKaraMaker.Tests
 {
+    /// <summary>
+    /// The Style tab's automatic breaks and styles, through the main window as Program creates it.
+    /// </summary>
     [Collection("Serial")]
-    public class AutoLineTests
+    public class AutoLineTests : IDisposable
     {
         // Lines of 1 s each, sung back to back from 00:01.
-        private static readonly string[] FOUR_LINES =
-        {
-            "[00:01:00]あ[00:02:00]",
-            "[00:02:00]い[00:03:00]",
-            "[00:03:00]う[00:04:00]",
-            "[00:04:00]え[00:05:00]",
-        };
+        private const string FOUR_LINES = "[00:01:00]あ[00:02:00]\r\n[00:02:00]い[00:03:00]\r\n[00:03:00]う[00:04:00]\r\n[00:04:00]え[00:05:00]\r\n";
 
-        private static ProjectSettings Project(params string[] oLines)
+        private readonly string mDir;
+        private readonly FormNicoKaraMaker mForm;
+        private readonly SortedDictionary<string, string> mSavedSettings;
+
+        public AutoLineTests()
         {
-            ProjectSettings aProject = new ProjectSettings(true);
-            for (int i = 0; i < oLines.Length; i++)
+            mDir = Path.Combine(Path.GetTempPath(), "AutoLineTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(mDir);
+            mForm = new FormNicoKaraMaker();
+            mForm.mLogWriter.ShowsMessageBox = false;
+            // The settings are kept between runs: start from the defaults, and give back the
+            // machine's own before the form saves them at its close.
+            mSavedSettings = new SortedDictionary<string, string>(mForm.mNicoKaraMakerSettings.AutoStyleSettings);
+            mForm.mNicoKaraMakerSettings.AutoStyleSettings.Clear();
+            mForm.Show();
+            Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            mForm.mNicoKaraMakerSettings.AutoStyleSettings.Clear();
+            foreach (KeyValuePair<string, string> tSetting in mSavedSettings)
             {
-                aProject.KaraokeStyles.Add(NkmCommon.AnalyzeLyricsLine(oLines[i], i)
-                    ?? new KaraokeStyle() { Kind = LyricsLineKind.Empty, LineIndexInFile = i });
+                mForm.mNicoKaraMakerSettings.AutoStyleSettings[tSetting.Key] = tSetting.Value;
             }
-            return aProject;
+            mForm.Dispose();
+            Directory.Delete(mDir, true);
+        }
+
+        /// <summary>
+        /// Loads the lyrics on the Source tab and opens the Style tab (the default style is applied then).
+        /// </summary>
+        private void OpenStyleTab(string oLyrics)
+        {
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
+            mForm.TextBoxSourceMoviePath.Text = Path.Combine(mDir, "movie.avi");
+            File.WriteAllText(mForm.TextBoxSourceMoviePath.Text, "RIFF");
+            mForm.TextBoxLyricsPath.Text = Path.Combine(mDir, "lyrics.txt");
+            File.WriteAllText(mForm.TextBoxLyricsPath.Text, oLyrics, new UTF8Encoding(true));
+            mForm.ButtonNext.PerformClick();
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Style);
+        }
+
+        /// <summary>
+        /// Clicks oButton and answers the FormAutoLine it opens: oAction on the dialog, then OK or Cancel.
+        /// </summary>
+        private void ClickAndAnswer(Button oButton, Action<FormAutoLine> oAction, bool oOK)
+        {
+            bool tAnswered = false;
+            Timer tTimer = new Timer { Interval = 100 };
+            tTimer.Tick += (oSender, oArgs) =>
+            {
+                FormAutoLine tDialog = Application.OpenForms.OfType<FormAutoLine>().FirstOrDefault(oForm => oForm.Visible);
+                if (tDialog == null)
+                {
+                    return;
+                }
+                tTimer.Stop();
+                oAction?.Invoke(tDialog);
+                ((Button)(oOK ? tDialog.AcceptButton : tDialog.CancelButton)).PerformClick();
+                tAnswered = true;
+            };
+            tTimer.Start();
+            oButton.PerformClick();
+            tTimer.Dispose();
+            Assert.True(tAnswered);
         }
 
         private static IEnumerable<Control> AllControls(Control oParent)
         {
-            foreach (Control aChild in oParent.Controls)
+            return oParent.Controls.Cast<Control>().SelectMany(oChild => new[] { oChild }.Concat(AllControls(oChild)));
+        }
+
+        /// <summary>
+        /// The grid's visible rows, each as its show begin, show end and layout (or other columns).
+        /// </summary>
+        private string[] Grid(params TabPageStyleManager.StyleColumns[] oColumns)
+        {
+            if (oColumns.Length == 0)
             {
-                yield return aChild;
-                foreach (Control aGrandChild in AllControls(aChild))
-                {
-                    yield return aGrandChild;
-                }
+                oColumns = new[] { TabPageStyleManager.StyleColumns.ShowBeginTime, TabPageStyleManager.StyleColumns.ShowEndTime,
+                        TabPageStyleManager.StyleColumns.Layout };
             }
+            return mForm.DataGridViewStyle.Rows.Cast<DataGridViewRow>().Where(oRow => oRow.Visible)
+                    .Select(oRow => string.Join(" ", oColumns.Select(oColumn => oRow.Cells[(int)oColumn].Value))).ToArray();
         }
 
-        // Opens the dialog as the Style tab does, lets oAction work on it once shown, then presses
-        // OK or Cancel. Returns the dialog result and the add-on the program would then use.
-        private static LineAddOn RunDialog(AddOnType oType, List<LineAddOn> oAddOns, SortedDictionary<string, string> oSettings,
-            Action<FormAutoLine> oAction, bool oOK, out DialogResult oResult)
+        [Fact]
+        public void DefaultStyleOnFirstLoadGivesTwoLinePagesAtTheBottom()
         {
-            using (FormAutoLine aForm = new FormAutoLine())
+            OpenStyleTab(FOUR_LINES);
+
+            // Page 1 shows 1000 ms before its first lyric; page 2 would start at 00:02:00 but
+            // waits for the line that held the same layout on page 1 (sung end + 250 ms).
+            Assert.Equal(new[]
             {
-                aForm.AddOnType = oType;
-                aForm.LineAddOns = new List<LineAddOn>(oAddOns);
-                aForm.AutoStyleSettings = oSettings;
-                aForm.Shown += (s, e) =>
-                {
-                    oAction?.Invoke(aForm);
-                    ((Button)(oOK ? aForm.AcceptButton : aForm.CancelButton)).PerformClick();
-                };
-                oResult = aForm.ShowDialog();
-            }
-            string aKey = (oType == AddOnType.LineBraker)
-                ? NkmCommon.AUTO_STYLE_SETTINGS_LAST_SELECTED_LINE_BREAKER
-                : NkmCommon.AUTO_STYLE_SETTINGS_LAST_SELECTED_LINE_STYLIST;
-            string aID;
-            oSettings.TryGetValue(aKey, out aID);
-            return oAddOns.FirstOrDefault(a => a.ID == aID) ?? oAddOns[0];
-        }
-
-        private static List<LineAddOn> Breakers(SortedDictionary<string, string> oSettings)
-        {
-            return new List<LineAddOn>() { new LineBreakerTwoLines(oSettings), new LineBreakerEmptyLines(oSettings) };
-        }
-
-        private static void Apply(LineAddOn oAddOn, ProjectSettings oProject)
-        {
-            string aErrMessage;
-            oAddOn.Adjust(oProject, out aErrMessage);
-            Assert.Equal(string.Empty, aErrMessage);
-        }
-
-        private static string Layouts(ProjectSettings oProject)
-        {
-            return string.Join(" ", oProject.KaraokeStyles.Select(s =>
-                s.Kind == LyricsLineKind.Lyrics ? oProject.KaraokeLayouts[s.KaraokeLayoutIndex].Name : s.Kind.ToString()));
+                "[00:00:00] [00:02:25] 下-2",
+                "[00:00:00] [00:03:25] 下-1",
+                "---------- ---------- 下-1",
+                "[00:02:25] [00:04:25] 下-2",
+                "[00:03:25] [00:05:25] 下-1",
+            }, Grid());
         }
 
         [Fact]
-        public void TwoLinePagesGetBottomLayoutsAndShowTimes()
+        public void AutoStyleWithTheTopAreaChosenGivesTopLayoutsAndFollowsContinuations()
         {
-            SortedDictionary<string, string> aSettings = new SortedDictionary<string, string>();
-            ProjectSettings aProject = Project(FOUR_LINES);
-            DialogResult aResult;
-
-            Apply(RunDialog(AddOnType.LineBraker, Breakers(aSettings), aSettings, null, true, out aResult), aProject);
-            Assert.Equal(DialogResult.OK, aResult);
-            Apply(RunDialog(AddOnType.LineStylist, new List<LineAddOn>() { new LineStylistPageBreak(aSettings) }, aSettings, null, true, out aResult), aProject);
-
-            Assert.Equal("下-2 下-1 PageBreak 下-2 下-1", Layouts(aProject));
-            // Page 1 starts 1000 ms before its first lyric; page 2 would start at 2000 but waits
-            // for the line that held the same layout on page 1 (ends + 250 ms).
-            Assert.Equal(new[] { 0, 0, 0, 2250, 3250 }, aProject.KaraokeStyles.Select(s => s.ShowBeginTime));
-            Assert.Equal(new[] { 2250, 3250, 0, 4250, 5250 }, aProject.KaraokeStyles.Select(s => s.ShowEndTime));
-        }
-
-        [Fact]
-        public void TopAreaChosenInPanelGivesTopLayouts()
-        {
-            SortedDictionary<string, string> aSettings = new SortedDictionary<string, string>();
-            ProjectSettings aProject = Project("[00:03:00]あ[00:04:00]", "[00:04:00]い[00:05:00]");
-            DialogResult aResult;
-
-            LineAddOn aStylist = RunDialog(AddOnType.LineStylist, new List<LineAddOn>() { new LineStylistPageBreak(aSettings) }, aSettings,
-                f => AllControls(f).OfType<RadioButton>().Single(r => r.Text == "上部").Checked = true, true, out aResult);
-            Apply(aStylist, aProject);
-
-            Assert.Equal("上-1 上-2", Layouts(aProject));
-            Assert.Equal(new[] { 2000, 2000 }, aProject.KaraokeStyles.Select(s => s.ShowBeginTime));
-        }
-
-        [Fact]
-        public void EntryOfTheSameFileLineFollowsThePreviousLine()
-        {
-            SortedDictionary<string, string> aSettings = new SortedDictionary<string, string>();
-            ProjectSettings aProject = Project(FOUR_LINES[0], FOUR_LINES[1]);
+            OpenStyleTab(FOUR_LINES);
             // A second entry of file line 0, sung after the first.
-            aProject.KaraokeStyles.Insert(1, NkmCommon.AnalyzeLyricsLine("[00:02:00]か[00:02:50]", 0));
-            aProject.KaraokeStyles[1].KaraokeLayoutIndex = 3;
+            mForm.mCurrentProjectSettings.KaraokeStyles.Insert(1, NkmCommon.AnalyzeLyricsLine("[00:02:00]か[00:02:50]", 0));
 
-            Apply(new LineStylistPageBreak(aSettings), aProject);
+            ClickAndAnswer(mForm.ButtonAutoStyle,
+                    oDialog => AllControls(oDialog).OfType<RadioButton>().Single(oRadio => oRadio.Text == "上部").Checked = true, true);
 
-            Assert.Equal("下-2 前行追随 下-1", Layouts(aProject));
-            Assert.Equal(NkmCommon.LAYOUT_INDEX_CONTINUOUS, aProject.KaraokeStyles[1].KaraokeLayoutIndex);
             // The followed line stays until its continuation has been sung.
-            Assert.Equal(new[] { 2750, 2750, 3250 }, aProject.KaraokeStyles.Select(s => s.ShowEndTime));
+            Assert.Equal(new[]
+            {
+                "[00:00:00] [00:02:75] 上-1",
+                "[00:00:00] [00:02:75] 前行追随",
+                "[00:00:00] [00:03:25] 上-2",
+                "---------- ---------- 下-1",
+                "[00:02:75] [00:04:25] 上-1",
+                "[00:03:25] [00:05:25] 上-2",
+            }, Grid());
         }
 
         [Fact]
-        public void EmptyLinesBreakerChosenInListIsKeptAndApplied()
+        public void AutoBreakWithTheEmptyLinesBreakerChosenBreaksAtEmptyLines()
         {
-            SortedDictionary<string, string> aSettings = new SortedDictionary<string, string>();
-            ProjectSettings aProject = Project(FOUR_LINES[0], "", FOUR_LINES[1], "", "", FOUR_LINES[2]);
-            DialogResult aResult;
+            OpenStyleTab("[00:01:00]あ[00:02:00]\r\n\r\n[00:02:00]い[00:03:00]\r\n\r\n\r\n[00:03:00]う[00:04:00]\r\n");
 
-            RunDialog(AddOnType.LineBraker, Breakers(aSettings), aSettings,
-                f => AllControls(f).OfType<ListBox>().Single().SelectedIndex = 1, true, out aResult);
-            // Opened again, the dialog starts on the breaker chosen last.
-            Apply(RunDialog(AddOnType.LineBraker, Breakers(aSettings), aSettings, null, true, out aResult), aProject);
+            ClickAndAnswer(mForm.ButtonAutoBreak, oDialog => AllControls(oDialog).OfType<ListBox>().Single().SelectedIndex = 1, true);
 
-            Assert.Equal("ELVELIO.EmptyLines", aSettings[NkmCommon.AUTO_STYLE_SETTINGS_LAST_SELECTED_LINE_BREAKER]);
-            Assert.Equal("下-1 Empty PageBreak 下-1 Empty Empty ParagraphBreak 下-1", Layouts(aProject));
+            // One empty line makes a page break, two a paragraph break (the empty rows are hidden).
+            Assert.Equal(new[] { "あ", "（ページ区切り）", "い", "（段落区切り）", "う" }, Grid(TabPageStyleManager.StyleColumns.Lyrics));
         }
 
         [Fact]
-        public void CancelReturnsCancelAndKeepsTheChoice()
+        public void CancelInTheDialogLeavesTheSettingsExactlyAsTheyWere()
         {
-            SortedDictionary<string, string> aSettings = new SortedDictionary<string, string>();
-            DialogResult aResult;
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Style);
+            mForm.mNicoKaraMakerSettings.AutoStyleSettings["IntervalTime"] = "500";
 
-            RunDialog(AddOnType.LineBraker, Breakers(aSettings), aSettings,
-                f => AllControls(f).OfType<ListBox>().Single().SelectedIndex = 1, false, out aResult);
+            // The stylist's panel stores its defaults as it opens; then the user changes them.
+            ClickAndAnswer(mForm.ButtonAutoStyle, oDialog =>
+            {
+                AllControls(oDialog).OfType<RadioButton>().Single(oRadio => oRadio.Text == "上部").Checked = true;
+                AllControls(oDialog).OfType<TextBox>().First().Text = "9999";
+            }, false);
 
-            Assert.Equal(DialogResult.Cancel, aResult);
-            Assert.False(aSettings.ContainsKey(NkmCommon.AUTO_STYLE_SETTINGS_LAST_SELECTED_LINE_BREAKER));
+            Assert.Equal(new[] { new KeyValuePair<string, string>("IntervalTime", "500") }, mForm.mNicoKaraMakerSettings.AutoStyleSettings);
         }
     }
 }

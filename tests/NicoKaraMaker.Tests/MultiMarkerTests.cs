@@ -1,67 +1,120 @@
+using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Elvelio.NkmShared;
 using Xunit;
 
 namespace NicoKaraMaker.Tests
 {
+    /// <summary>
+    /// The gradient marker bar on the Font tab, through the main window as Program creates it.
+    /// </summary>
     [Collection("Serial")]
-    public class MultiMarkerTests
+    public class MultiMarkerTests : IDisposable
     {
-        // The Font tab's size: 172 px high, so position p sits at y = p * 171.
-        private class TestMarker : MultiMarker
+        private readonly FormNicoKaraMaker mForm;
+
+        public MultiMarkerTests()
         {
-            public int PositionsChangedCount;
-            public int SelectedIndexChangedCount;
+            mForm = new FormNicoKaraMaker();
+            mForm.mLogWriter.ShowsMessageBox = false;
+            mForm.Show();
+            Application.DoEvents();
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Font);
+        }
 
-            public TestMarker(params float[] oPositions)
-            {
-                this.Size = new System.Drawing.Size(16, 172);
-                this.Positions = new List<float>(oPositions);
-                this.PositionsChanged += (s, e) => this.PositionsChangedCount++;
-                this.SelectedIndexChanged += (s, e) => this.SelectedIndexChangedCount++;
-            }
+        public void Dispose()
+        {
+            mForm.mIsDirty = false;
+            mForm.Dispose();
+        }
 
-            public void Drag(int oFromY, int oToY)
-            {
-                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 8, oFromY, 0));
-                this.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 8, oToY, 0));
-                this.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, 8, oToY, 0));
-            }
+        /// <summary>
+        /// Shows font setting oFont; returns its first colour page's marker bar (172 px high, so
+        /// position p sits at y = p * 171) and that colour's brush.
+        /// </summary>
+        private MultiMarker ShowFont(int oFont, out BrushInfo oBrushInfo)
+        {
+            mForm.TabControlFont.SelectedIndex = oFont;
+            Application.DoEvents();
+            oBrushInfo = mForm.mCurrentProjectSettings.KaraokeFonts[oFont].BrushInfos[0];
+            return Descendants(mForm.TabControlFont.TabPages[oFont]).OfType<MultiMarker>().First();
+        }
+
+        private static IEnumerable<Control> Descendants(Control oParent)
+        {
+            return oParent.Controls.Cast<Control>().SelectMany(oChild => new[] { oChild }.Concat(Descendants(oChild)));
+        }
+
+        /// <summary>Raises the control's own mouse handler oName at (8, oY) with the left button.</summary>
+        private static void Mouse(MultiMarker oMarker, string oName, int oY)
+        {
+            typeof(Control).GetMethod(oName, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(oMarker, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 8, oY, 0) });
+        }
+
+        private static void AssertColors(List<Color> oActual, params Color[] oExpected)
+        {
+            Assert.Equal(oExpected.Select(oColor => oColor.ToArgb()).ToArray(), oActual.Select(oColor => oColor.ToArgb()).ToArray());
+        }
+
+        private static void Drag(MultiMarker oMarker, int oFromY, int oToY)
+        {
+            Mouse(oMarker, "OnMouseDown", oFromY);
+            Mouse(oMarker, "OnMouseMove", oToY);
+            Mouse(oMarker, "OnMouseUp", oToY);
         }
 
         [Fact]
-        public void DragOfMiddleMarkerMovesItAndKeepsItSelected()
+        public void DragOfAMiddleMarkerMovesItsPositionAndKeepsItSortedWithItsColour()
         {
-            TestMarker tMarker = new TestMarker(0f, 0.5f, 1f);
-            tMarker.Drag(86, 120);
-            Assert.Equal(new List<float> { 0f, 120f / 171, 1f }, tMarker.Positions);
+            // アイス: a gradient of Blue, Blue, Aqua, Blue, Blue at 0, 0.5, 0.7, 0.9, 1.
+            BrushInfo tBrushInfo;
+            MultiMarker tMarker = ShowFont(1, out tBrushInfo);
+            Assert.Equal(BrushType.Gradient, tBrushInfo.Type);
+
+            // The Aqua marker (0.7) dragged below the one at 0.9.
+            Drag(tMarker, 120, 154);
+
+            Assert.Equal(new List<float> { 0f, 0.5f, 0.9f, 154f / 171, 1f }, tBrushInfo.GradientPositions);
+            AssertColors(tBrushInfo.GradientColors, Color.Blue, Color.Blue, Color.Blue, Color.Aqua, Color.Blue);
+            Assert.Equal(tBrushInfo.GradientPositions, tMarker.Positions);
+            Assert.Equal(3, tMarker.SelectedIndex);
+        }
+
+        [Fact]
+        public void DragFromAnEndAddsAPositionAndAColour()
+        {
+            // 標準配色's main colour, switched to its gradient of Gray, Blue, Blue at 0, 0.5, 1.
+            BrushInfo tBrushInfo;
+            MultiMarker tMarker = ShowFont(0, out tBrushInfo);
+            Descendants(tMarker.Parent).OfType<RadioButton>().Single(oRadio => oRadio.Text == "グラデーション").Checked = true;
+            Assert.Equal(BrushType.Gradient, tBrushInfo.Type);
+
+            Drag(tMarker, 0, 50);
+
+            // The top marker stays; the new one takes the top colour.
+            Assert.Equal(new List<float> { 0f, 50f / 171, 0.5f, 1f }, tBrushInfo.GradientPositions);
+            AssertColors(tBrushInfo.GradientColors, Color.Gray, Color.Gray, Color.Blue, Color.Blue);
             Assert.Equal(1, tMarker.SelectedIndex);
-            Assert.Equal(1, tMarker.SelectedIndexChangedCount);
-            Assert.True(tMarker.AdditionalPosition < 0);
-            Assert.True(tMarker.PositionsChangedCount > 0);
         }
 
         [Fact]
-        public void DragFromEndLeavesEndAndAppendsNewSelectedPosition()
+        public void ClickOnTheBarThenPlusAddsAMarkerThereWithTheSelectedColour()
         {
-            // The tab's AddGradientColorIfNeeded reads the newest position as the last entry.
-            TestMarker tMarker = new TestMarker(0f, 1f);
-            tMarker.Drag(0, 50);
-            Assert.Equal(new List<float> { 0f, 1f, 50f / 171 }, tMarker.Positions);
-            Assert.Equal(2, tMarker.SelectedIndex);
-            Assert.Equal(1, tMarker.PositionsChangedCount);
-        }
+            BrushInfo tBrushInfo;
+            MultiMarker tMarker = ShowFont(1, out tBrushInfo);
+            // Select the Aqua marker, then choose a point away from every marker.
+            Drag(tMarker, 120, 120);
+            Drag(tMarker, 40, 40);
+            Descendants(tMarker.Parent).OfType<Button>().Single(oButton => mForm.ToolTipMain.GetToolTip(oButton) == "マーカーを追加").PerformClick();
 
-        [Fact]
-        public void ClickAwayFromMarkersSetsAdditionalPositionAndKeepsSelection()
-        {
-            TestMarker tMarker = new TestMarker(0f, 1f);
-            tMarker.SelectedIndex = 1;
-            tMarker.Drag(100, 100);
-            Assert.Equal(100f / 171, tMarker.AdditionalPosition);
+            Assert.Equal(new List<float> { 0f, 40f / 171, 0.5f, 0.7f, 0.9f, 1f }, tBrushInfo.GradientPositions);
+            AssertColors(tBrushInfo.GradientColors, Color.Blue, Color.Aqua, Color.Blue, Color.Aqua, Color.Blue, Color.Blue);
             Assert.Equal(1, tMarker.SelectedIndex);
-            Assert.Equal(0, tMarker.SelectedIndexChangedCount + tMarker.PositionsChangedCount);
         }
     }
 }
