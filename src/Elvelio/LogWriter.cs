@@ -35,15 +35,11 @@ namespace Elvelio
         }
 
         /// <summary>
-        /// ログを記録し、詳細（Verbose）以外はメッセージボックスで表示する
+        /// ログを記録し、エラー・警告・情報はメッセージボックスでも表示する（詳細や状況の記録は表示しない）
         /// </summary>
         public void ShowLogMessage(TraceEventType oEventType, string oMessage)
         {
             LogMessage(oEventType, oMessage);
-            if (!this.ShowsMessageBox || oEventType == TraceEventType.Verbose)
-            {
-                return;
-            }
 
             MessageBoxIcon tIcon;
             switch (oEventType)
@@ -55,9 +51,15 @@ namespace Elvelio
                 case TraceEventType.Warning:
                     tIcon = MessageBoxIcon.Warning;
                     break;
-                default:
+                case TraceEventType.Information:
                     tIcon = MessageBoxIcon.Information;
                     break;
+                default:
+                    return;
+            }
+            if (!this.ShowsMessageBox)
+            {
+                return;
             }
             MessageBox.Show(this.MainForm, oMessage, this.ApplicationName, MessageBoxButtons.OK, tIcon);
         }
