@@ -1,12 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Windows.Forms;
 
 namespace Elvelio
 {
     /// <summary>
-    /// 実行ファイルと同じフォルダーにある更新プログラムを、このクラスのプロパティを引数として起動するクラス
+    /// プログラム本体と同じフォルダーにある更新プログラムを、このクラスのプロパティを引数として起動するクラス
     /// </summary>
     public class UpdaterLauncher
     {
@@ -34,7 +33,7 @@ namespace Elvelio
         {
             try
             {
-                string tPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), FILE_NAME_UPDATER);
+                string tPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FILE_NAME_UPDATER);
                 ProcessStartInfo tStartInfo = new ProcessStartInfo(tPath, Arguments(oForceShow));
                 tStartInfo.UseShellExecute = false;
                 Process.Start(tStartInfo);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -234,6 +235,53 @@ namespace NicoKaraMaker.Tests
 
             Assert.Equal(123, mForm.mCurrentProjectSettings.KaraokeLayouts[1].HorizontalMargin);
             Assert.DoesNotContain(mForm.mLogWriter.LogInfos, oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error);
+        }
+
+        private ToolStripItem MenuItem(string oName)
+        {
+            Func<ToolStripItemCollection, IEnumerable<ToolStripItem>> tAll = null;
+            tAll = oItems => oItems.Cast<ToolStripItem>().SelectMany(oItem => new[] { oItem }
+                    .Concat((oItem is ToolStripMenuItem) ? tAll(((ToolStripMenuItem)oItem).DropDownItems) : new ToolStripItem[0]));
+            return tAll(mForm.MainMenuStrip.Items).Single(oItem => oItem.Name == oName);
+        }
+
+        [Fact]
+        public void MenuSettingsAreKeptForTheNextRun()
+        {
+            // Read before the change, so that Save puts them back afterwards.
+            Elvelio.NicoKaraMakerSettings tBefore = new Elvelio.NicoKaraMakerSettings();
+            bool tUseBooster = tBefore.UseBooster;
+            ColorSpecifyType tOtherType = (tBefore.ColorSpecifyType == ColorSpecifyType.Rgb) ? ColorSpecifyType.WebCode : ColorSpecifyType.Rgb;
+            try
+            {
+                MenuItem("ToolStripMenuItemUseBooster").PerformClick();
+                MenuItem("ToolStripMenuItemColorSpecifyType" + tOtherType).PerformClick();
+                mForm.Close();
+
+                Elvelio.NicoKaraMakerSettings tNextRun = new Elvelio.NicoKaraMakerSettings();
+                Assert.Equal(!tUseBooster, tNextRun.UseBooster);
+                Assert.Equal(tOtherType, tNextRun.ColorSpecifyType);
+            }
+            finally
+            {
+                tBefore.Save();
+            }
+        }
+
+        [Fact]
+        public void UpdateCheckStartsTheUpdaterWithItsSettings()
+        {
+            string tLogPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater.log");
+            File.Delete(tLogPath);
+            MenuItem("ToolStripMenuItemCheckUpdate").PerformClick();
+
+            for (int tWait = 0; tWait < 100 && !File.Exists(tLogPath); tWait++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            System.Threading.Thread.Sleep(200);
+            Assert.Contains("/ID=NicoKaraMaker", File.ReadAllLines(tLogPath));
+            Assert.Contains("/CurrentVer=" + NkmCommon.APP_VER, File.ReadAllLines(tLogPath));
         }
     }
 }
