@@ -26,27 +26,12 @@ namespace NicoKaraMaker.Tests
             Directory.Delete(this.mDir, true);
         }
 
-        private static string Run(string oTool, string oArguments)
-        {
-            ProcessStartInfo tInfo = new ProcessStartInfo(oTool, "-v error " + oArguments);
-            tInfo.UseShellExecute = false;
-            tInfo.RedirectStandardOutput = true;
-            tInfo.RedirectStandardError = true;
-            using (Process tProcess = Process.Start(tInfo))
-            {
-                string tOutput = tProcess.StandardOutput.ReadToEnd();
-                string tError = tProcess.StandardError.ReadToEnd();
-                tProcess.WaitForExit();
-                Assert.True(tProcess.ExitCode == 0, oTool + " " + oArguments + "\n" + tError);
-                return tOutput.Trim();
-            }
-        }
 
         /// <summary>A blue 320x240 uncompressed AVI of 10 frames at 5 fps with a red band at the bottom, made with ffmpeg.</summary>
         private string MakeSourceAvi()
         {
             string tPath = Path.Combine(this.mDir, "source.avi");
-            Run("ffmpeg", "-y -f lavfi -i color=c=blue:size=320x240:rate=5:duration=2 -vf drawbox=y=200:h=40:color=red:t=fill -c:v rawvideo -pix_fmt bgr24 \"" + tPath + "\"");
+            MediaTool.Run("ffmpeg", "-y -f lavfi -i color=c=blue:size=320x240:rate=5:duration=2 -vf drawbox=y=200:h=40:color=red:t=fill -c:v rawvideo -pix_fmt bgr24 \"" + tPath + "\"");
             return tPath;
         }
 
@@ -124,9 +109,9 @@ namespace NicoKaraMaker.Tests
         {
             Write(DestFormat.UnCompressedAvi, "out.avi");
             string tAvi = Path.Combine(this.mDir, "out.avi");
-            Assert.Equal("320,240,10", Run("ffprobe", "-count_frames -select_streams v -show_entries stream=width,height,nb_read_frames -of csv=p=0 \"" + tAvi + "\""));
+            Assert.Equal("320,240,10", MediaTool.Run("ffprobe", "-count_frames -select_streams v -show_entries stream=width,height,nb_read_frames -of csv=p=0 \"" + tAvi + "\""));
             string tLast = Path.Combine(this.mDir, "last.png");
-            Run("ffmpeg", "-y -i \"" + tAvi + "\" -vf \"select='eq(n,9)'\" -vframes 1 \"" + tLast + "\"");
+            MediaTool.Run("ffmpeg", "-y -i \"" + tAvi + "\" -vf \"select='eq(n,9)'\" -vframes 1 \"" + tLast + "\"");
             using (Bitmap tImage = new Bitmap(tLast))
             {
                 int tUpper = 0, tLower = 0;

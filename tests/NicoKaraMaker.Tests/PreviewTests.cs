@@ -53,13 +53,7 @@ namespace NicoKaraMaker.Tests
         private void OpenPreview()
         {
             string tMovie = Path.Combine(mDir, "x.avi");
-            ProcessStartInfo tInfo = new ProcessStartInfo("ffmpeg",
-                    "-v error -y -f lavfi -i testsrc=size=64x48:rate=10 -t 1 -c:v rawvideo -pix_fmt bgr24 \"" + tMovie + "\"");
-            tInfo.UseShellExecute = false;
-            using (Process tProcess = Process.Start(tInfo))
-            {
-                tProcess.WaitForExit();
-            }
+            MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=64x48:rate=10 -t 1 -c:v rawvideo -pix_fmt bgr24 \"" + tMovie + "\"");
             string tLyrics = Path.Combine(mDir, "lyrics.txt");
             File.WriteAllText(tLyrics, "[00:00:00]あい[00:00:50]う[00:00:90]\r\n", new UTF8Encoding(true));
 

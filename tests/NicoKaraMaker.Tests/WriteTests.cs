@@ -34,27 +34,12 @@ namespace NicoKaraMaker.Tests
             Directory.Delete(mDir, true);
         }
 
-        private static string Run(string oTool, string oArguments)
-        {
-            ProcessStartInfo tInfo = new ProcessStartInfo(oTool, "-v error " + oArguments);
-            tInfo.UseShellExecute = false;
-            tInfo.RedirectStandardOutput = true;
-            tInfo.RedirectStandardError = true;
-            using (Process tProcess = Process.Start(tInfo))
-            {
-                string tOutput = tProcess.StandardOutput.ReadToEnd();
-                string tError = tProcess.StandardError.ReadToEnd();
-                tProcess.WaitForExit();
-                Assert.True(tProcess.ExitCode == 0, oTool + " " + oArguments + "\n" + tError);
-                return tOutput.Trim();
-            }
-        }
 
         /// <summary>The frames of a movie as RGB24 bytes, one array per frame.</summary>
         private byte[][] Frames(string oMovie)
         {
             string tRaw = oMovie + ".rgb";
-            Run("ffmpeg", "-y -i \"" + oMovie + "\" -f rawvideo -pix_fmt rgb24 \"" + tRaw + "\"");
+            MediaTool.Run("ffmpeg", "-y -i \"" + oMovie + "\" -f rawvideo -pix_fmt rgb24 \"" + tRaw + "\"");
             int tSize = WIDTH * HEIGHT * 3;
             byte[] tBytes = File.ReadAllBytes(tRaw);
             return Enumerable.Range(0, tBytes.Length / tSize).Select(i => tBytes.Skip(i * tSize).Take(tSize).ToArray()).ToArray();
@@ -68,7 +53,7 @@ namespace NicoKaraMaker.Tests
         private DialogResult Write(int oSeconds, string oDestPath, Func<Form, bool> oWhileOpen)
         {
             string tMovie = Path.Combine(mDir, "source.avi");
-            Run("ffmpeg", "-y -f lavfi -i testsrc=size=" + WIDTH + "x" + HEIGHT + ":rate=10 -t " + oSeconds + " -c:v rawvideo -pix_fmt bgr24 \"" + tMovie + "\"");
+            MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=" + WIDTH + "x" + HEIGHT + ":rate=10 -t " + oSeconds + " -c:v rawvideo -pix_fmt bgr24 \"" + tMovie + "\"");
             string tLyrics = Path.Combine(mDir, "lyrics.txt");
             File.WriteAllText(tLyrics, "[00:00:20]あ[00:00:50]い[00:00:80]\r\n", new UTF8Encoding(true));
 
@@ -110,7 +95,7 @@ namespace NicoKaraMaker.Tests
             string tDest = Path.Combine(mDir, "out.avi");
             Assert.Equal(DialogResult.OK, Write(1, tDest, oForm => true));
 
-            Assert.Equal(WIDTH + "," + HEIGHT + ",10", Run("ffprobe", "-count_frames -select_streams v -show_entries stream=width,height,nb_read_frames -of csv=p=0 \"" + tDest + "\""));
+            Assert.Equal(WIDTH + "," + HEIGHT + ",10", MediaTool.Run("ffprobe", "-count_frames -select_streams v -show_entries stream=width,height,nb_read_frames -of csv=p=0 \"" + tDest + "\""));
             byte[][] tSource = Frames(Path.Combine(mDir, "source.avi"));
             byte[][] tOut = Frames(tDest);
             for (int i = 2; i <= 8; i++)
