@@ -160,7 +160,6 @@ namespace NicoKaraMaker
             {
                 tTabPageManager.Invalidate();
             }
-            mTabPageManagers[TabControlMain.SelectedIndex].Activated();
         }
 
         public bool IsRubyDirty()
@@ -372,10 +371,6 @@ namespace NicoKaraMaker
             }
             // 入力欄の値は表示中の指定方法の分しか書かれていないため、書き直させる
             tFontManager.Invalidate();
-            if (TabControlMain.SelectedIndex == (int)TabPageManagerIndex.Font)
-            {
-                tFontManager.Activated();
-            }
         }
 
         private void TabControlMain_SelectedIndexChanged(object oSender, EventArgs oEventArgs)

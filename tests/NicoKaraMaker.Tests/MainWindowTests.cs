@@ -38,10 +38,9 @@ namespace NicoKaraMaker.Tests
         }
 
         /// <summary>
-        /// Answers the next file dialog with oPath. Mono's file dialog is a modal form whose
-        /// editable combo box holds the file name; its accept button then closes it with OK.
+        /// Answers the next modal dialog (a file dialog or a message box) with oAnswer.
         /// </summary>
-        private static void AnswerFileDialog(string oPath)
+        private static void AnswerDialog(Action<Form> oAnswer)
         {
             Timer tTimer = new Timer { Interval = 100 };
             tTimer.Tick += (oSender, oArgs) =>
@@ -52,10 +51,31 @@ namespace NicoKaraMaker.Tests
                     return;
                 }
                 tTimer.Dispose();
-                tDialog.Controls.OfType<ComboBox>().First(oBox => oBox.DropDownStyle == ComboBoxStyle.DropDown).Text = oPath;
-                ((Button)tDialog.AcceptButton).PerformClick();
+                oAnswer(tDialog);
             };
             tTimer.Start();
+        }
+
+        /// <summary>
+        /// Answers the next file dialog with oPath. Mono's file dialog is a modal form whose
+        /// editable combo box holds the file name; its accept button then closes it with OK.
+        /// </summary>
+        private static void AnswerFileDialog(string oPath)
+        {
+            AnswerDialog(oDialog =>
+            {
+                oDialog.Controls.OfType<ComboBox>().First(oBox => oBox.DropDownStyle == ComboBoxStyle.DropDown).Text = oPath;
+                ((Button)oDialog.AcceptButton).PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Presses the button of oPage with tooltip oToolTip and answers the message box it shows with Yes.
+        /// </summary>
+        private static void ClickAndAnswerYes(FormNicoKaraMaker oForm, TabPage oPage, string oToolTip)
+        {
+            AnswerDialog(oDialog => oDialog.Controls.OfType<Button>().First(oButton => oButton.Text.Replace("&", "") == "Yes").PerformClick());
+            ButtonWithToolTip(oForm, oPage, oToolTip).PerformClick();
         }
 
         private static Button ButtonWithToolTip(FormNicoKaraMaker oForm, TabPage oPage, string oToolTip)
@@ -212,7 +232,7 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
-        public void FontAndLayoutSettingsAreSavedToAFileAndOpenedAgain()
+        public void FontAndLayoutSettingsAreSavedOpenedAddedAndRemoved()
         {
             mForm.SelectTabControlMain((int)TabPageManagerIndex.Font);
             mForm.mCurrentProjectSettings.KaraokeFonts[0].Name = "保存したフォント";
@@ -225,6 +245,14 @@ namespace NicoKaraMaker.Tests
             Assert.Equal("保存したフォント", mForm.mCurrentProjectSettings.KaraokeFonts[1].Name);
             Assert.Equal("保存したフォント", mForm.TabControlFont.TabPages[1].Text);
 
+            // A setting added by copy, and removed again, shows on the tab at once.
+            ClickAndAnswerYes(mForm, mForm.TabControlFont.TabPages[1], "字幕フォント設定追加");
+            Assert.Equal(11, mForm.TabControlFont.TabPages.Count);
+            Assert.Equal("保存したフォント コピー", mForm.TabControlFont.TabPages[10].Text);
+            mForm.TabControlFont.SelectedIndex = 10;
+            ClickAndAnswerYes(mForm, mForm.TabControlFont.TabPages[10], "字幕フォント設定削除");
+            Assert.Equal(10, mForm.TabControlFont.TabPages.Count);
+
             mForm.SelectTabControlMain((int)TabPageManagerIndex.Layout);
             mForm.mCurrentProjectSettings.KaraokeLayouts[0].HorizontalMargin = 123;
             AnswerFileDialog(Path.Combine(mDir, "layout.nkml"));
@@ -234,6 +262,13 @@ namespace NicoKaraMaker.Tests
             ButtonWithToolTip(mForm, mForm.TabControlLayout.TabPages[1], "字幕位置設定を開く").PerformClick();
 
             Assert.Equal(123, mForm.mCurrentProjectSettings.KaraokeLayouts[1].HorizontalMargin);
+
+            ClickAndAnswerYes(mForm, mForm.TabControlLayout.TabPages[1], "字幕位置設定追加");
+            Assert.Equal(11, mForm.TabControlLayout.TabPages.Count);
+            Assert.Equal(mForm.mCurrentProjectSettings.KaraokeLayouts[1].Name + " コピー", mForm.TabControlLayout.TabPages[10].Text);
+            mForm.TabControlLayout.SelectedIndex = 10;
+            ClickAndAnswerYes(mForm, mForm.TabControlLayout.TabPages[10], "字幕位置設定削除");
+            Assert.Equal(10, mForm.TabControlLayout.TabPages.Count);
             Assert.DoesNotContain(mForm.mLogWriter.LogInfos, oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error);
         }
 

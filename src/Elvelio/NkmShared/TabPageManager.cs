@@ -54,11 +54,15 @@ namespace Elvelio.NkmShared
         }
 
         /// <summary>
-        /// 次にタブが選択された時に表示内容を更新する
+        /// 表示内容を更新が必要な状態にする（表示中のタブならすぐに更新する）
         /// </summary>
         public void Invalidate()
         {
             this.Invalidated = true;
+            if (this.MainForm.TabControlMain.SelectedIndex == (int)this.TargetPageIndex)
+            {
+                Activated();
+            }
         }
 
         /// <summary>
