@@ -1,9 +1,11 @@
 // Stands in for DirectShow's Infinite Pin Tee, AVI Mux and File writer filters. The mux writes an
-// uncompressed video-only AVI (OpenDML, a new RIFF part about every gigabyte) to the file name
-// given to the writer, from the start of streaming until the end of the stream or Stop().
+// uncompressed video stream and, when its second input is connected, a PCM audio stream, interleaved
+// as the samples arrive, into an AVI (OpenDML, a new RIFF part about every gigabyte) with the file
+// name given to the writer, from the start of streaming until the end of the streams or Stop().
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace DirectShowLib
@@ -81,6 +83,7 @@ namespace DirectShowLib
     internal class AviMuxFilter : Filter
     {
         private AviWriter mWriter;
+        private int mEndsAwaited;
 
         public AviMuxFilter()
         {
@@ -88,11 +91,18 @@ namespace DirectShowLib
             AddPin(PinDirection.Output, "AVI Out");
         }
 
+        /// <summary>The connected audio input, or null.</summary>
+        private Pin AudioPin
+        {
+            get { return this.Pins.Find(p => p.Direction == PinDirection.Input && p != this.Pins[0] && p.Peer != null); }
+        }
+
         public override MediaFormat CheckInput(Pin oPin, MediaFormat oOffered)
         {
-            // Only one (uncompressed video) stream is muxed by the stand-in.
-            return oOffered.IsRgbVideo && this.Pins.FindIndex(p => p.Direction == PinDirection.Input && p.Peer != null) < 0
-                ? oOffered.Clone() : null;
+            // The stand-in muxes one uncompressed video stream, on the first input, and one PCM
+            // audio stream, on a later one.
+            bool lTaken = oPin == this.Pins[0] ? oOffered.IsRgbVideo : oOffered.WaveFormat != null && this.AudioPin == null;
+            return lTaken ? oOffered.Clone() : null;
         }
 
         public override MediaFormat OutputFormat(Pin oPin)
@@ -113,8 +123,10 @@ namespace DirectShowLib
         public override int Start()
         {
             Pin lIn = this.Pins[0];
+            Pin lAudio = this.AudioPin;
             Pin lOut = this.Pins.Find(p => p.Direction == PinDirection.Output);
             FileWriterFilter lWriter = lOut.Peer == null ? null : lOut.Peer.Filter as FileWriterFilter;
+            this.mEndsAwaited = lAudio == null ? 1 : 2;
             if (lIn.Peer == null || lWriter == null)
             {
                 return Hr.S_OK;
@@ -125,7 +137,7 @@ namespace DirectShowLib
             }
             try
             {
-                this.mWriter = new AviWriter(lWriter.FileName, lIn.Format);
+                this.mWriter = new AviWriter(lWriter.FileName, lIn.Format, lAudio == null ? null : lAudio.Format);
             }
             catch (Exception oEx)
             {
@@ -138,12 +150,17 @@ namespace DirectShowLib
         {
             if (this.mWriter != null)
             {
-                this.mWriter.WriteFrame(oSample.Data, oSample.Length);
+                this.mWriter.Write(oPin == this.Pins[0] ? 0 : 1, oSample.Data, oSample.Length);
             }
         }
 
         public override void EndOfStream(Pin oPin)
         {
+            // The file is complete once every connected input has ended.
+            if (--this.mEndsAwaited > 0)
+            {
+                return;
+            }
             Finish();
             base.EndOfStream(oPin);
         }
@@ -171,7 +188,7 @@ namespace DirectShowLib
         }
     }
 
-    /// <summary>Writes one uncompressed video stream as an OpenDML AVI.</summary>
+    /// <summary>Writes an uncompressed video stream, and a PCM audio stream beside it, as an OpenDML AVI.</summary>
     internal class AviWriter
     {
         private const long RIFF_LIMIT = 0x40000000;
@@ -180,49 +197,63 @@ namespace DirectShowLib
         private const int AVIF_ISINTERLEAVED = 0x100;
         private const int AVIIF_KEYFRAME = 0x10;
 
+        /// <summary>One stream's chunks in the current RIFF part, its length and its index entries.</summary>
+        private class StreamData
+        {
+            public string ChunkId;
+            /// <summary>Bytes of one unit of the stream's length: audio blocks; 0 for video, a frame a chunk.</summary>
+            public int UnitSize;
+            public int Length;
+            public long StrhLengthPos;
+            public long SuperIndexPos;
+            public readonly List<long> Offsets = new List<long>();
+            public readonly List<int> Sizes = new List<int>();
+            public readonly List<long[]> SuperIndex = new List<long[]>();
+
+            public int Units(int oSize)
+            {
+                return this.UnitSize == 0 ? 1 : oSize / this.UnitSize;
+            }
+        }
+
         private readonly FileStream mFile;
         private readonly BinaryWriter mOut;
-        private readonly MediaFormat mFormat;
+        private readonly StreamData[] mStreams;
         private long mRiffStart;
         private long mMoviStart;
         private int mRiffCount;
-        private int mTotalFrames;
         private int mFirstRiffFrames;
         private long mAvihTotalFramesPos;
-        private long mStrhLengthPos;
         private long mDmlhPos;
-        private long mSuperIndexPos;
-        private readonly List<long> mPartOffsets = new List<long>();
-        private readonly List<int> mPartSizes = new List<int>();
-        private readonly List<long> mFrameOffsets = new List<long>();
-        private readonly List<int> mFrameSizes = new List<int>();
-        private readonly List<long[]> mSuperIndex = new List<long[]>();
 
-        public AviWriter(string oPath, MediaFormat oFormat)
+        public AviWriter(string oPath, MediaFormat oVideo, MediaFormat oAudio)
         {
-            this.mFormat = oFormat;
+            StreamData lVideo = new StreamData { ChunkId = "00db" };
+            this.mStreams = oAudio == null ? new[] { lVideo } : new[] { lVideo, new StreamData { ChunkId = "01wb", UnitSize = oAudio.BlockAlign } };
             this.mFile = new FileStream(oPath, FileMode.Create, FileAccess.Write, FileShare.Read);
             this.mOut = new BinaryWriter(this.mFile);
-            WriteHeaders();
+            WriteHeaders(oVideo, oAudio);
         }
 
-        public void WriteFrame(byte[] oData, int oLength)
+        /// <summary>Writes a chunk of stream oStream: 0 a video frame, 1 audio.</summary>
+        public void Write(int oStream, byte[] oData, int oLength)
         {
-            if (this.mFile.Position - this.mRiffStart + oLength + 8 > RIFF_LIMIT && this.mFrameOffsets.Count > 0)
+            if (this.mFile.Position - this.mRiffStart + oLength + 8 > RIFF_LIMIT && this.mStreams.Any(s => s.Offsets.Count > 0))
             {
                 EndRiff();
                 StartRiff("AVIX");
             }
-            this.mFrameOffsets.Add(this.mFile.Position + 8);
-            this.mFrameSizes.Add(oLength);
-            Fourcc("00db");
+            StreamData lStream = this.mStreams[oStream];
+            lStream.Offsets.Add(this.mFile.Position + 8);
+            lStream.Sizes.Add(oLength);
+            Fourcc(lStream.ChunkId);
             this.mOut.Write(oLength);
             this.mOut.Write(oData, 0, oLength);
             if ((oLength & 1) != 0)
             {
                 this.mOut.Write((byte)0);
             }
-            this.mTotalFrames++;
+            lStream.Length += lStream.Units(oLength);
         }
 
         public void Close()
@@ -231,16 +262,19 @@ namespace DirectShowLib
             {
                 EndRiff();
                 Patch(this.mAvihTotalFramesPos, this.mFirstRiffFrames);
-                Patch(this.mStrhLengthPos, this.mTotalFrames);
-                Patch(this.mDmlhPos, this.mTotalFrames);
-                this.mFile.Position = this.mSuperIndexPos;
-                this.mOut.Write(this.mSuperIndex.Count);
-                this.mFile.Position += 16;
-                foreach (long[] lEntry in this.mSuperIndex)
+                Patch(this.mDmlhPos, this.mStreams[0].Length);
+                foreach (StreamData lStream in this.mStreams)
                 {
-                    this.mOut.Write(lEntry[0]);
-                    this.mOut.Write((int)lEntry[1]);
-                    this.mOut.Write((int)lEntry[2]);
+                    Patch(lStream.StrhLengthPos, lStream.Length);
+                    this.mFile.Position = lStream.SuperIndexPos;
+                    this.mOut.Write(lStream.SuperIndex.Count);
+                    this.mFile.Position += 16;
+                    foreach (long[] lEntry in lStream.SuperIndex)
+                    {
+                        this.mOut.Write(lEntry[0]);
+                        this.mOut.Write((int)lEntry[1]);
+                        this.mOut.Write((int)lEntry[2]);
+                    }
                 }
             }
             finally
@@ -249,70 +283,54 @@ namespace DirectShowLib
             }
         }
 
-        private void WriteHeaders()
+        private void WriteHeaders(MediaFormat oVideo, MediaFormat oAudio)
         {
-            MediaFormat lFormat = this.mFormat;
-            long lScale = lFormat.AvgTimePerFrame;
+            long lScale = oVideo.AvgTimePerFrame;
             long lRate = 10000000;
             long lGcd = Gcd(lScale, lRate);
             StartRiff("AVI ");
             long lHdrl = StartList("hdrl");
             Fourcc("avih");
             this.mOut.Write(56);
-            this.mOut.Write((int)(lFormat.AvgTimePerFrame / 10));
-            this.mOut.Write((int)Math.Min(int.MaxValue, lFormat.ImageSize * lRate / Math.Max(1, lScale)));
+            this.mOut.Write((int)(oVideo.AvgTimePerFrame / 10));
+            this.mOut.Write((int)Math.Min(int.MaxValue, oVideo.ImageSize * lRate / Math.Max(1, lScale)));
             this.mOut.Write(0);
             this.mOut.Write(AVIF_HASINDEX | AVIF_ISINTERLEAVED);
             this.mAvihTotalFramesPos = this.mFile.Position;
             this.mOut.Write(0);
             this.mOut.Write(0);
-            this.mOut.Write(1);
-            this.mOut.Write(lFormat.ImageSize + 8);
-            this.mOut.Write(lFormat.Width);
-            this.mOut.Write(lFormat.Height);
+            this.mOut.Write(this.mStreams.Length);
+            this.mOut.Write(oVideo.ImageSize + 8);
+            this.mOut.Write(oVideo.Width);
+            this.mOut.Write(oVideo.Height);
             this.mOut.Write(new byte[16]);
             long lStrl = StartList("strl");
-            Fourcc("strh");
-            this.mOut.Write(56);
-            Fourcc("vids");
-            this.mOut.Write(0);
-            this.mOut.Write(0);
-            this.mOut.Write(0);
-            this.mOut.Write(0);
-            this.mOut.Write((int)(lScale / lGcd));
-            this.mOut.Write((int)(lRate / lGcd));
-            this.mOut.Write(0);
-            this.mStrhLengthPos = this.mFile.Position;
-            this.mOut.Write(0);
-            this.mOut.Write(lFormat.ImageSize);
-            this.mOut.Write(-1);
-            this.mOut.Write(0);
-            this.mOut.Write((short)0);
-            this.mOut.Write((short)0);
-            this.mOut.Write((short)lFormat.Width);
-            this.mOut.Write((short)lFormat.Height);
+            WriteStreamHeader(this.mStreams[0], "vids", lScale / lGcd, lRate / lGcd, oVideo.ImageSize, 0);
+            this.mOut.Write((short)oVideo.Width);
+            this.mOut.Write((short)oVideo.Height);
             Fourcc("strf");
             this.mOut.Write(40);
             this.mOut.Write(40);
-            this.mOut.Write(lFormat.Width);
-            this.mOut.Write(lFormat.Height);
+            this.mOut.Write(oVideo.Width);
+            this.mOut.Write(oVideo.Height);
             this.mOut.Write((short)1);
-            this.mOut.Write((short)lFormat.BitCount);
+            this.mOut.Write((short)oVideo.BitCount);
             this.mOut.Write(0);
-            this.mOut.Write(lFormat.ImageSize);
+            this.mOut.Write(oVideo.ImageSize);
             this.mOut.Write(new byte[16]);
-            // OpenDML super index: one entry per RIFF part, filled in on Close.
-            Fourcc("indx");
-            this.mOut.Write(24 + 16 * SUPER_INDEX_ENTRIES);
-            this.mOut.Write((short)4);
-            this.mOut.Write((byte)0);
-            this.mOut.Write((byte)0);
-            this.mSuperIndexPos = this.mFile.Position;
-            this.mOut.Write(0);
-            Fourcc("00db");
-            this.mOut.Write(new byte[12]);
-            this.mOut.Write(new byte[16 * SUPER_INDEX_ENTRIES]);
+            WriteSuperIndex(this.mStreams[0]);
             EndChunk(lStrl);
+            if (oAudio != null)
+            {
+                lStrl = StartList("strl");
+                WriteStreamHeader(this.mStreams[1], "auds", oAudio.BlockAlign, oAudio.AvgBytesPerSec, oAudio.AvgBytesPerSec, oAudio.BlockAlign);
+                this.mOut.Write(0);
+                Fourcc("strf");
+                this.mOut.Write(oAudio.WaveFormat.Length);
+                this.mOut.Write(oAudio.WaveFormat);
+                WriteSuperIndex(this.mStreams[1]);
+                EndChunk(lStrl);
+            }
             long lOdml = StartList("odml");
             Fourcc("dmlh");
             this.mOut.Write(248);
@@ -321,6 +339,43 @@ namespace DirectShowLib
             EndChunk(lOdml);
             EndChunk(lHdrl);
             this.mMoviStart = StartList("movi");
+        }
+
+        /// <summary>The strh chunk up to the right and bottom of its frame rectangle, which the caller writes.</summary>
+        private void WriteStreamHeader(StreamData oStream, string oType, long oScale, long oRate, int oBufferSize, int oSampleSize)
+        {
+            Fourcc("strh");
+            this.mOut.Write(56);
+            Fourcc(oType);
+            this.mOut.Write(0);
+            this.mOut.Write(0);
+            this.mOut.Write(0);
+            this.mOut.Write(0);
+            this.mOut.Write((int)oScale);
+            this.mOut.Write((int)oRate);
+            this.mOut.Write(0);
+            oStream.StrhLengthPos = this.mFile.Position;
+            this.mOut.Write(0);
+            this.mOut.Write(oBufferSize);
+            this.mOut.Write(-1);
+            this.mOut.Write(oSampleSize);
+            this.mOut.Write((short)0);
+            this.mOut.Write((short)0);
+        }
+
+        /// <summary>The OpenDML super index of a stream: one entry per RIFF part, filled in on Close.</summary>
+        private void WriteSuperIndex(StreamData oStream)
+        {
+            Fourcc("indx");
+            this.mOut.Write(24 + 16 * SUPER_INDEX_ENTRIES);
+            this.mOut.Write((short)4);
+            this.mOut.Write((byte)0);
+            this.mOut.Write((byte)0);
+            oStream.SuperIndexPos = this.mFile.Position;
+            this.mOut.Write(0);
+            Fourcc(oStream.ChunkId);
+            this.mOut.Write(new byte[12]);
+            this.mOut.Write(new byte[16 * SUPER_INDEX_ENTRIES]);
         }
 
         private void StartRiff(string oType)
@@ -336,47 +391,58 @@ namespace DirectShowLib
             }
         }
 
-        /// <summary>Closes the movi list (with its standard index) and the RIFF part.</summary>
+        /// <summary>Closes the movi list (with each stream's standard index) and the RIFF part.</summary>
         private void EndRiff()
         {
-            if (this.mSuperIndex.Count < SUPER_INDEX_ENTRIES)
+            long lBase = this.mMoviStart;
+            for (int s = 0; s < this.mStreams.Length; s++)
             {
-                long lBase = this.mMoviStart;
-                long lIndexPos = this.mFile.Position;
-                Fourcc("ix00");
-                this.mOut.Write(24 + 8 * this.mFrameOffsets.Count);
-                this.mOut.Write((short)2);
-                this.mOut.Write((byte)0);
-                this.mOut.Write((byte)1);
-                this.mOut.Write(this.mFrameOffsets.Count);
-                Fourcc("00db");
-                this.mOut.Write(lBase);
-                this.mOut.Write(0);
-                for (int i = 0; i < this.mFrameOffsets.Count; i++)
+                StreamData lStream = this.mStreams[s];
+                if (lStream.SuperIndex.Count < SUPER_INDEX_ENTRIES)
                 {
-                    this.mOut.Write((int)(this.mFrameOffsets[i] - lBase));
-                    this.mOut.Write(this.mFrameSizes[i]);
+                    long lIndexPos = this.mFile.Position;
+                    Fourcc("ix" + s.ToString("D2"));
+                    this.mOut.Write(24 + 8 * lStream.Offsets.Count);
+                    this.mOut.Write((short)2);
+                    this.mOut.Write((byte)0);
+                    this.mOut.Write((byte)1);
+                    this.mOut.Write(lStream.Offsets.Count);
+                    Fourcc(lStream.ChunkId);
+                    this.mOut.Write(lBase);
+                    this.mOut.Write(0);
+                    int lUnits = 0;
+                    for (int i = 0; i < lStream.Offsets.Count; i++)
+                    {
+                        this.mOut.Write((int)(lStream.Offsets[i] - lBase));
+                        this.mOut.Write(lStream.Sizes[i]);
+                        lUnits += lStream.Units(lStream.Sizes[i]);
+                    }
+                    lStream.SuperIndex.Add(new long[] { lIndexPos, 32 + 8 * lStream.Offsets.Count, lUnits });
                 }
-                this.mSuperIndex.Add(new long[] { lIndexPos, 32 + 8 * this.mFrameOffsets.Count, this.mFrameOffsets.Count });
             }
             EndChunk(this.mMoviStart - 8);
             if (this.mRiffCount == 1)
             {
-                // The AVI 1.0 index of the first part, for readers without OpenDML.
-                this.mFirstRiffFrames = this.mFrameOffsets.Count;
+                // The AVI 1.0 index of the first part, in file order, for readers without OpenDML.
+                this.mFirstRiffFrames = this.mStreams[0].Offsets.Count;
+                var lEntries = this.mStreams.SelectMany(s => s.Offsets.Select((o, i) => new { s.ChunkId, Offset = o, Size = s.Sizes[i] }))
+                    .OrderBy(e => e.Offset).ToList();
                 Fourcc("idx1");
-                this.mOut.Write(16 * this.mFrameOffsets.Count);
-                for (int i = 0; i < this.mFrameOffsets.Count; i++)
+                this.mOut.Write(16 * lEntries.Count);
+                foreach (var lEntry in lEntries)
                 {
-                    Fourcc("00db");
+                    Fourcc(lEntry.ChunkId);
                     this.mOut.Write(AVIIF_KEYFRAME);
-                    this.mOut.Write((int)(this.mFrameOffsets[i] - 8 - this.mMoviStart));
-                    this.mOut.Write(this.mFrameSizes[i]);
+                    this.mOut.Write((int)(lEntry.Offset - 8 - this.mMoviStart));
+                    this.mOut.Write(lEntry.Size);
                 }
             }
             EndChunk(this.mRiffStart);
-            this.mFrameOffsets.Clear();
-            this.mFrameSizes.Clear();
+            foreach (StreamData lStream in this.mStreams)
+            {
+                lStream.Offsets.Clear();
+                lStream.Sizes.Clear();
+            }
         }
 
         /// <summary>Writes a LIST header and returns the position of its size field's chunk.</summary>

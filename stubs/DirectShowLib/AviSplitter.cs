@@ -1,7 +1,8 @@
 // Stands in for DirectShow's File Source (Async.) and AVI Splitter filters. The source reports a
 // RIFF AVI file as MediaType.Stream / MediaSubType.Avi and any other file with an unknown subtype;
-// the splitter reads an uncompressed (BI_RGB, 24 or 32 bit) AVI and offers one video pin, with no
-// audio pin, and pushes its frames, bottom-up, on its own streaming thread.
+// the splitter reads an uncompressed (BI_RGB, 24 or 32 bit) AVI and offers one video pin and, for a
+// PCM track, one audio pin (a compressed track is not offered), and pushes the frames, bottom-up,
+// and the audio chunks in time order on its own streaming thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,6 +76,7 @@ namespace DirectShowLib
     {
         private Thread mThread;
         private volatile bool mStopRequested;
+        private Pin mAudioPin;
 
         public AviStream Stream;
 
@@ -101,12 +103,16 @@ namespace DirectShowLib
                 return Hr.VFW_E_INVALID_FILE_FORMAT;
             }
             AddPin(PinDirection.Output, "Stream 00");
+            if (this.Stream.AudioFormat != null)
+            {
+                this.mAudioPin = AddPin(PinDirection.Output, "Stream 01");
+            }
             return Hr.S_OK;
         }
 
         public override MediaFormat OutputFormat(Pin oPin)
         {
-            return this.Stream.Format.Clone();
+            return (oPin == this.mAudioPin ? this.Stream.AudioFormat : this.Stream.Format).Clone();
         }
 
         /// <summary>Called by the graph (under its lock).</summary>
@@ -141,22 +147,31 @@ namespace DirectShowLib
                 int lStride = lFormat.Stride;
                 Sample lSample = new Sample { Data = new byte[lFormat.ImageSize], Length = lFormat.ImageSize };
                 byte[] lRaw = new byte[lFormat.ImageSize];
+                Sample lAudio = new Sample { Data = new byte[0] };
+                // Audio goes out only to a connected pin, from the chunk that holds the first frame.
+                int lAudioCount = this.mAudioPin != null && this.mAudioPin.Peer != null ? this.Stream.AudioSizes.Count : 0;
+                int lChunk = lAudioCount == 0 ? 0 : this.Stream.AudioChunkAt(this.Stream.FrameStart(oFirst));
                 using (FileStream lFile = new FileStream(this.Stream.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    for (int i = oFirst; i < this.Stream.FrameCount && !this.mStopRequested; i++)
+                    int i = oFirst;
+                    while (!this.mStopRequested && (i < this.Stream.FrameCount || lChunk < lAudioCount))
                     {
-                        lFile.Position = this.Stream.Offsets[i];
-                        int lRead = 0;
-                        int lWant = Math.Min(this.Stream.Sizes[i], lRaw.Length);
-                        while (lRead < lWant)
+                        if (lChunk < lAudioCount && (i >= this.Stream.FrameCount || this.Stream.AudioStart(lChunk) <= this.Stream.FrameStart(i)))
                         {
-                            int n = lFile.Read(lRaw, lRead, lWant - lRead);
-                            if (n <= 0)
+                            int lSize = this.Stream.AudioSizes[lChunk];
+                            if (lAudio.Data.Length < lSize)
                             {
-                                throw new EndOfStreamException();
+                                lAudio.Data = new byte[lSize];
                             }
-                            lRead += n;
+                            ReadAt(lFile, this.Stream.AudioOffsets[lChunk], lAudio.Data, lSize);
+                            lAudio.Length = lSize;
+                            lAudio.Start = this.Stream.AudioStart(lChunk);
+                            lAudio.End = this.Stream.AudioStart(lChunk + 1);
+                            this.mAudioPin.Deliver(lAudio);
+                            lChunk++;
+                            continue;
                         }
+                        ReadAt(lFile, this.Stream.Offsets[i], lRaw, Math.Min(this.Stream.Sizes[i], lRaw.Length));
                         if (this.Stream.TopDown)
                         {
                             // Samples always go out as a bottom-up DIB.
@@ -175,11 +190,12 @@ namespace DirectShowLib
                         {
                             lOut.Deliver(lSample);
                         }
+                        i++;
                     }
                 }
-                if (!this.mStopRequested && lOut != null)
+                if (!this.mStopRequested)
                 {
-                    lOut.DeliverEndOfStream();
+                    DeliverEndOfStream();
                 }
             }
             catch (Exception)
@@ -190,9 +206,27 @@ namespace DirectShowLib
                 }
             }
         }
+
+        private static void ReadAt(FileStream oFile, long oOffset, byte[] oBuffer, int oCount)
+        {
+            oFile.Position = oOffset;
+            int lRead = 0;
+            while (lRead < oCount)
+            {
+                int n = oFile.Read(oBuffer, lRead, oCount - lRead);
+                if (n <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                lRead += n;
+            }
+        }
     }
 
-    /// <summary>The first video stream of a RIFF AVI file (AVI 1.0 and OpenDML AVIX parts).</summary>
+    /// <summary>
+    /// The first video stream and the first PCM audio stream of a RIFF AVI file (AVI 1.0 and
+    /// OpenDML AVIX parts).
+    /// </summary>
     internal class AviStream
     {
         public string Path;
@@ -202,6 +236,13 @@ namespace DirectShowLib
         public long Rate;
         public readonly List<long> Offsets = new List<long>();
         public readonly List<int> Sizes = new List<int>();
+        /// <summary>The PCM audio stream's type, or null when there is none.</summary>
+        public MediaFormat AudioFormat;
+        public readonly List<long> AudioOffsets = new List<long>();
+        public readonly List<int> AudioSizes = new List<int>();
+        /// <summary>The audio bytes before each chunk, and in all as the last entry.</summary>
+        public readonly List<long> AudioPositions = new List<long> { 0 };
+        private string mAudioId;
 
         public int FrameCount
         {
@@ -222,6 +263,23 @@ namespace DirectShowLib
         public int FrameAt(long oTime)
         {
             return (int)Math.Min(this.FrameCount, oTime * this.Rate / (10000000L * this.Scale));
+        }
+
+        /// <summary>The time of audio chunk oChunk (of the end, after the last chunk).</summary>
+        public long AudioStart(int oChunk)
+        {
+            return this.AudioPositions[oChunk] / this.AudioFormat.BlockAlign * 10000000L / this.AudioFormat.SamplesPerSec;
+        }
+
+        /// <summary>The audio chunk that holds time oTime (the chunk count when the audio has ended).</summary>
+        public int AudioChunkAt(long oTime)
+        {
+            int lChunk = 0;
+            while (lChunk < this.AudioSizes.Count && AudioStart(lChunk + 1) <= oTime)
+            {
+                lChunk++;
+            }
+            return lChunk;
         }
 
         /// <summary>Reads the headers and the frame positions; null when the file is no usable AVI.</summary>
@@ -296,6 +354,12 @@ namespace DirectShowLib
                         this.Sizes.Add((int)lSize);
                     }
                 }
+                else if (this.mAudioId != null && lId == this.mAudioId + "wb" && lSize > 0)
+                {
+                    this.AudioOffsets.Add(lData);
+                    this.AudioSizes.Add((int)lSize);
+                    this.AudioPositions.Add(this.AudioPositions[this.AudioPositions.Count - 1] + lSize);
+                }
                 lPos = lData + lSize + (lSize & 1);
             }
         }
@@ -304,7 +368,7 @@ namespace DirectShowLib
         {
             Stream lFile = oReader.BaseStream;
             long lPos = oStart;
-            bool lIsVideo = false;
+            string lType = null;
             long lScale = 0;
             long lRate = 0;
             while (lPos + 8 <= oEnd)
@@ -314,12 +378,21 @@ namespace DirectShowLib
                 long lSize = oReader.ReadUInt32();
                 if (lId == "strh")
                 {
-                    lIsVideo = Fourcc(oReader) == "vids";
+                    lType = Fourcc(oReader);
                     lFile.Position = lPos + 8 + 20;
                     lScale = oReader.ReadUInt32();
                     lRate = oReader.ReadUInt32();
                 }
-                else if (lId == "strf" && lIsVideo && oVideoId == null)
+                else if (lId == "strf" && lType == "auds" && this.AudioFormat == null && lSize >= 16 && oReader.ReadUInt16() == 1)
+                {
+                    // WAVE_FORMAT_PCM, kept as a WAVEFORMATEX (cbSize 0).
+                    byte[] lWaveFormat = new byte[18];
+                    lFile.Position = lPos + 8;
+                    lFile.Read(lWaveFormat, 0, 16);
+                    this.AudioFormat = new MediaFormat { MajorType = MediaType.Audio, SubType = MediaSubType.PCM, WaveFormat = lWaveFormat };
+                    this.mAudioId = oIndex.ToString("D2");
+                }
+                else if (lId == "strf" && lType == "vids" && oVideoId == null)
                 {
                     oReader.ReadUInt32();
                     int lWidth = oReader.ReadInt32();

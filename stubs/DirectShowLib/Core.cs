@@ -40,6 +40,8 @@ namespace DirectShowLib
         public int Height;
         public int BitCount;
         public long AvgTimePerFrame;
+        /// <summary>Audio: the WAVEFORMATEX block (PCM), as the AVI file holds it.</summary>
+        public byte[] WaveFormat;
 
         public bool IsRgbVideo
         {
@@ -59,6 +61,21 @@ namespace DirectShowLib
         public int ImageSize
         {
             get { return this.Stride * this.Height; }
+        }
+
+        public int SamplesPerSec
+        {
+            get { return BitConverter.ToInt32(this.WaveFormat, 4); }
+        }
+
+        public int AvgBytesPerSec
+        {
+            get { return BitConverter.ToInt32(this.WaveFormat, 8); }
+        }
+
+        public int BlockAlign
+        {
+            get { return BitConverter.ToUInt16(this.WaveFormat, 12); }
         }
 
         public MediaFormat Clone()
@@ -92,6 +109,13 @@ namespace DirectShowLib
                 oMediaType.formatSize = Marshal.SizeOf(typeof(VideoInfoHeader));
                 oMediaType.formatPtr = Marshal.AllocCoTaskMem(oMediaType.formatSize);
                 Marshal.StructureToPtr(lHeader, oMediaType.formatPtr, false);
+            }
+            else if (this.WaveFormat != null)
+            {
+                oMediaType.formatType = FormatType.WaveEx;
+                oMediaType.formatSize = this.WaveFormat.Length;
+                oMediaType.formatPtr = Marshal.AllocCoTaskMem(oMediaType.formatSize);
+                Marshal.Copy(this.WaveFormat, 0, oMediaType.formatPtr, oMediaType.formatSize);
             }
         }
     }
@@ -165,13 +189,7 @@ namespace DirectShowLib
 
         public virtual void EndOfStream(Pin oPin)
         {
-            foreach (Pin lPin in this.Pins)
-            {
-                if (lPin.Direction == PinDirection.Output)
-                {
-                    lPin.DeliverEndOfStream();
-                }
-            }
+            DeliverEndOfStream();
         }
 
         /// <summary>Called when the graph leaves Stopped.</summary>
@@ -190,6 +208,17 @@ namespace DirectShowLib
             Pin lPin = new Pin(this, oDirection, oName);
             this.Pins.Add(lPin);
             return lPin;
+        }
+
+        protected void DeliverEndOfStream()
+        {
+            foreach (Pin lPin in this.Pins)
+            {
+                if (lPin.Direction == PinDirection.Output)
+                {
+                    lPin.DeliverEndOfStream();
+                }
+            }
         }
 
         protected void Deliver(Sample oSample)

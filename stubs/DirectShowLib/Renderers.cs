@@ -1,5 +1,7 @@
 // Stands in for DirectShow's default video renderer (painting each frame, at the time the graph
-// clock says, into the window given to IVideoWindow.put_Owner) and its DirectSound audio renderer.
+// clock says, into the window given to IVideoWindow.put_Owner) and its DirectSound audio renderer
+// (there is no sound device: it takes the samples as the streaming thread brings them, paced by the
+// video renderer, and ends the stream when the clock has passed the last one).
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -171,6 +173,7 @@ namespace DirectShowLib
     internal class SoundRendererFilter : Filter
     {
         public int Volume;
+        private long mLastEnd = long.MinValue;
 
         public SoundRendererFilter()
         {
@@ -187,9 +190,20 @@ namespace DirectShowLib
             return oOffered.MajorType == MediaType.Audio ? oOffered.Clone() : null;
         }
 
+        public override int Start()
+        {
+            this.mLastEnd = long.MinValue;
+            return Hr.S_OK;
+        }
+
+        public override void Receive(Pin oPin, Sample oSample)
+        {
+            this.mLastEnd = oSample.End;
+        }
+
         public override void EndOfStream(Pin oPin)
         {
-            this.Graph.SinkEndOfStream(long.MinValue);
+            this.Graph.SinkEndOfStream(this.mLastEnd);
         }
     }
 }

@@ -106,6 +106,7 @@ namespace DirectShowLib
     public static class FormatType
     {
         public static readonly Guid VideoInfo = new Guid("05589f80-c356-11ce-bf01-00aa0055595a");
+        internal static readonly Guid WaveEx = new Guid("05589f81-c356-11ce-bf01-00aa0055595a");
     }
 
     public static class FilterCategory

@@ -49,11 +49,11 @@ namespace NicoKaraMaker.Tests
                     .First(oLabel => oLabel.Text.Contains(" / ")).Text;
         }
 
-        /// <summary>A 1-second 64x48 uncompressed AVI at 10 fps and a lyrics file; then the Preview tab.</summary>
+        /// <summary>A 1-second 64x48 uncompressed AVI at 10 fps with a PCM sine and a lyrics file; then the Preview tab.</summary>
         private void OpenPreview()
         {
             string tMovie = Path.Combine(mDir, "x.avi");
-            MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=64x48:rate=10 -t 1 -c:v rawvideo -pix_fmt bgr24 \"" + tMovie + "\"");
+            MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine=frequency=440 -t 1 -c:v rawvideo -pix_fmt bgr24 -c:a pcm_s16le \"" + tMovie + "\"");
             string tLyrics = Path.Combine(mDir, "lyrics.txt");
             File.WriteAllText(tLyrics, "[00:00:00]あい[00:00:50]う[00:00:90]\r\n", new UTF8Encoding(true));
 

@@ -45,15 +45,23 @@ namespace NicoKaraMaker.Tests
             return Enumerable.Range(0, tBytes.Length / tSize).Select(i => tBytes.Skip(i * tSize).Take(tSize).ToArray()).ToArray();
         }
 
+        /// <summary>The audio of a movie as ffprobe describes it, and its samples as raw s16le bytes.</summary>
+        private string Audio(string oMovie, out byte[] oSamples)
+        {
+            MediaTool.Run("ffmpeg", "-y -i \"" + oMovie + "\" -map 0:a -f s16le \"" + oMovie + ".pcm\"");
+            oSamples = File.ReadAllBytes(oMovie + ".pcm");
+            return MediaTool.Run("ffprobe", "-select_streams a -show_entries stream=codec_name,sample_rate,channels -of csv=p=0 \"" + oMovie + "\"");
+        }
+
         /// <summary>
-        /// Chooses a testsrc AVI of oSeconds at 10 fps and a lyrics line sung from 0.2 s to 0.8 s
-        /// on the Source tab, the output path on the Write tab, and clicks its button. While the
-        /// write dialog is up, oWhileOpen is called when idle until it returns true.
+        /// Chooses a testsrc AVI of oSeconds at 10 fps with a stereo PCM sine and a lyrics line sung
+        /// from 0.2 s to 0.8 s on the Source tab, the output path on the Write tab, and clicks its
+        /// button. While the write dialog is up, oWhileOpen is called when idle until it returns true.
         /// </summary>
         private DialogResult Write(int oSeconds, string oDestPath, Func<Form, bool> oWhileOpen)
         {
             string tMovie = Path.Combine(mDir, "source.avi");
-            MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=" + WIDTH + "x" + HEIGHT + ":rate=10 -t " + oSeconds + " -c:v rawvideo -pix_fmt bgr24 \"" + tMovie + "\"");
+            MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=" + WIDTH + "x" + HEIGHT + ":rate=10 -f lavfi -i sine=frequency=440:sample_rate=22050 -t " + oSeconds + " -c:v rawvideo -pix_fmt bgr24 -c:a pcm_s16le -ac 2 \"" + tMovie + "\"");
             string tLyrics = Path.Combine(mDir, "lyrics.txt");
             File.WriteAllText(tLyrics, "[00:00:20]あ[00:00:50]い[00:00:80]\r\n", new UTF8Encoding(true));
 
@@ -90,7 +98,7 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
-        public void AviOutputHasTheSourceFramesWithTheLyricsDrawnInTheWipedOnes()
+        public void AviOutputHasTheSourceFramesWithTheLyricsDrawnInTheWipedOnesAndTheSong()
         {
             string tDest = Path.Combine(mDir, "out.avi");
             Assert.Equal(DialogResult.OK, Write(1, tDest, oForm => true));
@@ -103,6 +111,12 @@ namespace NicoKaraMaker.Tests
                 int tChanged = Enumerable.Range(0, tOut[i].Length).Count(b => tOut[i][b] != tSource[i][b]);
                 Assert.True(tChanged > 100, "frame " + i + ": " + tChanged + " bytes of lyrics");
             }
+            byte[] tSourceSamples, tOutSamples;
+            Assert.Equal("pcm_s16le,22050,2", Audio(Path.Combine(mDir, "source.avi"), out tSourceSamples));
+            Assert.Equal("pcm_s16le,22050,2", Audio(tDest, out tOutSamples));
+            // One second of 16-bit stereo, sample for sample.
+            Assert.Equal(22050 * 4, tSourceSamples.Length);
+            Assert.Equal(tSourceSamples, tOutSamples);
             Assert.Equal("動画出力が完了しました。\n" + tDest, mForm.mLogWriter.LogInfos.Last().Message);
         }
 
