@@ -148,13 +148,10 @@ namespace Elvelio {
 			//
 			// XMLファイル書き込み.
 			//
-			try {
-				// Replaces the whole file with this collection alone; I/O or serialization errors
-				// are swallowed, so a failed save goes unreported.
-				using (StreamWriter oWriter = new StreamWriter(FileName, false, new UTF8Encoding(false))) {
-					oSerializer.Serialize(oWriter, oList);
-				}
-			} catch (Exception) {
+			// Replaces the whole file with this collection alone; I/O or serialization errors are
+			// passed on to the caller of Save.
+			using (StreamWriter oWriter = new StreamWriter(FileName, false, new UTF8Encoding(false))) {
+				oSerializer.Serialize(oWriter, oList);
 			}
 		}
 

@@ -64,6 +64,20 @@ namespace NicoKaraMaker.Tests
         }
 
         [Fact]
+        public void RubyEndTimeIsCheckedAtTheLastGlyphOfASurrogatePairKanji()
+        {
+            KaraokeStyle tStyle = NkmCommon.AnalyzeLyricsLine("[00:01:00]\U00020BB7[00:02:00]野[00:03:00]\U00020BB7[00:04:00]", 0);
+            List<string> tChars = NkmCommon.StringToCombiningCharacters(tStyle.PlainText, new List<EmojiInfo>());
+            List<int> tBegins;
+            List<int> tEnds;
+            NkmCommon.GetBeginAndEndTimes(tStyle.LyricsParts, new List<EmojiInfo>(), out tBegins, out tEnds);
+            tStyle.ApplyRubies = new List<RubyInfo> { new RubyInfo { Kanji = "\U00020BB7", Ruby = "よし", BeginTime = -1, EndTime = 2000 } };
+
+            // The first one ends at 2000 ms; the one at the line's end ends later.
+            Assert.Equal(new[] { 0 }, NkmCommon.ApplyRubiesWithPos(tStyle, tChars, tBegins, tEnds).Keys);
+        }
+
+        [Fact]
         public void TwoLinesBreakerMakesPagesOfTwoAndParagraphsAtGaps()
         {
             ProjectSettings tProject = ProjectOf(

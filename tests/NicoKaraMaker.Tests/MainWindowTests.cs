@@ -148,7 +148,35 @@ namespace NicoKaraMaker.Tests
             Assert.StartsWith("project.nkmp - ", mForm.Text);
             mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
             Assert.Equal(Path.Combine(tMoved, "movie.avi"), mForm.TextBoxSourceMoviePath.Text);
+
+            // Without its lyrics file, the project opens with its styles cleared, as the warning says.
+            File.Delete(Path.Combine(tMoved, "lyrics.txt"));
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Welcome);
+            AnswerFileDialog(Path.Combine(tMoved, "project.nkmp"));
+            mForm.ButtonOpenProject.PerformClick();
+            Assert.Equal("歌詞ファイルが存在しません。\n字幕スタイル適用設定をクリアします。", mForm.mLogWriter.LogInfos.Last(oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Warning).Message);
+            Assert.Empty(mForm.mCurrentProjectSettings.KaraokeStyles);
+            Assert.False(mForm.mCurrentProjectSettings.IsLyricsInStylesUpdateNeeded);
             Directory.Move(tMoved, mDir);
+        }
+
+        [Fact]
+        public void NewProjectKeepsTheChangedOneWhenSavingItFails()
+        {
+            SetSource("[00:01:00]空[00:02:00]\r\n");
+            Assert.True(mForm.mIsDirty);
+            mForm.SelectTabControlMain((int)TabPageManagerIndex.Welcome);
+            // Yes to the save prompt, then a project file in a folder that does not exist.
+            AnswerDialog(oDialog =>
+            {
+                oDialog.Controls.OfType<Button>().First(oButton => oButton.Text.Replace("&", "") == "Yes").PerformClick();
+                AnswerFileDialog(Path.Combine(mRoot, "none", "project.nkmp"));
+            });
+            mForm.ButtonNewProject.PerformClick();
+
+            Assert.Equal("空", mForm.mCurrentProjectSettings.KaraokeStyles[0].PlainText);
+            Assert.True(mForm.mIsDirty);
+            Assert.StartsWith("プロジェクト保存時エラー：", mForm.mLogWriter.LogInfos.Last(oInfo => oInfo.EventType == System.Diagnostics.TraceEventType.Error).Message);
         }
 
         [Fact]
@@ -317,6 +345,8 @@ namespace NicoKaraMaker.Tests
             System.Threading.Thread.Sleep(200);
             Assert.Contains("/ID=NicoKaraMaker", File.ReadAllLines(tLogPath));
             Assert.Contains("/CurrentVer=" + NkmCommon.APP_VER, File.ReadAllLines(tLogPath));
+            // The feeds are fetched over HTTPS.
+            Assert.Contains(File.ReadAllLines(tLogPath), oLine => oLine.StartsWith("/UpdateRss=https://"));
         }
     }
 }

@@ -55,15 +55,17 @@ namespace NicoKaraMaker.Tests
 
         /// <summary>
         /// Chooses a testsrc AVI of oSeconds at 10 fps with a stereo PCM sine and a lyrics line sung
-        /// from 0.2 s to 0.8 s on the Source tab, the output path on the Write tab, and clicks its
-        /// button. While the write dialog is up, oWhileOpen is called when idle until it returns true.
+        /// from 0.2 s to 0.8 s, with a ruby, on the Source tab, the output path on the Write tab, and
+        /// clicks its button. While the write dialog is up, oWhileOpen is called when idle until it
+        /// returns true.
         /// </summary>
         private DialogResult Write(int oSeconds, string oDestPath, Func<Form, bool> oWhileOpen)
         {
             string tMovie = Path.Combine(mDir, "source.avi");
             MediaTool.Run("ffmpeg", "-y -f lavfi -i testsrc=size=" + WIDTH + "x" + HEIGHT + ":rate=10 -f lavfi -i sine=frequency=440:sample_rate=22050 -t " + oSeconds + " -c:v rawvideo -pix_fmt bgr24 -c:a pcm_s16le -ac 2 \"" + tMovie + "\"");
             string tLyrics = Path.Combine(mDir, "lyrics.txt");
-            File.WriteAllText(tLyrics, "[00:00:20]あ[00:00:50]い[00:00:80]\r\n", new UTF8Encoding(true));
+            // The line ends with a kanji of two UTF-16 units, under a ruby.
+            File.WriteAllText(tLyrics, "[00:00:20]あ[00:00:50]\U00020BB7[00:00:80]\r\n@Ruby1=\U00020BB7,よし,,\r\n", new UTF8Encoding(true));
 
             mForm.SelectTabControlMain((int)TabPageManagerIndex.Source);
             mForm.TextBoxSourceMoviePath.Text = tMovie;
@@ -118,6 +120,24 @@ namespace NicoKaraMaker.Tests
             Assert.Equal(22050 * 4, tSourceSamples.Length);
             Assert.Equal(tSourceSamples, tOutSamples);
             Assert.Equal("動画出力が完了しました。\n" + tDest, mForm.mLogWriter.LogInfos.Last().Message);
+        }
+
+        [Fact]
+        public void ARelativeOutputPathIsWritten()
+        {
+            string tCurrent = Environment.CurrentDirectory;
+            Directory.CreateDirectory(Path.Combine(mDir, "out"));
+            Environment.CurrentDirectory = mDir;
+            try
+            {
+                // Its first character names no drive.
+                Assert.Equal(DialogResult.OK, Write(1, Path.Combine("out", "out.avi"), oForm => true));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = tCurrent;
+            }
+            Assert.True(File.Exists(Path.Combine(mDir, "out", "out.avi")));
         }
 
         [Fact]

@@ -384,19 +384,19 @@ namespace Elvelio.NkmShared
 
                     // ブースターのプロパティ設定
                     string lStrWidth, lStrHeight, lStrPreview;
-                    // In preview the booster is given the screen's client size; for file output it
-                    // gets "0". All three values are passed to ICodecApi as strings.
+                    // In preview the booster is given the screen's client size and the preview flag
+                    // "1"; for file output all three are "0". They are passed to ICodecApi as strings.
                     if (this.IsPreview)
                     {
                         lStrWidth = this.mOutScreen.ClientRectangle.Width.ToString();
                         lStrHeight = this.mOutScreen.ClientRectangle.Height.ToString();
-                        lStrPreview = "0";
+                        lStrPreview = "1";
                     }
                     else
                     {
                         lStrWidth = "0";
                         lStrHeight = "0";
-                        lStrPreview = "1";
+                        lStrPreview = "0";
                     }
                     lCodecApiVideoDec = (ICodecApi)lFilterVideoDec;
                     Guid lGuidWidth = new Guid("{C9264703-AAD8-483E-AEE6-B13F84DBC2E0}");

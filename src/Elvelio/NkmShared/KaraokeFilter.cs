@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -347,7 +348,7 @@ namespace Elvelio.NkmShared
                     LayoutRubies(mAllRubyGraphicsPaths[i], begin, begin + rubyInfo.Value.Ruby.Length,
                         font, rubyTop,
                         (int)mAllLyricsGraphicsPaths[i][rubyInfo.Key].GraphicsPath.GetBounds().Left,
-                        (int)mAllLyricsGraphicsPaths[i][rubyInfo.Key + rubyInfo.Value.Kanji.Length - 1].GraphicsPath.GetBounds().Right,
+                        (int)mAllLyricsGraphicsPaths[i][rubyInfo.Key + new StringInfo(rubyInfo.Value.Kanji).LengthInTextElements - 1].GraphicsPath.GetBounds().Right,
                         rubyCharSize, partEdgeSizes, rubyInterval, rubyAlignment,
                         rubyInfo.Value.Kanji);
 
@@ -386,7 +387,7 @@ namespace Elvelio.NkmShared
                     // starts at 0, and the last ends when the parent span ends. Example: parent
                     // characters at 1000–1600 ms give a last ruby end of 600, and 1000 is added
                     // below.
-                    rubyInfo.Value.RubyParts[rubyInfo.Value.RubyParts.Count - 1].EndTime = ends[rubyInfo.Key + rubyInfo.Value.Kanji.Length - 1] - begins[rubyInfo.Key];
+                    rubyInfo.Value.RubyParts[rubyInfo.Value.RubyParts.Count - 1].EndTime = ends[rubyInfo.Key + new StringInfo(rubyInfo.Value.Kanji).LengthInTextElements - 1] - begins[rubyInfo.Key];
 
                     // 各ルビ文字に開始と終了の時刻を割り当てる
                     List<int> rubyBegins, rubyEnds;
@@ -1004,6 +1005,7 @@ namespace Elvelio.NkmShared
                 drawGraphicsPath.Top = (int)(drawGraphicsPath.Top * oScale);
                 drawGraphicsPath.Bottom = (int)(drawGraphicsPath.Bottom * oScale);
             }
+            matrix.Dispose();
         }
 
         private void SlideStrings(List<DrawGraphicsPath> oGraphicsPaths, int oBegin, int oEnd, int oSlide)
@@ -1018,6 +1020,7 @@ namespace Elvelio.NkmShared
                 oGraphicsPaths[i].Left += oSlide;
                 oGraphicsPaths[i].Right += oSlide;
             }
+            matrix.Dispose();
         }
     }
 }

@@ -173,6 +173,7 @@ namespace Elvelio.NkmShared
                         Matrix tMatrix = new Matrix();
                         tMatrix.Translate(tjustAdjust, 0);
                         tGraphicsPath.GraphicsPath.Transform(tMatrix);
+                        tMatrix.Dispose();
                         tRectangleFGlyph = tGraphicsPath.GraphicsPath.GetBounds();
 
                         // The advance is 85% of the measured width, but never less than the
@@ -278,7 +279,7 @@ namespace Elvelio.NkmShared
                         continue;
                     }
 
-                    if ((tRubyInfo.EndTime >= 0) && (oEndTimes[tPos + tRubyInfo.Kanji.Length - 1] > tRubyInfo.EndTime))
+                    if ((tRubyInfo.EndTime >= 0) && (oEndTimes[tPos + new StringInfo(tRubyInfo.Kanji).LengthInTextElements - 1] > tRubyInfo.EndTime))
                     {
                         continue;
                     }
@@ -418,6 +419,7 @@ namespace Elvelio.NkmShared
                 Matrix tMatrix = new Matrix();
                 tMatrix.Translate(oSlide.X, oSlide.Y);
                 tNewGraphicsPath.GraphicsPath.Transform(tMatrix);
+                tMatrix.Dispose();
                 tNewGraphicsPath.BeginTime = tGraphicsPath.BeginTime;
                 tNewGraphicsPath.EndTime = tGraphicsPath.EndTime;
                 tNewGraphicsPath.Left = tGraphicsPath.Left;
@@ -551,10 +553,10 @@ namespace Elvelio.NkmShared
                         // The part right of the border keeps the "before" pen and the part left of
                         // it gets the "after" pen. Pens are paired as [type*2] = before and
                         // [type*2+1] = after, as built by CreatePens.
-                        oGraphics.Clip = new Region(new Rectangle(tBorder, 0, oWidth, oHeight));
+                        oGraphics.SetClip(new Rectangle(tBorder, 0, oWidth, oHeight));
                         oGraphics.DrawPath(oPens[tType], oGraphicsPaths[tIndex].GraphicsPath);
 
-                        oGraphics.Clip = new Region(new Rectangle(oGraphicsPaths[tIndex].Left, 0, tBorder - oGraphicsPaths[tIndex].Left, oHeight));
+                        oGraphics.SetClip(new Rectangle(oGraphicsPaths[tIndex].Left, 0, tBorder - oGraphicsPaths[tIndex].Left, oHeight));
                         oGraphics.DrawPath(oPens[tType + 1], oGraphicsPaths[tIndex].GraphicsPath);
 
                         oGraphics.ResetClip();
@@ -592,7 +594,7 @@ namespace Elvelio.NkmShared
                         tBorder = DrawLyricsWipeLeft(oGraphicsPaths, tIndex, oSampleTimeMs);
                     }
 
-                    oGraphics.Clip = new Region(new Rectangle(tBorder, 0, oWidth, oHeight));
+                    oGraphics.SetClip(new Rectangle(tBorder, 0, oWidth, oHeight));
                     if (oGraphicsPaths[tIndex].EmojiInfo == null)
                     {
                         oGraphics.FillPath(oBrushes[0], oGraphicsPaths[tIndex].GraphicsPath);
@@ -602,7 +604,7 @@ namespace Elvelio.NkmShared
                         DrawEmoji(oGraphics, oGraphicsPaths, tIndex, oGraphicsPaths[tIndex].EmojiInfo.BeforeImage);
                     }
 
-                    oGraphics.Clip = new Region(new Rectangle(oGraphicsPaths[tIndex].Left, 0, tBorder - oGraphicsPaths[tIndex].Left, oHeight));
+                    oGraphics.SetClip(new Rectangle(oGraphicsPaths[tIndex].Left, 0, tBorder - oGraphicsPaths[tIndex].Left, oHeight));
                     if (oGraphicsPaths[tIndex].EmojiInfo == null)
                     {
                         oGraphics.FillPath(oBrushes[1], oGraphicsPaths[tIndex].GraphicsPath);
@@ -737,12 +739,12 @@ namespace Elvelio.NkmShared
             tUpdaterLauncher.ID = @"NicoKaraMaker";
             tUpdaterLauncher.Name = APP_NAME_J;
             tUpdaterLauncher.Wait = 3;
-            tUpdaterLauncher.UpdateRss = @"http://updates.example/soft/NicoKaraMaker_AutoUpdate.xml";
+            tUpdaterLauncher.UpdateRss = @"https://updates.example/soft/NicoKaraMaker_AutoUpdate.xml";
             tUpdaterLauncher.CurrentVer = APP_VER;
             // The latest-version feed is only set when a check is asked for.
             if (oCheckLatest)
             {
-                tUpdaterLauncher.LatestRss = @"http://updates.example/soft/NicoKaraMaker_JPN.xml";
+                tUpdaterLauncher.LatestRss = @"https://updates.example/soft/NicoKaraMaker_JPN.xml";
             }
             tUpdaterLauncher.LogWriter = oLogWriter;
             tUpdaterLauncher.ForceShow = oForceShow;
@@ -818,6 +820,7 @@ namespace Elvelio.NkmShared
                     oLeft = oGraphicsPaths[tIndex].Right + oInterval;
                 }
             }
+            tMatrix.Dispose();
         }
 
         public static void LogEnvironmentInfo(LogWriter oLogWriter)

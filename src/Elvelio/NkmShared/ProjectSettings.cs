@@ -468,7 +468,7 @@ namespace Elvelio.NkmShared
 
                 // Only Type and the gradient change here, so SolidColor stays Black from the
                 // shared setup.
-                kf.BrushInfos[4].Type                = BrushType.Solid;
+                kf.BrushInfos[4].Type                = BrushType.Gradient;
                 kf.BrushInfos[4].GradientColors      = new List<Color>()
                                                            { Color.Black, Color.Black,
                                                              Color.DarkGray, Color.Black,

@@ -2237,8 +2237,14 @@ namespace Elvelio.NkmShared
                     tGraphics.FillRectangle(tBrush, 0, 0, tPanel.Width, tPanel.Height);
                 }
             }
-            // Each call makes a new bitmap and assigns it, which repaints the panel.
+            // Each call makes a new bitmap and assigns it, which repaints the panel. The bitmap it
+            // replaces is disposed.
+            Image tOldImage = tPanel.BackgroundImage;
             tPanel.BackgroundImage = tBitmap;
+            if (tOldImage != null)
+            {
+                tOldImage.Dispose();
+            }
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -542,8 +543,8 @@ namespace Elvelio.NkmShared {
             while (oColBegin < MainForm.DataGridViewLyrics.Columns.Count) {
                 foreach (var wRubyItem in wRubyCol) {
                     if (wRubyItem.Key == oColBegin) {
-                        // The span is the start column plus the length of the stored kanji text.
-                        oColEnd = wRubyItem.Key + wRubyItem.Value.Kanji.Length;
+                        // The span is the start column plus the glyphs of the stored kanji text.
+                        oColEnd = wRubyItem.Key + new StringInfo(wRubyItem.Value.Kanji).LengthInTextElements;
                         return;
                     }
                 }
@@ -634,7 +635,7 @@ namespace Elvelio.NkmShared {
             while (oColBegin >= 0) {
                 foreach (var wRubyItem in wRubyCol) {
                     if (wRubyItem.Key == oColBegin) {
-                        oColEnd = wRubyItem.Key + wRubyItem.Value.Kanji.Length;
+                        oColEnd = wRubyItem.Key + new StringInfo(wRubyItem.Value.Kanji).LengthInTextElements;
                         return;
                     }
                 }

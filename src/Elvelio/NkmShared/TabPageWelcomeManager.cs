@@ -99,10 +99,13 @@ namespace Elvelio.NkmShared
                     MainForm.mCurrentProjectSettings.IsLyricsInStylesUpdateNeeded = true;
                 }
 
-                // This only warns; opening still continues.
+                // Opening still continues, with the styles cleared as for a project that has none.
                 if (!File.Exists(MainForm.mCurrentProjectSettings.LyricsPath) && MainForm.mCurrentProjectSettings.KaraokeStyles.Count > 0)
                 {
                     MainForm.mLogWriter.ShowLogMessage(TraceEventType.Warning, "歌詞ファイルが存在しません。\n字幕スタイル適用設定をクリアします。");
+                    MainForm.mCurrentProjectSettings.KaraokeStyles.Clear();
+                    MainForm.mCurrentProjectSettings.IsLyricsPathChanged = true;
+                    MainForm.mCurrentProjectSettings.IsLyricsInStylesUpdateNeeded = false;
                 }
 
                 MainForm.SetFileSystemWatcherLyrics();

@@ -65,8 +65,6 @@ namespace Elvelio.NkmShared
 
                     lForm.SetLabelSettings(MainForm.mCurrentProjectSettings);
 
-                    // Uses the first character of the output path as a drive. Anything it throws
-                    // lands in the catch below and stops the export before the dialog opens.
                     LogProjectSettings();
 
                     if (lForm.ShowDialog() != DialogResult.OK)
@@ -238,9 +236,9 @@ namespace Elvelio.NkmShared
                 // Must be set before SaveProject, which derives the relative paths from this
                 // file's folder.
                 MainForm.mCurrentProjectSettings.ProjectPath = MainForm.SaveProjectDialog.FileName;
-                SaveProject();
+                DialogResult lResult = SaveProject();
                 MainForm.UpdateTitleBar();
-                return DialogResult.OK;
+                return lResult;
             }
             catch (Exception oEx)
             {
@@ -332,10 +330,16 @@ namespace Elvelio.NkmShared
             MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  元動画：" + MainForm.mCurrentProjectSettings.SourceMoviePath);
             MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  歌詞ファイル：" + MainForm.mCurrentProjectSettings.LyricsPath);
             MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先：" + MainForm.mCurrentProjectSettings.DestMoviePath);
-            DriveInfo lDriveInfo = new DriveInfo(new string(MainForm.mCurrentProjectSettings.DestMoviePath[0], 1));
-            MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ドライブの種類：" + lDriveInfo.DriveType.ToString());
-            MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ファイルシステム：" + lDriveInfo.DriveFormat.ToString());
-            MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先空き容量：" + lDriveInfo.AvailableFreeSpace.ToString("#,0") + " バイト");
+            try
+            {
+                // Only the first character of the path is taken as the drive. A path with no drive
+                // letter, such as a relative or network path, leaves the drive lines out.
+                DriveInfo lDriveInfo = new DriveInfo(new string(MainForm.mCurrentProjectSettings.DestMoviePath[0], 1));
+                MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ドライブの種類：" + lDriveInfo.DriveType.ToString());
+                MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ファイルシステム：" + lDriveInfo.DriveFormat.ToString());
+                MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先空き容量：" + lDriveInfo.AvailableFreeSpace.ToString("#,0") + " バイト");
+            }
+            catch (Exception) { }
             MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力形式：" + NkmCommon.DEST_FORMAT_NAMES[(int)MainForm.mCurrentProjectSettings.DestFormat]);
             MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  字幕ワイプを 2 倍滑らかにする：" + MainForm.mCurrentProjectSettings.DoubleFrame);
             MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "動画出力時の環境設定");
