@@ -128,7 +128,7 @@ namespace DirectShowLib
     {
     }
 
-    public interface ICodecApi
+    public interface ICodecAPI
     {
         int GetValue(ref Guid Api, out object Value);
 

@@ -227,19 +227,19 @@ namespace Elvelio.NkmShared
         private IBaseFilter AddFilterByName(IFilterGraph2 oFilterGraph2, string oFilterName, Guid oFilterCategory)
         {
             // 指定したカテゴリーのフィルタ一覧を取得
-            DsDevice[] lCaptureDevices = DsDevice.GetDevicesOfCat(oFilterCategory);
+            DsDevice[] lDevices = DsDevice.GetDevicesOfCat(oFilterCategory);
 
             // 目的のフィルタを検索
             IBaseFilter lFilter = null;
-            foreach (DsDevice lCaptureDevice in lCaptureDevices)
+            foreach (DsDevice lDevice in lDevices)
             {
-                if (lCaptureDevice.Name == oFilterName)
+                if (lDevice.Name == oFilterName)
                 {
                     Guid iid = typeof(IBaseFilter).GUID;
                     object source;
                     // This binds the first device whose friendly name matches exactly,
                     // case-sensitive, and creates the filter instance from its moniker.
-                    lCaptureDevice.Mon.BindToObject(null, null, ref iid, out source);
+                    lDevice.Mon.BindToObject(null, null, ref iid, out source);
                     lFilter = (IBaseFilter)source;
                     break;
                 }
@@ -288,9 +288,9 @@ namespace Elvelio.NkmShared
                     this.SourceMoviePath, "Source Filter", out this.mSourceFilter), null);
                 var lPin = DsFindPin.ByDirection(this.mSourceFilter, PinDirection.Output, 0); // 検出した IPin 
                 string lLabel;
-                IPin lPinVideoIn;
+                IPin lPinVideoOut;
                 IBaseFilter lFilterVideoDec;
-                ICodecApi lCodecApiVideoDec = null;
+                ICodecAPI lCodecApiVideoDec = null;
                 // Only the first media type the pin enumerates is checked.
                 if (PinMediaMajorType(lPin) == DirectShowLib.MediaType.Stream)
                 {
@@ -369,7 +369,7 @@ namespace Elvelio.NkmShared
                 this.mLogWriter.LogMessage(TRACE_EVENT_TYPE_STATUS, lLabel);
 
                 // ビデオ出力端子
-                lPinVideoIn = FindPin(this.mSourceFilter, PinDirection.Output, DirectShowLib.MediaType.Video);
+                lPinVideoOut = FindPin(this.mSourceFilter, PinDirection.Output, DirectShowLib.MediaType.Video);
 
                 // ブースターの生成
                 lFilterVideoDec = null;
@@ -385,7 +385,7 @@ namespace Elvelio.NkmShared
                     // ブースターのプロパティ設定
                     string lStrWidth, lStrHeight, lStrPreview;
                     // In preview the booster is given the screen's client size and the preview flag
-                    // "1"; for file output all three are "0". They are passed to ICodecApi as strings.
+                    // "1"; for file output all three are "0". They are passed to ICodecAPI as strings.
                     if (this.IsPreview)
                     {
                         lStrWidth = this.mOutScreen.ClientRectangle.Width.ToString();
@@ -398,7 +398,7 @@ namespace Elvelio.NkmShared
                         lStrHeight = "0";
                         lStrPreview = "0";
                     }
-                    lCodecApiVideoDec = (ICodecApi)lFilterVideoDec;
+                    lCodecApiVideoDec = (ICodecAPI)lFilterVideoDec;
                     Guid lGuidWidth = new Guid("{C9264703-AAD8-483E-AEE6-B13F84DBC2E0}");
                     object lObjWidth = lStrWidth;
                     lCodecApiVideoDec.SetValue(ref lGuidWidth, ref lObjWidth);
@@ -413,7 +413,7 @@ namespace Elvelio.NkmShared
                     IPin lPinBoosterIn = DsFindPin.ByDirection(lFilterVideoDec, PinDirection.Input, 0);
 
                     NkmCommon.ThrowExceptionForHR(
-                        lFilterGraph2.Connect(lPinVideoIn, lPinBoosterIn), "動画とブースターを接続できませんでした");
+                        lFilterGraph2.Connect(lPinVideoOut, lPinBoosterIn), "動画とブースターを接続できませんでした");
                 }
 
                 // カラオケ字幕映像フィルターの生成
@@ -454,7 +454,7 @@ namespace Elvelio.NkmShared
                 else
                 {
                     NkmCommon.ThrowExceptionForHR(
-                        lFilterGraph2.Connect(lPinVideoIn, lPinKaraokeIn), "動画とカラオケ字幕を接続できませんでした");
+                        lFilterGraph2.Connect(lPinVideoOut, lPinKaraokeIn), "動画とカラオケ字幕を接続できませんでした");
                 }
 
                 // T フィルター（映像）の追加
@@ -462,10 +462,10 @@ namespace Elvelio.NkmShared
                 // Infinite Pin Tee adds a new output pin each time one is connected. Output 0 must
                 // go to the video renderer before output 1 can be found for the RGB24 path further
                 // down.
-                var lPinVideoTeeIn = DsFindPin.ByDirection(lBaseFilterKaraoke, PinDirection.Output, 0);
-                var lPinVideoTeeOut = DsFindPin.ByDirection(lFilterVideoTee, PinDirection.Input, 0);
+                var lPinKaraokeOut = DsFindPin.ByDirection(lBaseFilterKaraoke, PinDirection.Output, 0);
+                var lPinVideoTeeIn = DsFindPin.ByDirection(lFilterVideoTee, PinDirection.Input, 0);
                 NkmCommon.ThrowExceptionForHR(
-                    lFilterGraph2.Connect(lPinVideoTeeIn, lPinVideoTeeOut),
+                    lFilterGraph2.Connect(lPinKaraokeOut, lPinVideoTeeIn),
                     "カラオケ字幕と T フィルター（映像）を接続できませんでした");
 
                 // ビデオレンダラーの追加
@@ -491,24 +491,24 @@ namespace Elvelio.NkmShared
                 if (lPin != null)  // 音声出力端子がある場合
                 {
                     // ファイルソースフィルターと音声デコーダーの接続
-                    Guid mediatype = PinMediaSubType(lPin);
-                    if (mediatype != MediaSubType.PCM)
+                    Guid lMediaSubType = PinMediaSubType(lPin);
+                    if (lMediaSubType != MediaSubType.PCM)
                     {
                         IBaseFilter lFilterAudioDec = null;
-                        if (mediatype == DsConstants.MEDIASUBTYPE_MP3)
+                        if (lMediaSubType == DsConstants.MEDIASUBTYPE_MP3)
                         {
                             lFilterAudioDec = AddFilterByName(lFilterGraph2, "MP3 Decoder DMO");
                         }
                         else
                         {
                             lFilterAudioDec = AddFilterByName(lFilterGraph2, "Microsoft DTV-DVD Audio Decoder");
-                            ICodecApi lCodecApiAudioDec = (ICodecApi)lFilterAudioDec;
-                            object lObjValue1 = "{696E1D35-548F-4036-825F-7026C60011BD}";
-                            Guid lGuidKey1 = new Guid(DsConstants.CODECAPI_AVDecCommonOutputFormat.ToString());
+                            ICodecAPI lCodecApiAudioDec = (ICodecAPI)lFilterAudioDec;
+                            object lObjValue = "{696E1D35-548F-4036-825F-7026C60011BD}";
+                            Guid lGuidKey = DsConstants.CODECAPI_AVDecCommonOutputFormat;
                             // The output format is set before any pin of this decoder is
                             // connected. PCM input skips the decoder entirely, and MP3 goes to the
                             // DMO decoder without this setting.
-                            lCodecApiAudioDec.SetValue(ref lGuidKey1, ref lObjValue1);
+                            lCodecApiAudioDec.SetValue(ref lGuidKey, ref lObjValue);
                         }
 
                         IPin lPinAudioDec = DsFindPin.ByDirection(lFilterAudioDec, PinDirection.Input, 0);
@@ -552,19 +552,19 @@ namespace Elvelio.NkmShared
 
                     // T フィルター（映像）と RGB24 フィルターの接続
                     IPin lPinTeeVideoPreRend1 = DsFindPin.ByDirection(lFilterVideoTee, PinDirection.Output, 1); // 検出した IPin 
-                    IPin lPinVideoIn1 = DsFindPin.ByDirection(lFilter, PinDirection.Input, 0);  // 検出した IPin 
+                    IPin lPinRgb24In = DsFindPin.ByDirection(lFilter, PinDirection.Input, 0);  // 検出した IPin 
                     NkmCommon.ThrowExceptionForHR(
-                        lFilterGraph2.Connect(lPinTeeVideoPreRend1, lPinVideoIn1),
+                        lFilterGraph2.Connect(lPinTeeVideoPreRend1, lPinRgb24In),
                         "T フィルター（映像）と RGB24 フィルターを接続できませんでした");
 
                     // AVI Mux の追加
                     IBaseFilter lFilterAviMux = AddFilterByName(lFilterGraph2, "AVI Mux");
 
                     // RGB24 フィルターと AVI Mux の接続
-                    IPin lPinRgb24OutVc1 = DsFindPin.ByDirection(lFilter, PinDirection.Output, 0);    // 検出した IPin 
+                    IPin lPinRgb24Out = DsFindPin.ByDirection(lFilter, PinDirection.Output, 0);    // 検出した IPin 
                     IPin lPinAviMuxVideoIn = DsFindPin.ByDirection(lFilterAviMux, PinDirection.Input, 0);   // 検出した IPin 
                     NkmCommon.ThrowExceptionForHR(
-                        lFilterGraph2.Connect(lPinRgb24OutVc1, lPinAviMuxVideoIn),
+                        lFilterGraph2.Connect(lPinRgb24Out, lPinAviMuxVideoIn),
                         "RGB24 フィルターと AVI Mux を接続できませんでした");
 
                     // 音声系統
@@ -575,9 +575,9 @@ namespace Elvelio.NkmShared
                         // AVI Mux likewise adds an input pin only after the previous one is
                         // connected. Connecting video to input 0 first is what makes input 1 exist
                         // here, and it makes video the first stream in the file.
-                        IPin lPinAviMuxAudioOut = DsFindPin.ByDirection(lFilterAviMux, PinDirection.Input, 1);   // 検出した IPin 
+                        IPin lPinAviMuxAudioIn = DsFindPin.ByDirection(lFilterAviMux, PinDirection.Input, 1);   // 検出した IPin 
                         NkmCommon.ThrowExceptionForHR(
-                            lFilterGraph2.Connect(lPinTeeAudioOut, lPinAviMuxAudioOut),
+                            lFilterGraph2.Connect(lPinTeeAudioOut, lPinAviMuxAudioIn),
                             "T フィルター（音声） AVI Mux を接続できませんでした");
                     }
 
@@ -639,9 +639,9 @@ namespace Elvelio.NkmShared
                 // how the audio branch detects a source without sound.
                 while (lEnum.Next(1, lPin, IntPtr.Zero) == 0)
                 {
-                    PinDirection lPinDrect;
-                    lPin[0].QueryDirection(out lPinDrect);
-                    if ((lPinDrect == oDirection) && (PinMediaMajorType(lPin[0]) == oMediaType))
+                    PinDirection lPinDirection;
+                    lPin[0].QueryDirection(out lPinDirection);
+                    if ((lPinDirection == oDirection) && (PinMediaMajorType(lPin[0]) == oMediaType))
                     {
                         return lPin[0];
                     }
@@ -730,10 +730,9 @@ namespace Elvelio.NkmShared
             {
                 return;
             }
-            IBasicAudio lBasicAudio = (IBasicAudio)this.mFG;
             // The graph is muted while StopWhenReady cues it through Paused. Volume goes back to
             // 0, which is full level, before the renderer is removed.
-            lBasicAudio.put_Volume(-10000);
+            this.mBasicAudio.put_Volume(-10000);
             NkmCommon.ThrowExceptionForHR(
                 this.mMediaControl.StopWhenReady(), "動画の再生準備ができませんでした");
             var lFilterState = FilterState.Paused;
@@ -747,7 +746,7 @@ namespace Elvelio.NkmShared
             // on the wait.
             while (this.mMediaControl.GetState(20, out lFilterState) != 0
                 || lFilterState != FilterState.Stopped);
-            lBasicAudio.put_Volume(0);
+            this.mBasicAudio.put_Volume(0);
             this.mTeeAudioOutPinForRender.Disconnect();
             this.mRendererAudioInPin.Disconnect();
             NkmCommon.ThrowExceptionForHR(
