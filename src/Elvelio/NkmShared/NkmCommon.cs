@@ -25,11 +25,11 @@ namespace Elvelio.NkmShared
         public static readonly string[] DEST_FORMAT_EXTS = { ".avi", ".png", ".png" };
 
         /// <summary>
-        /// Parallel with FOLLOW_FONT_INDICIES: the tab each face tab falls back to when its value
+        /// Parallel with FOLLOW_FONT_INDICES: the tab each face tab falls back to when its value
         /// is unset. -1 marks the tab that follows none.
         /// </summary>
         public static readonly string[] FOLLOW_FONTS = { "システムフォント", "歌詞／漢字", "歌詞／漢字", "歌詞／漢字", "ルビ／漢字", "ルビ／漢字" };
-        public static readonly int[] FOLLOW_FONT_INDICIES = { -1, 0, 0, 0, 3, 3 };
+        public static readonly int[] FOLLOW_FONT_INDICES = { -1, 0, 0, 0, 3, 3 };
 
         public static readonly string[] PREFERRED_FONTS = { "HGP明朝E", "游明朝 Demibold", "あおぞら明朝 Medium", "ＭＳ Ｐ明朝" };
 
@@ -40,7 +40,7 @@ namespace Elvelio.NkmShared
         /// <summary>
         /// Latest time a tag can hold, 5999990 ms, shown as "[99:59:99]".
         /// </summary>
-        public const int TIME_TAG_TIME_MAX = TIME_TAG_TIME_MIN + 100 * 60 * 1000 - TIME_TAG_LENGTH;
+        public const int TIME_TAG_TIME_MAX = TIME_TAG_TIME_MIN + 100 * 60 * 1000 - 10;
 
         public const int LAYOUT_INDEX_CREDITS = 8;
         public const int LAYOUT_INDEX_CONTINUOUS = 9;
@@ -74,25 +74,25 @@ namespace Elvelio.NkmShared
 
         public const char EMOJI_SPECIFIER = '\uE000';
 
-        [DllImport("NicoKaraMakerBooster.dll", EntryPoint = "CreateNicoKaraMakerBooster")]
+        [DllImport(FILE_NAME_NICOKARAMAKER_BOOSTER, EntryPoint = "CreateNicoKaraMakerBooster")]
         public extern static IBaseFilter CreateNicoKaraMakerBooster();
 
         public static void AddStringToGraphicsPaths(Graphics oGraphics, List<DrawGraphicsPath> oGraphicsPaths, string oString, FontFamily[] oFontFamilies, FontStyle[] oFontStyles, int[] oCharSizes, int[] oEdgeSizes, bool oIsRuby, List<EmojiInfo> oEmojiInfos)
         {
             // The face tabs are laid out as a base face followed by kana (+1) and alphanumeric
-            // (+2) faces, for both lyrics (base 0) and ruby (base RubyWakati). DetectCharType
+            // (+2) faces, for both lyrics (base 0) and ruby (base RubyKanji). DetectCharType
             // relies on that order.
-            int tLyricsWakatiBaseIndex = 0;
+            int tBaseFaceTabIndex = 0;
             if (oIsRuby)
             {
-                tLyricsWakatiBaseIndex = (int)FontFaceTabs.RubyKanji;
+                tBaseFaceTabIndex = (int)FontFaceTabs.RubyKanji;
             }
 
-            int tEmHeight = oFontFamilies[tLyricsWakatiBaseIndex].GetCellAscent(oFontStyles[tLyricsWakatiBaseIndex]);
-            int tEmDescent = oFontFamilies[tLyricsWakatiBaseIndex].GetCellDescent(oFontStyles[tLyricsWakatiBaseIndex]);
+            int tCellAscent = oFontFamilies[tBaseFaceTabIndex].GetCellAscent(oFontStyles[tBaseFaceTabIndex]);
+            int tCellDescent = oFontFamilies[tBaseFaceTabIndex].GetCellDescent(oFontStyles[tBaseFaceTabIndex]);
             // Pixel descent of the base face. Example: size 40, ascent 1800, descent 200 gives
             // 40*200/2000 = 4.
-            int tLyricsDescent = oCharSizes[tLyricsWakatiBaseIndex] * tEmDescent / (tEmHeight + tEmDescent);
+            int tBaseDescent = oCharSizes[tBaseFaceTabIndex] * tCellDescent / (tCellAscent + tCellDescent);
 
             Point tPivot = new Point(0, 0);
 
@@ -101,9 +101,9 @@ namespace Elvelio.NkmShared
 
             foreach (string tStringCombiningChar in tStringCombiningChars)
             {
-                int tType = DetectCharType(tStringCombiningChar[0], tLyricsWakatiBaseIndex);
-                int tTypeEmHeight = oFontFamilies[tType].GetCellAscent(oFontStyles[tType]);
-                int tTypeEmDescent = oFontFamilies[tType].GetEmHeight(oFontStyles[tType]);
+                int tType = DetectCharType(tStringCombiningChar[0], tBaseFaceTabIndex);
+                int tTypeCellAscent = oFontFamilies[tType].GetCellAscent(oFontStyles[tType]);
+                int tTypeEmHeight = oFontFamilies[tType].GetEmHeight(oFontStyles[tType]);
 
                 DrawGraphicsPath tGraphicsPath = new DrawGraphicsPath();
                 tGraphicsPath.Char = tStringCombiningChar;
@@ -126,18 +126,18 @@ namespace Elvelio.NkmShared
                     EmojiLayout tLayout = tGraphicsPath.EmojiInfo.Layout;
                     switch (tLayout)
                     {
-                        // Inner keeps the image's own width and centres it vertically within the
+                        // Fix keeps the image's own width and centres it vertically within the
                         // base character size.
                         case EmojiLayout.Fix:
                             tGraphicsPath.CharWidth = tGraphicsPath.EmojiInfo.BeforeImage.Width;
-                            tGraphicsPath.TopOffset = (oCharSizes[tLyricsWakatiBaseIndex] - tGraphicsPath.EmojiInfo.BeforeImage.Height) / 2 + oEdgeSizes[tLyricsWakatiBaseIndex] / 2;
+                            tGraphicsPath.TopOffset = (oCharSizes[tBaseFaceTabIndex] - tGraphicsPath.EmojiInfo.BeforeImage.Height) / 2 + oEdgeSizes[tBaseFaceTabIndex] / 2;
                             break;
                         default:
                             // Other layouts scale the image to the base size plus edge and keep
                             // its aspect ratio. Example: a 64x32 image with size 40 and edge 8
                             // gets 64*48/32 = 96 wide.
-                            tGraphicsPath.CharWidth = tGraphicsPath.EmojiInfo.BeforeImage.Width * (oCharSizes[tLyricsWakatiBaseIndex] + oEdgeSizes[tLyricsWakatiBaseIndex]) / tGraphicsPath.EmojiInfo.BeforeImage.Height;
-                            tGraphicsPath.TopOffset = oEdgeSizes[tLyricsWakatiBaseIndex] / 2;
+                            tGraphicsPath.CharWidth = tGraphicsPath.EmojiInfo.BeforeImage.Width * (oCharSizes[tBaseFaceTabIndex] + oEdgeSizes[tBaseFaceTabIndex]) / tGraphicsPath.EmojiInfo.BeforeImage.Height;
+                            tGraphicsPath.TopOffset = oEdgeSizes[tBaseFaceTabIndex] / 2;
                             break;
                     }
                 }
@@ -147,8 +147,8 @@ namespace Elvelio.NkmShared
 
                     // Moves a glyph of a smaller or larger face so it sits centred against the
                     // base size, then lifts it by the base descent.
-                    tGraphicsPath.TopOffset = oCharSizes[tType] - oCharSizes[tType] * tTypeEmHeight / tTypeEmDescent + (oCharSizes[tLyricsWakatiBaseIndex] - oCharSizes[tType]) / 2 - tLyricsDescent;
-                    tGraphicsPath.BottomOffset = tLyricsDescent;
+                    tGraphicsPath.TopOffset = oCharSizes[tType] - oCharSizes[tType] * tTypeCellAscent / tTypeEmHeight + (oCharSizes[tBaseFaceTabIndex] - oCharSizes[tType]) / 2 - tBaseDescent;
+                    tGraphicsPath.BottomOffset = tBaseDescent;
 
                     using (Font tFont = new Font(oFontFamilies[tType], oCharSizes[tType], oFontStyles[tType]))
                     {
@@ -158,20 +158,20 @@ namespace Elvelio.NkmShared
                         // covers only the character itself.
                         RectangleF tRectangleFLetter = oGraphics.MeasureCharacterRanges(tStringCombiningChar + "A", tFont, new RectangleF(0, 0, float.MaxValue, float.MaxValue), tMeasureStringFormat)[0].GetBounds(oGraphics);
 
-                        float tjustAdjust;
+                        float tShiftX;
                         RectangleF tRectangleFGlyph = tGraphicsPath.GraphicsPath.GetBounds();
                         // The path is shifted so that whichever starts further left, the outline
                         // or the measured cell, begins at x = 0.
                         if (tRectangleFGlyph.Left >= tRectangleFLetter.Left)
                         {
-                            tjustAdjust = -tRectangleFLetter.Left;
+                            tShiftX = -tRectangleFLetter.Left;
                         }
                         else
                         {
-                            tjustAdjust = -tRectangleFGlyph.Left;
+                            tShiftX = -tRectangleFGlyph.Left;
                         }
                         Matrix tMatrix = new Matrix();
-                        tMatrix.Translate(tjustAdjust, 0);
+                        tMatrix.Translate(tShiftX, 0);
                         tGraphicsPath.GraphicsPath.Transform(tMatrix);
                         tMatrix.Dispose();
                         tRectangleFGlyph = tGraphicsPath.GraphicsPath.GetBounds();
@@ -268,8 +268,8 @@ namespace Elvelio.NkmShared
                         continue;
                     }
 
-                    int tCtrlPos = CombiningIndexOf(oPlainTextChars, tRubyInfo.Kanji, tPos);
-                    if (tCtrlPos != tPos)
+                    int tKanjiPos = CombiningIndexOf(oPlainTextChars, tRubyInfo.Kanji, tPos);
+                    if (tKanjiPos != tPos)
                     {
                         continue;
                     }
@@ -384,20 +384,20 @@ namespace Elvelio.NkmShared
         {
             Pen[] tPens = new Pen[(int)FontFaceTabs.End * 2];
 
-            for (int tPosFontFaceTabIndex = 0; tPosFontFaceTabIndex < (int)FontFaceTabs.End; tPosFontFaceTabIndex++)
+            for (int tFontFaceTabIndex = 0; tFontFaceTabIndex < (int)FontFaceTabs.End; tFontFaceTabIndex++)
             {
-                int tWidth = (int)(Math.Ceiling(oEdgeSizes[tPosFontFaceTabIndex] * oScale));
+                int tWidth = (int)(Math.Ceiling(oEdgeSizes[tFontFaceTabIndex] * oScale));
 
                 using (Brush tBrush = oKaraokeFont.BrushInfos[(int)oBeforeColorTab].CreateBrush(oTop, oBottom))
                 {
-                    tPens[tPosFontFaceTabIndex * 2] = new Pen(tBrush, tWidth);
-                    tPens[tPosFontFaceTabIndex * 2].LineJoin = LineJoin.Round;
+                    tPens[tFontFaceTabIndex * 2] = new Pen(tBrush, tWidth);
+                    tPens[tFontFaceTabIndex * 2].LineJoin = LineJoin.Round;
                 }
 
                 using (Brush tBrush = oKaraokeFont.BrushInfos[(int)oAfterColorTab].CreateBrush(oTop, oBottom))
                 {
-                    tPens[tPosFontFaceTabIndex * 2 + 1] = new Pen(tBrush, tWidth);
-                    tPens[tPosFontFaceTabIndex * 2 + 1].LineJoin = LineJoin.Round;
+                    tPens[tFontFaceTabIndex * 2 + 1] = new Pen(tBrush, tWidth);
+                    tPens[tFontFaceTabIndex * 2 + 1].LineJoin = LineJoin.Round;
                 }
             }
 
@@ -511,14 +511,14 @@ namespace Elvelio.NkmShared
                         continue;
                     }
 
-                    int tLyricsWakatiBaseIndex = 0;
+                    int tBaseFaceTabIndex = 0;
                     if (oIsRuby)
                     {
-                        tLyricsWakatiBaseIndex = (int)FontFaceTabs.RubyKanji;
+                        tBaseFaceTabIndex = (int)FontFaceTabs.RubyKanji;
                     }
 
-                    int tType = DetectCharType(oGraphicsPaths[tIndex].Char[0], tLyricsWakatiBaseIndex) * 2;
-                    if (oPens[tType].Width == 0)
+                    int tPenIndex = DetectCharType(oGraphicsPaths[tIndex].Char[0], tBaseFaceTabIndex) * 2;
+                    if (oPens[tPenIndex].Width == 0)
                     {
                         continue;
                     }
@@ -554,20 +554,20 @@ namespace Elvelio.NkmShared
                         // it gets the "after" pen. Pens are paired as [type*2] = before and
                         // [type*2+1] = after, as built by CreatePens.
                         oGraphics.SetClip(new Rectangle(tBorder, 0, oWidth, oHeight));
-                        oGraphics.DrawPath(oPens[tType], oGraphicsPaths[tIndex].GraphicsPath);
+                        oGraphics.DrawPath(oPens[tPenIndex], oGraphicsPaths[tIndex].GraphicsPath);
 
                         oGraphics.SetClip(new Rectangle(oGraphicsPaths[tIndex].Left, 0, tBorder - oGraphicsPaths[tIndex].Left, oHeight));
-                        oGraphics.DrawPath(oPens[tType + 1], oGraphicsPaths[tIndex].GraphicsPath);
+                        oGraphics.DrawPath(oPens[tPenIndex + 1], oGraphicsPaths[tIndex].GraphicsPath);
 
                         oGraphics.ResetClip();
                     }
                     else if (oSampleTimeMs < oGraphicsPaths[tIndex].BeginTime)
                     {
-                        oGraphics.DrawPath(oPens[tType], oGraphicsPaths[tIndex].GraphicsPath);
+                        oGraphics.DrawPath(oPens[tPenIndex], oGraphicsPaths[tIndex].GraphicsPath);
                     }
                     else
                     {
-                        oGraphics.DrawPath(oPens[tType + 1], oGraphicsPaths[tIndex].GraphicsPath);
+                        oGraphics.DrawPath(oPens[tPenIndex + 1], oGraphicsPaths[tIndex].GraphicsPath);
                     }
                 }
             }
@@ -648,8 +648,7 @@ namespace Elvelio.NkmShared
             int tTagPos = oLine.IndexOf('[', oBeginPos);
             if (tTagPos < 0)
             {
-                // Callers test for a negative position; UNDEFINED_TIME is -1 here.
-                return UNDEFINED_TIME;
+                return -1;
             }
 
             // A tag is the 10 characters "[mm:ss:xx]", with its fields at offsets 1, 4 and 7. Any
@@ -657,7 +656,7 @@ namespace Elvelio.NkmShared
             // parse adds 0.
             if (oLine.Length < tTagPos + TIME_TAG_LENGTH)
             {
-                return UNDEFINED_TIME;
+                return -1;
             }
 
             int tMinute;
@@ -666,9 +665,9 @@ namespace Elvelio.NkmShared
             int.TryParse(oLine.Substring(tTagPos + 4, 2), out tSecond);
             int tHundredth;
             int.TryParse(oLine.Substring(tTagPos + 7, 2), out tHundredth);
-            // Hundredths become milliseconds by multiplying by 10, the value of TIME_TAG_LENGTH.
+            // Hundredths become milliseconds by multiplying by 10.
             // Example: "[01:23:45]" gives 60000 + 23000 + 450 = 83450 ms.
-            oTime = (60 * tMinute) * 1000 + (tSecond * 1000) + (TIME_TAG_LENGTH * tHundredth);
+            oTime = (60 * tMinute) * 1000 + (tSecond * 1000) + (10 * tHundredth);
             return tTagPos;
         }
 
@@ -711,12 +710,12 @@ namespace Elvelio.NkmShared
                 // The characters between the spaces share the part's time evenly. Example:
                 // 1000–1300 over three characters gives 1000–1100, 1100–1200 and 1200–1300. For an
                 // empty or all-space part this is 0, so no division runs.
-                int tCountC = tIndexBefore - tIndexAfter + 1;
+                int tCharCount = tIndexBefore - tIndexAfter + 1;
 
-                for (int tCharNo = 0; tCharNo < tCountC; tCharNo++)
+                for (int tCharNo = 0; tCharNo < tCharCount; tCharNo++)
                 {
-                    oBeginTimes.Add(tLyrics.BeginTime + tCharNo * tPartTime / tCountC);
-                    oEndTimes.Add(tLyrics.EndTime - ((tCountC - 1) - tCharNo) * tPartTime / tCountC);
+                    oBeginTimes.Add(tLyrics.BeginTime + tCharNo * tPartTime / tCharCount);
+                    oEndTimes.Add(tLyrics.EndTime - ((tCharCount - 1) - tCharNo) * tPartTime / tCharCount);
                 }
 
                 for (int tCharNo = 0; tCharNo < tStringCombiningChars.Count - tIndexBefore - 1; tCharNo++)
@@ -950,18 +949,18 @@ namespace Elvelio.NkmShared
 
         public static string TimeToTimeTag(int oTime)
         {
-            if ((oTime < 0) || (oTime > TIME_TAG_TIME_MAX))
+            if ((oTime < TIME_TAG_TIME_MIN) || (oTime > TIME_TAG_TIME_MAX))
             {
                 throw new Exception("タイムタグは " + TIME_TAG_TIME_MIN + "～" + TIME_TAG_TIME_MAX + " ミリ秒の範囲にして下さい。");
             }
 
-            // 1000 is used here as milliseconds per second. The last millisecond digit is dropped.
+            // The last millisecond digit is dropped.
             // Example: 83456 gives "[01:23:45]". TIME_TAG_TIME_MAX (5999990) is the largest time
             // that still fits two-digit minutes, "[99:59:99]".
-            int tHSeco = (oTime % AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT) / TIME_TAG_LENGTH;
-            int tSecond = (oTime % (60 * AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT)) / AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT;
-            int tMinute = oTime / (60 * AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT);
-            return @"[" + tMinute.ToString(@"D2") + @":" + tSecond.ToString(@"D2") + @":" + tHSeco.ToString(@"D2") + @"]";
+            int tHundredth = (oTime % 1000) / 10;
+            int tSecond = (oTime % (60 * 1000)) / 1000;
+            int tMinute = oTime / (60 * 1000);
+            return @"[" + tMinute.ToString(@"D2") + @":" + tSecond.ToString(@"D2") + @":" + tHundredth.ToString(@"D2") + @"]";
         }
 
         public static void ThrowExceptionForHR(int oHResult, string oMessage)
@@ -977,7 +976,6 @@ namespace Elvelio.NkmShared
 
         private static void DrawEmoji(Graphics oGraphics, List<DrawGraphicsPath> oGraphicsPaths, int oIndex, Image oImage)
         {
-            EmojiLayout tLayout = oGraphicsPaths[oIndex].EmojiInfo.Layout;
             oGraphics.DrawImage(oImage, oGraphicsPaths[oIndex].Left, oGraphicsPaths[oIndex].Top + oGraphicsPaths[oIndex].TopOffset, oGraphicsPaths[oIndex].CharWidth, oImage.Height * oGraphicsPaths[oIndex].CharWidth / oImage.Width);
         }
 
@@ -1006,7 +1004,7 @@ namespace Elvelio.NkmShared
 
         /// <summary>
         /// An unset size (0 or less) takes the size of the tab it follows, as given by
-        /// FOLLOW_FONT_INDICIES. The Lyrics tab falls back to the default control font in pixels.
+        /// FOLLOW_FONT_INDICES. The Lyrics tab falls back to the default control font in pixels.
         /// </summary>
         private static int FontCharSizeIncludeFollow(KaraokeFont oKaraokeFont, int oFontFaceTabIndex)
         {
@@ -1019,7 +1017,7 @@ namespace Elvelio.NkmShared
                     break;
                 }
 
-                oFontFaceTabIndex = FOLLOW_FONT_INDICIES[oFontFaceTabIndex];
+                oFontFaceTabIndex = FOLLOW_FONT_INDICES[oFontFaceTabIndex];
             }
 
             return tSize;
@@ -1040,7 +1038,7 @@ namespace Elvelio.NkmShared
                     break;
                 }
 
-                oFontFaceTabIndex = FOLLOW_FONT_INDICIES[oFontFaceTabIndex];
+                oFontFaceTabIndex = FOLLOW_FONT_INDICES[oFontFaceTabIndex];
             }
 
             return tSize;
@@ -1057,7 +1055,7 @@ namespace Elvelio.NkmShared
                     break;
                 }
 
-                oFontFaceTabIndex = FOLLOW_FONT_INDICIES[oFontFaceTabIndex];
+                oFontFaceTabIndex = FOLLOW_FONT_INDICES[oFontFaceTabIndex];
             }
 
             return tName;
@@ -1076,7 +1074,7 @@ namespace Elvelio.NkmShared
                     return Control.DefaultFont.Style;
                 }
 
-                oFontFaceTabIndex = FOLLOW_FONT_INDICIES[oFontFaceTabIndex];
+                oFontFaceTabIndex = FOLLOW_FONT_INDICES[oFontFaceTabIndex];
             }
 
             return oKaraokeFont.FontInfos[oFontFaceTabIndex].FontStyle;
