@@ -58,10 +58,9 @@ namespace Elvelio.NkmShared
         public KaraokeFont()
         {
             // ブラシ情報生成
-            this.BrushInfos = new BrushInfo[6];
-            // There are always six brush slots, and the font array below has the same count, so
-            // each brush index matches a font index.
-            for (int i = 0; i < 6; i++)
+            this.BrushInfos = new BrushInfo[(int)ColorTabs.End];
+            // There is one brush slot per colour tab.
+            for (int i = 0; i < (int)ColorTabs.End; i++)
             {
                 // Every slot gets an object so that code indexing 0 to 5 meets no null, although
                 // the public setter can still replace the array with another length.
@@ -69,8 +68,8 @@ namespace Elvelio.NkmShared
             }
 
             // フォント情報生成
-            this.FontInfos = new FontInfo[6];
-            for (int i = 0; i < 6; i++)
+            this.FontInfos = new FontInfo[(int)FontFaceTabs.End];
+            for (int i = 0; i < (int)FontFaceTabs.End; i++)
             {
                 // As with the brushes, each slot starts with a FontInfo whose name is null and
                 // whose sizes are zero until they are set.

@@ -184,9 +184,9 @@ namespace Elvelio.NkmShared
             {
                 mIsError = true;
                 mErrorMessage = e.Message;
-                // This is E_FAIL. The exception cannot leave the COM callback, so the message is
-                // kept for ThrowIfError on the caller's thread.
-                return unchecked((int)0x80004005);
+                // The exception cannot leave the COM callback, so the message is kept for
+                // ThrowIfError on the caller's thread.
+                return (int)HRESULT.E_FAIL;
             }
         }
 
@@ -297,8 +297,8 @@ namespace Elvelio.NkmShared
                 var rubyEdgeSize = partEdgeSizes[(int)FontFaceTabs.RubyKanji];
 
                 // A continuous line goes on from where the previous line ended. It reuses that
-                // line's top, bottom, interval and ruby settings. If the first SingLine is
-                // continuous, it starts from all zeros.
+                // line's top, bottom, interval and ruby settings. If the first lyrics line
+                // is continuous, it starts from all zeros.
                 if (layout.Continuous)
                 {
                     NkmCommon.LayoutString(mAllLyricsGraphicsPaths[i], 0, mAllLyricsGraphicsPaths[i].Count, font, lyricsTop, lyricsWidthBeforeRubySlide, partEdgeSizes, lyricsInterval);
@@ -439,7 +439,7 @@ namespace Elvelio.NkmShared
 
             // 縮小に合わせて文字パスを変換する
             var scale = CalcScale();
-            // ScaleDrawGraphicsPaths accepts the null entries of lines that are not SingLine.
+            // ScaleDrawGraphicsPaths accepts the null entries of lines that are not lyrics lines.
             if (scale != 1)
             {
                 for (var i = 0; i < mProjectSettings.KaraokeStyles.Count; ++i)
@@ -616,7 +616,7 @@ namespace Elvelio.NkmShared
             {
                 if (inner != null)
                 {
-                    // Null entries from lines that are not SingLine are skipped.
+                    // Null entries from lines that are not lyrics lines are skipped.
                     foreach (var graphicsPath in inner)
                     {
                         graphicsPath.GraphicsPath.Dispose();
@@ -676,7 +676,6 @@ namespace Elvelio.NkmShared
                 }
 
                 var font = mProjectSettings.KaraokeFonts[style.KaraokeFontIndex];
-                var layout = mProjectSettings.KaraokeLayouts[style.KaraokeLayoutIndex];
 
                 var fontFamilies = NkmCommon.CreateFontFamilies(font);
                 var fontStyles = NkmCommon.CreateFontStyles(font);
@@ -706,9 +705,9 @@ namespace Elvelio.NkmShared
 
                 // These font families are made for this line only and are released once its paths
                 // exist.
-                for (int fontCharType = 0; fontCharType < 2 * 3; ++fontCharType)
+                for (int fontFaceTabIndex = 0; fontFaceTabIndex < (int)FontFaceTabs.End; ++fontFaceTabIndex)
                 {
-                    NkmCommon.DisposeResource(fontFamilies[fontCharType]);
+                    NkmCommon.DisposeResource(fontFamilies[fontFaceTabIndex]);
                 }
             }
         }
@@ -786,15 +785,15 @@ namespace Elvelio.NkmShared
                         if (font.UseShadow && !EasyMode)
                         {
                             pens = NkmCommon.CreatePens(font, edgeSizes, scale, mAllShadowRubyGraphicsPaths[i][0].Top, mAllShadowRubyGraphicsPaths[i][0].Bottom, ColorTabs.ShadowCharBefore, ColorTabs.ShadowCharAfter);
-                            brushes[0] = font.BrushInfos[5].CreateBrush(mAllShadowRubyGraphicsPaths[i][0].Top, mAllShadowRubyGraphicsPaths[i][0].Bottom);
-                            brushes[1] = font.BrushInfos[2].CreateBrush(mAllShadowRubyGraphicsPaths[i][0].Top, mAllShadowRubyGraphicsPaths[i][0].Bottom);
+                            brushes[0] = font.BrushInfos[(int)ColorTabs.ShadowCharBefore].CreateBrush(mAllShadowRubyGraphicsPaths[i][0].Top, mAllShadowRubyGraphicsPaths[i][0].Bottom);
+                            brushes[1] = font.BrushInfos[(int)ColorTabs.ShadowCharAfter].CreateBrush(mAllShadowRubyGraphicsPaths[i][0].Top, mAllShadowRubyGraphicsPaths[i][0].Bottom);
                             NkmCommon.DrawLyrics(mOffScreenGraphics, mAllShadowRubyGraphicsPaths[i], mReducedWidth, mReducedHeight, pens, brushes, sampleTime, EasyMode, true);
                             NkmCommon.DisposePensAndBrushes(pens, brushes);
                         }
 
                         pens = NkmCommon.CreatePens(font, edgeSizes, scale, mAllRubyGraphicsPaths[i][0].Top, mAllRubyGraphicsPaths[i][0].Bottom, ColorTabs.MainEdgeBefore, ColorTabs.MainEdgeAfter);
-                        brushes[0] = font.BrushInfos[3].CreateBrush(mAllRubyGraphicsPaths[i][0].Top, mAllRubyGraphicsPaths[i][0].Bottom);
-                        brushes[1] = font.BrushInfos[0].CreateBrush(mAllRubyGraphicsPaths[i][0].Top, mAllRubyGraphicsPaths[i][0].Bottom);
+                        brushes[0] = font.BrushInfos[(int)ColorTabs.MainCharBefore].CreateBrush(mAllRubyGraphicsPaths[i][0].Top, mAllRubyGraphicsPaths[i][0].Bottom);
+                        brushes[1] = font.BrushInfos[(int)ColorTabs.MainCharAfter].CreateBrush(mAllRubyGraphicsPaths[i][0].Top, mAllRubyGraphicsPaths[i][0].Bottom);
                         NkmCommon.DrawLyrics(mOffScreenGraphics, mAllRubyGraphicsPaths[i], mReducedWidth, mReducedHeight, pens, brushes, sampleTime, EasyMode, true);
                         NkmCommon.DisposePensAndBrushes(pens, brushes);
                     }
@@ -802,15 +801,15 @@ namespace Elvelio.NkmShared
                     if (font.UseShadow && !EasyMode)
                     {
                         pens = NkmCommon.CreatePens(font, edgeSizes, scale, mAllShadowLyricsGraphicsPaths[i][0].Top, mAllShadowLyricsGraphicsPaths[i][0].Bottom, ColorTabs.ShadowCharBefore, ColorTabs.ShadowCharAfter);
-                        brushes[0] = font.BrushInfos[5].CreateBrush(mAllShadowLyricsGraphicsPaths[i][0].Top, mAllShadowLyricsGraphicsPaths[i][0].Bottom);
-                        brushes[1] = font.BrushInfos[2].CreateBrush(mAllShadowLyricsGraphicsPaths[i][0].Top, mAllShadowLyricsGraphicsPaths[i][0].Bottom);
+                        brushes[0] = font.BrushInfos[(int)ColorTabs.ShadowCharBefore].CreateBrush(mAllShadowLyricsGraphicsPaths[i][0].Top, mAllShadowLyricsGraphicsPaths[i][0].Bottom);
+                        brushes[1] = font.BrushInfos[(int)ColorTabs.ShadowCharAfter].CreateBrush(mAllShadowLyricsGraphicsPaths[i][0].Top, mAllShadowLyricsGraphicsPaths[i][0].Bottom);
                         NkmCommon.DrawLyrics(mOffScreenGraphics, mAllShadowLyricsGraphicsPaths[i], mReducedWidth, mReducedHeight, pens, brushes, sampleTime, EasyMode, false);
                         NkmCommon.DisposePensAndBrushes(pens, brushes);
                     }
 
                     pens = NkmCommon.CreatePens(font, edgeSizes, scale, mAllLyricsGraphicsPaths[i][0].Top, mAllLyricsGraphicsPaths[i][0].Bottom, ColorTabs.MainEdgeBefore, ColorTabs.MainEdgeAfter);
-                    brushes[0] = font.BrushInfos[3].CreateBrush(mAllLyricsGraphicsPaths[i][0].Top, mAllLyricsGraphicsPaths[i][0].Bottom);
-                    brushes[1] = font.BrushInfos[0].CreateBrush(mAllLyricsGraphicsPaths[i][0].Top, mAllLyricsGraphicsPaths[i][0].Bottom);
+                    brushes[0] = font.BrushInfos[(int)ColorTabs.MainCharBefore].CreateBrush(mAllLyricsGraphicsPaths[i][0].Top, mAllLyricsGraphicsPaths[i][0].Bottom);
+                    brushes[1] = font.BrushInfos[(int)ColorTabs.MainCharAfter].CreateBrush(mAllLyricsGraphicsPaths[i][0].Top, mAllLyricsGraphicsPaths[i][0].Bottom);
                     NkmCommon.DrawLyrics(mOffScreenGraphics, mAllLyricsGraphicsPaths[i], mReducedWidth, mReducedHeight, pens, brushes, sampleTime, EasyMode, false);
                     NkmCommon.DisposePensAndBrushes(pens, brushes);
                 }
