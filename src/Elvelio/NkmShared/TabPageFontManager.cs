@@ -388,10 +388,8 @@ namespace Elvelio.NkmShared
         /// </summary>
         public override void CreateComponents()
         {
-            // The number in this message matches the minimum of 10 settings enforced in
-            // ButtonRemoveKaraokeFont_Click.
             this.MainForm.LabelFont.Text = string.Concat(
-                10.ToString(),
+                ProjectSettings.NUM_DEFAULT_KARAOKE_FONTS.ToString(),
                 " 個の設定を作成できますが、1 種類しかフォントを使わないのであれば、1 個だけ設定すれば事足ります。");
             // All lists start empty. UpdateComponents fills them, one entry per KaraokeFonts
             // entry.
@@ -446,7 +444,7 @@ namespace Elvelio.NkmShared
         /// <param name="oKaraokeFontIndex">字幕フォント設定のインデックス</param>
         public void SetColorComponentsVisibility(int oKaraokeFontIndex)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < (int)ColorTabs.End; i++)
             {
                 // The RGB controls and the Web code controls sit at the same x of 200. Exactly one
                 // set is shown for Rgb or WebCode, and any other ColorSpecifyType hides both.
@@ -496,7 +494,7 @@ namespace Elvelio.NkmShared
                     FontFamily[] tFontFamilies = tInstalledFontCollection.Families;
                     for (int i = tCurrentCount; i < this.MainForm.mCurrentProjectSettings.KaraokeFonts.Count; i++)
                     {
-                        for (int j = 0; j < 6; j++)
+                        for (int j = 0; j < (int)FontFaceTabs.End; j++)
                         {
                             // Entry 0 is always the "follow" entry, and
                             // ComboBoxFont_SelectedIndexChanged stores null for index 0. Real font
@@ -596,8 +594,7 @@ namespace Elvelio.NkmShared
             // The new marker is found again by value after sorting, so it stays selected. If it
             // landed on an existing position, the two merged in SortGradient and that entry is
             // selected.
-            int tSelectedPos = tBrushInfo.GradientPositions.IndexOf(tPos);
-            this.mMultiMarkerGradients[tIndex][tColorIndex].SelectedIndex = tSelectedPos;
+            this.mMultiMarkerGradients[tIndex][tColorIndex].SelectedIndex = tBrushInfo.GradientPositions.IndexOf(tPos);
             this.SetDirty(true);
             this.UpdateGradientSample(tIndex, tColorIndex);
             this.UpdateColorSample(tIndex);
@@ -711,13 +708,13 @@ namespace Elvelio.NkmShared
         /// <param name="oEvent">イベントのパラメーター</param>
         private void ButtonRemoveKaraokeFont_Click(object oSender, EventArgs oEvent)
         {
-            // Removal is refused while there are 10 or fewer settings, so the count never falls
-            // below 10 this way.
-            if (this.MainForm.mCurrentProjectSettings.KaraokeFonts.Count <= 10)
+            // Removal is refused while there are NUM_DEFAULT_KARAOKE_FONTS or fewer settings, so
+            // the count never falls below that this way.
+            if (this.MainForm.mCurrentProjectSettings.KaraokeFonts.Count <= ProjectSettings.NUM_DEFAULT_KARAOKE_FONTS)
             {
                 this.MainForm.mLogWriter.ShowLogMessage(
                     TraceEventType.Error,
-                    "字幕フォント設定を " + 10.ToString() + " 個以下に減らすことはできません。");
+                    "字幕フォント設定を " + ProjectSettings.NUM_DEFAULT_KARAOKE_FONTS.ToString() + " 個以下に減らすことはできません。");
                 return;
             }
             Button sButton = (Button)oSender;
@@ -767,7 +764,7 @@ namespace Elvelio.NkmShared
                 int tIndex = this.FindSubPage(sButton);
                 // The AppVer value is written into the live settings object, not only into the
                 // file, and that is done without marking the settings dirty.
-                this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].AppVer = "Ver 7.21";
+                this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].AppVer = NkmCommon.APP_VER;
                 NkmCommon.Serialize(
                     this.MainForm.SaveKaraokeFontDialog.FileName,
                     this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex]);
@@ -830,18 +827,18 @@ namespace Elvelio.NkmShared
         {
             ComboBox sComboBox = (ComboBox)oSender;
             int tIndex = this.FindSubPage(sComboBox);
-            int tFontAllocation = this.FindFontFacePage(sComboBox, tIndex);
+            int tFontIndex = this.FindFontFacePage(sComboBox, tIndex);
             // Index 0 is the "follow" entry and is stored as null. UpdateCheckBoxBoldEnabled then
             // disables the bold box.
             string tFontName = sComboBox.SelectedIndex == 0 ? null : sComboBox.Text;
-            if (this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontAllocation].FontName == tFontName)
+            if (this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex].FontName == tFontName)
             {
                 return;
             }
-            this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontAllocation].FontName = tFontName;
+            this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex].FontName = tFontName;
             this.SetDirty(true);
             // Bold is only enabled once a real font name is chosen.
-            this.UpdateCheckBoxBoldEnabled(tIndex, tFontAllocation);
+            this.UpdateCheckBoxBoldEnabled(tIndex, tFontIndex);
             this.UpdateColorSample(tIndex);
         }
 
@@ -909,7 +906,7 @@ namespace Elvelio.NkmShared
             // There are six colour tabs per setting, and each tab's position is used as the
             // BrushInfos index. The COLOR_TAB_CAPTIONS order therefore has to match the ColorTabs
             // enum that UpdateColorSample uses.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < (int)ColorTabs.End; i++)
             {
                 this.mColorPages[oKaraokeFontIndex].Add(null);
                 this.mColorPages[oKaraokeFontIndex][i] = new TabPage();
@@ -922,8 +919,6 @@ namespace Elvelio.NkmShared
                 this.mRadioButtonUniColors[oKaraokeFontIndex][i].Location = new Point(
                     TabPageFontManager.COLOR_SAMPLE_MARGIN,
                     TabPageFontManager.COLOR_SAMPLE_MARGIN);
-                this.mRadioButtonUniColors[oKaraokeFontIndex][i].Size = new Size(88, 20);
-                this.mRadioButtonUniColors[oKaraokeFontIndex][i].Size = new Size(88, 20);
                 this.mRadioButtonUniColors[oKaraokeFontIndex][i].Size = new Size(88, 20);
                 this.mRadioButtonUniColors[oKaraokeFontIndex][i].TabStop = true;
                 this.mRadioButtonUniColors[oKaraokeFontIndex][i].Text = "単色";
@@ -1140,7 +1135,7 @@ namespace Elvelio.NkmShared
             this.mTextBoxCharSizes[oKaraokeFontIndex] = new List<TextBox>();
             this.mTextBoxEdgeSizes.Add(null);
             this.mTextBoxEdgeSizes[oKaraokeFontIndex] = new List<TextBox>();
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < (int)FontFaceTabs.End; i++)
             {
                 this.mFontFacePages[oKaraokeFontIndex].Add(null);
                 this.mFontFacePages[oKaraokeFontIndex][i] = new TabPage();
@@ -1665,19 +1660,19 @@ namespace Elvelio.NkmShared
         /// <summary>
         /// 色のテキストボックスから色情報を取得します。
         /// </summary>
-        /// <param name="TextBoxR">赤成分のテキストボックス</param>
-        /// <param name="TextBoxG">緑成分のテキストボックス</param>
-        /// <param name="TextBoxB">青成分のテキストボックス</param>
-        private Color TextBoxesToColor(TextBox TextBoxR, TextBox TextBoxG, TextBox TextBoxB)
+        /// <param name="oTextBoxR">赤成分のテキストボックス</param>
+        /// <param name="oTextBoxG">緑成分のテキストボックス</param>
+        /// <param name="oTextBoxB">青成分のテキストボックス</param>
+        private Color TextBoxesToColor(TextBox oTextBoxR, TextBox oTextBoxG, TextBox oTextBoxB)
         {
             byte tR;
             // TryParse leaves 0 on failure, so an empty box, text or any value outside 0–255 (for
             // example "256") gives 0 for that component.
-            byte.TryParse(TextBoxR.Text, out tR);
+            byte.TryParse(oTextBoxR.Text, out tR);
             byte tG;
-            byte.TryParse(TextBoxG.Text, out tG);
+            byte.TryParse(oTextBoxG.Text, out tG);
             byte tB;
-            byte.TryParse(TextBoxB.Text, out tB);
+            byte.TryParse(oTextBoxB.Text, out tB);
             return Color.FromArgb(tR, tG, tB);
         }
 
@@ -1793,8 +1788,7 @@ namespace Elvelio.NkmShared
             this.UpdateColorSample(tIndex);
             // The moved marker is selected again by its new position after sorting. If it landed
             // on another marker, the two merged and that entry is selected.
-            int tSelectedPos = tBrushInfo.GradientPositions.IndexOf(tPos);
-            tMultiMarker.SelectedIndex = tSelectedPos;
+            tMultiMarker.SelectedIndex = tBrushInfo.GradientPositions.IndexOf(tPos);
         }
 
         /// <summary>
@@ -1955,12 +1949,12 @@ namespace Elvelio.NkmShared
         /// <summary>
         /// Web コード入力用のテキストボックスの内容を色に変換します。変換できない場合は黒を返します。
         /// </summary>
-        /// <param name="TextBoxWeb">色を表す Web コードを入力したテキストボックス</param>
-        private Color TextBoxWebToColor(TextBox TextBoxWeb)
+        /// <param name="oTextBoxWeb">色を表す Web コードを入力したテキストボックス</param>
+        private Color TextBoxWebToColor(TextBox oTextBoxWeb)
         {
             try
             {
-                if (string.IsNullOrEmpty(TextBoxWeb.Text))
+                if (string.IsNullOrEmpty(oTextBoxWeb.Text))
                 {
                     throw new Exception();
                 }
@@ -1968,7 +1962,7 @@ namespace Elvelio.NkmShared
                 // (non-hex characters, a leading '#', more than eight digits) also becomes black.
                 // The parsed value is ORed with a full alpha byte so the colour is always opaque.
                 // Example: "FF8000" becomes 0xFFFF8000, which is R 255, G 128, B 0.
-                return Color.FromArgb(unchecked((int)0xff000000) | int.Parse(TextBoxWeb.Text, NumberStyles.HexNumber));
+                return Color.FromArgb(unchecked((int)0xff000000) | int.Parse(oTextBoxWeb.Text, NumberStyles.HexNumber));
             }
             catch (Exception)
             {
@@ -1992,35 +1986,35 @@ namespace Elvelio.NkmShared
         /// <summary>
         /// 色のサンプルを現在の設定に基づいて更新します。
         /// </summary>
-        /// <param name="oFontPage">字幕フォント設定のインデックス</param>
-        private void UpdateColorSample(int oFontPage)
+        /// <param name="oKaraokeFontIndex">字幕フォント設定のインデックス</param>
+        private void UpdateColorSample(int oKaraokeFontIndex)
         {
             try
             {
                 // This draws into the 96×96 bitmap made in CreateSubPageComponents. Any failure,
                 // such as a missing face or path, is logged and the old image stays.
-                using (Graphics tGraphics = Graphics.FromImage(this.mPanelColorSamples[oFontPage].BackgroundImage))
+                using (Graphics tGraphics = Graphics.FromImage(this.mPanelColorSamples[oKaraokeFontIndex].BackgroundImage))
                 {
                     tGraphics.SmoothingMode = SmoothingMode.HighQuality;
                     tGraphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
-                    tGraphics.FillRectangle(Brushes.Gray, 0, 0, this.mPanelColorSamples[oFontPage].Width, this.mPanelColorSamples[oFontPage].Height);
-                    KaraokeFont tKaraokeFont = this.MainForm.mCurrentProjectSettings.KaraokeFonts[oFontPage];
+                    tGraphics.FillRectangle(Brushes.Gray, 0, 0, this.mPanelColorSamples[oKaraokeFontIndex].Width, this.mPanelColorSamples[oKaraokeFontIndex].Height);
+                    KaraokeFont tKaraokeFont = this.MainForm.mCurrentProjectSettings.KaraokeFonts[oKaraokeFontIndex];
                     FontFamily[] tFontFamilies = NkmCommon.CreateFontFamilies(tKaraokeFont);
                     FontStyle[] tFontStyles = NkmCommon.CreateFontStyles(tKaraokeFont);
-                    int[] tCharSizes = new int[6];
-                    for (int i = 0; i < 6; i++)
+                    int[] tCharSizes = new int[(int)FontFaceTabs.End];
+                    for (int i = 0; i < (int)FontFaceTabs.End; i++)
                     {
                         // The sample always uses a fixed size of 96 - 32 = 64 px for all six
                         // faces, whatever sizes are set. This leaves COLOR_SAMPLE_MARGIN (16) on
                         // each side of the 96 px panel. Only edge widths and faces come from the
                         // settings.
-                        tCharSizes[i] = this.mPanelColorSamples[oFontPage].Height - 32;
+                        tCharSizes[i] = this.mPanelColorSamples[oKaraokeFontIndex].Height - 2 * TabPageFontManager.COLOR_SAMPLE_MARGIN;
                     }
                     int[] tEdgeSizes = NkmCommon.CreateFontEdgeSizes(tKaraokeFont);
-                    int tFontFaceIndexByTab = this.mTabControlFontFaces[oFontPage].SelectedIndex;
+                    int tFontFaceIndexByTab = this.mTabControlFontFaces[oKaraokeFontIndex].SelectedIndex;
                     // Tabs 0–2 are the lyric faces and tabs 3–5 are the ruby faces, following the
                     // FONT_FACE_TAB_CAPTIONS order.
-                    bool tIsRuby = tFontFaceIndexByTab >= 3;
+                    bool tIsRuby = tFontFaceIndexByTab >= (int)FontFaceTabs.RubyKanji;
 
                     // The tab index is cast straight to FontFaceTabs, so that enum's order must
                     // match the order of FONT_FACE_TAB_CAPTIONS.
@@ -2069,17 +2063,17 @@ namespace Elvelio.NkmShared
                         TabPageFontManager.COLOR_SAMPLE_MARGIN, tEdgeSizes, 0);
                     int tEdgeSize = tEdgeSizes[tFontFaceIndexByTab];
                     // The position is moved out by half the edge width so that the outline stays
-                    // inside the margin. Example: an edge of 6 gives a half of 3, so tLeft = 16 -
+                    // inside the margin. Example: an edge of 6 gives a half of 3, so tTop = 16 -
                     // 3 = 13 and tBottom = 96 - 16 + 3 = 83.
                     int tEdgeHalf = tEdgeSize / 2;
-                    int tLeft = TabPageFontManager.COLOR_SAMPLE_MARGIN - tEdgeHalf;
-                    int tBottom = this.mPanelColorSamples[oFontPage].Height - TabPageFontManager.COLOR_SAMPLE_MARGIN + tEdgeHalf;
+                    int tTop = TabPageFontManager.COLOR_SAMPLE_MARGIN - tEdgeHalf;
+                    int tBottom = this.mPanelColorSamples[oKaraokeFontIndex].Height - TabPageFontManager.COLOR_SAMPLE_MARGIN + tEdgeHalf;
                     // The shadow uses the same origin shifted by ShadowSlide, so its brushes line
                     // up with the shifted shadow paths.
-                    int tLeftForShadow = tLeft + tKaraokeFont.ShadowSlide.X;
+                    int tTopForShadow = tTop + tKaraokeFont.ShadowSlide.X;
                     int tBottomForShadow = tBottom + tKaraokeFont.ShadowSlide.Y;
-                    // Only the first path gets wipe times. The time value 1 passed to CreatePens
-                    // and DrawLyrics below lies between this BeginTime of 0 and EndTime of 2.
+                    // Only the first path gets wipe times. The sample time 1 passed to DrawLyrics
+                    // below lies between this BeginTime of 0 and EndTime of 2.
                     tGraphicsPaths[0].BeginTime = 0;
                     tGraphicsPaths[0].EndTime = 2;
                     // The same two slots are used for the shadow brushes and then the main
@@ -2088,23 +2082,23 @@ namespace Elvelio.NkmShared
                     List<DrawGraphicsPath> tShadowPaths = null;
                     // The shadow is drawn before the main text so that the main text covers it
                     // where they overlap.
-                    if (this.MainForm.mCurrentProjectSettings.KaraokeFonts[oFontPage].UseShadow)
+                    if (this.MainForm.mCurrentProjectSettings.KaraokeFonts[oKaraokeFontIndex].UseShadow)
                     {
-                        Pen[] tPens = NkmCommon.CreatePens(tKaraokeFont, tEdgeSizes, 1,
-                            tLeftForShadow, tBottomForShadow, ColorTabs.ShadowCharBefore, ColorTabs.ShadowCharAfter);
-                        tBrushes[0] = tKaraokeFont.BrushInfos[(int)ColorTabs.ShadowCharBefore].CreateBrush(tLeftForShadow, tBottomForShadow);
-                        tBrushes[1] = tKaraokeFont.BrushInfos[(int)ColorTabs.ShadowCharAfter].CreateBrush(tLeftForShadow, tBottomForShadow);
+                        Pen[] tShadowPens = NkmCommon.CreatePens(tKaraokeFont, tEdgeSizes, 1,
+                            tTopForShadow, tBottomForShadow, ColorTabs.ShadowCharBefore, ColorTabs.ShadowCharAfter);
+                        tBrushes[0] = tKaraokeFont.BrushInfos[(int)ColorTabs.ShadowCharBefore].CreateBrush(tTopForShadow, tBottomForShadow);
+                        tBrushes[1] = tKaraokeFont.BrushInfos[(int)ColorTabs.ShadowCharAfter].CreateBrush(tTopForShadow, tBottomForShadow);
                         tShadowPaths = NkmCommon.CreateShadowGraphicsPath(tGraphicsPaths, tKaraokeFont.ShadowSlide);
-                        NkmCommon.DrawLyrics(tGraphics, tShadowPaths, this.mPanelColorSamples[oFontPage].Width, this.mPanelColorSamples[oFontPage].Height,
-                            tPens, tBrushes, 1, false, tIsRuby);
-                        NkmCommon.DisposePensAndBrushes(tPens, tBrushes);
+                        NkmCommon.DrawLyrics(tGraphics, tShadowPaths, this.mPanelColorSamples[oKaraokeFontIndex].Width, this.mPanelColorSamples[oKaraokeFontIndex].Height,
+                            tShadowPens, tBrushes, 1, false, tIsRuby);
+                        NkmCommon.DisposePensAndBrushes(tShadowPens, tBrushes);
                     }
-                    Pen[] tPens2 = NkmCommon.CreatePens(tKaraokeFont, tEdgeSizes, 1, tLeft, tBottom, ColorTabs.MainEdgeBefore, ColorTabs.MainEdgeAfter);
-                    tBrushes[0] = tKaraokeFont.BrushInfos[(int)ColorTabs.MainCharBefore].CreateBrush(tLeft, tBottom);
-                    tBrushes[1] = tKaraokeFont.BrushInfos[(int)ColorTabs.MainCharAfter].CreateBrush(tLeft, tBottom);
-                    NkmCommon.DrawLyrics(tGraphics, tGraphicsPaths, this.mPanelColorSamples[oFontPage].Width, this.mPanelColorSamples[oFontPage].Height,
-                        tPens2, tBrushes, 1, false, tIsRuby);
-                    NkmCommon.DisposePensAndBrushes(tPens2, tBrushes);
+                    Pen[] tMainPens = NkmCommon.CreatePens(tKaraokeFont, tEdgeSizes, 1, tTop, tBottom, ColorTabs.MainEdgeBefore, ColorTabs.MainEdgeAfter);
+                    tBrushes[0] = tKaraokeFont.BrushInfos[(int)ColorTabs.MainCharBefore].CreateBrush(tTop, tBottom);
+                    tBrushes[1] = tKaraokeFont.BrushInfos[(int)ColorTabs.MainCharAfter].CreateBrush(tTop, tBottom);
+                    NkmCommon.DrawLyrics(tGraphics, tGraphicsPaths, this.mPanelColorSamples[oKaraokeFontIndex].Width, this.mPanelColorSamples[oKaraokeFontIndex].Height,
+                        tMainPens, tBrushes, 1, false, tIsRuby);
+                    NkmCommon.DisposePensAndBrushes(tMainPens, tBrushes);
                     foreach (DrawGraphicsPath tGraphicsPath in tGraphicsPaths)
                     {
                         NkmCommon.DisposeResource(tGraphicsPath.GraphicsPath);
@@ -2125,7 +2119,7 @@ namespace Elvelio.NkmShared
                 }
                 // The bitmap was changed in place and BackgroundImage was not assigned again, so
                 // the panel must be invalidated or it keeps showing the old image.
-                this.mPanelColorSamples[oFontPage].Invalidate();
+                this.mPanelColorSamples[oKaraokeFontIndex].Invalidate();
             }
             catch (Exception tException)
             {
@@ -2226,13 +2220,13 @@ namespace Elvelio.NkmShared
             Bitmap tBitmap = new Bitmap(tPanel.Width, tPanel.Height, PixelFormat.Format24bppRgb);
             using (Graphics tGraphics = Graphics.FromImage(tBitmap))
             {
-                BrushInfo tBrushInfoNew = this.MainForm.mCurrentProjectSettings.KaraokeFonts[oKaraokeFontIndex].BrushInfos[oColorIndex];
+                BrushInfo tBrushInfo = this.MainForm.mCurrentProjectSettings.KaraokeFonts[oKaraokeFontIndex].BrushInfos[oColorIndex];
                 // Mille-feuille uses the tile brush. Every other type, Solid included, is drawn as
                 // a gradient, so this panel always shows the gradient stops, even when the solid
                 // colour is the one in use. Both brushes span from 0 to the panel height.
-                using (Brush tBrush = (tBrushInfoNew.Type == BrushType.MilleFeuille)
-                    ? tBrushInfoNew.CreateTileBrush(0, tPanel.Height)
-                    : tBrushInfoNew.CreateGradientBrush(0, tPanel.Height))
+                using (Brush tBrush = (tBrushInfo.Type == BrushType.MilleFeuille)
+                    ? tBrushInfo.CreateTileBrush(0, tPanel.Height)
+                    : tBrushInfo.CreateGradientBrush(0, tPanel.Height))
                 {
                     tGraphics.FillRectangle(tBrush, 0, 0, tPanel.Width, tPanel.Height);
                 }
@@ -2273,12 +2267,12 @@ namespace Elvelio.NkmShared
             // The property is found by name, so oPropertyName must match a public int property of
             // the FontInfos element ("CharSize" or "EdgeSize"). A renamed property gives null here
             // and fails at run time, not at compile time.
-            PropertyInfo tStudiedPropertyInfo = this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex].GetType().GetProperty(oPropertyName);
-            if ((int)tStudiedPropertyInfo.GetValue(this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex]) == tValue)
+            PropertyInfo tPropertyInfo = this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex].GetType().GetProperty(oPropertyName);
+            if ((int)tPropertyInfo.GetValue(this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex]) == tValue)
             {
                 return false;
             }
-            tStudiedPropertyInfo.SetValue(this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex], tValue);
+            tPropertyInfo.SetValue(this.MainForm.mCurrentProjectSettings.KaraokeFonts[tIndex].FontInfos[tFontIndex], tValue);
             this.SetDirty(true);
             this.UpdateColorSample(tIndex);
             return true;
@@ -2304,7 +2298,7 @@ namespace Elvelio.NkmShared
             this.mTextBoxShadowSlideYs[oIndex].Text = tKaraokeFont.ShadowSlide.Y.ToString();
 
             // 配色のコンポーネントを更新する
-            for (int j = 0; j < 6; j++)
+            for (int j = 0; j < (int)ColorTabs.End; j++)
             {
                 BrushInfo tBrushInfo = this.MainForm.mCurrentProjectSettings.KaraokeFonts[oIndex].BrushInfos[j];
                 // Setting a radio button fires RadioButtonBrushType_CheckedChanged. It returns
@@ -2331,7 +2325,7 @@ namespace Elvelio.NkmShared
             }
 
             // Set fonts.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < (int)FontFaceTabs.End; i++)
             {
                 // A stored FontName of null, or a name that is not in the list (for example a font
                 // that is not installed), is not found and selects entry 0, the "follow" entry.
