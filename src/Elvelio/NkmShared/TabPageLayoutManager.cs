@@ -36,10 +36,8 @@ namespace Elvelio.NkmShared {
         /// フォーム コンポーネントを作成します。
         /// </summary>
         public override void CreateComponents() {
-            // This 10 is the minimum preset count also enforced in
-            // ButtonRemoveKaraokeLayout_Click; change both together.
             MainForm.LabelLayout.Text =
-                10.ToString() +
+                ProjectSettings.NUM_DEFAULT_KARAOKE_LAYOUTS.ToString() +
                 " 個の設定を作成できますが、1 種類しか位置を指定しないのであれば" +
                 "（常に同じ位置に字幕を表示するのであれば）、1 個だけ設定すれば事足ります。";
             // Only empty lists are created here. The pages themselves are built in
@@ -94,8 +92,8 @@ namespace Elvelio.NkmShared {
         /// 「字幕位置追加」ボタンがクリックされた時の処理を行います。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void ButtonAddKaraokeLayout_Click(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void ButtonAddKaraokeLayout_Click(object oSender, EventArgs oEvent) {
             // The cast succeeds only because this handler is attached to Buttons alone.
             var aSrcButton = (Button)oSender;
             var aPageIndex = FindSubPage(aSrcButton);
@@ -130,8 +128,8 @@ namespace Elvelio.NkmShared {
         /// 「開く」ボタンがクリックされた時の処理を行います。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void ButtonOpen_Click(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void ButtonOpen_Click(object oSender, EventArgs oEvent) {
             try {
                 if (MainForm.OpenKaraokeLayoutDialog.ShowDialog() != DialogResult.OK) {
                     return;
@@ -159,14 +157,14 @@ namespace Elvelio.NkmShared {
         /// 「字幕位置削除」ボタンがクリックされた時の処理を行います。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void ButtonRemoveKaraokeLayout_Click(object oSender, EventArgs eEvent) {
-            // The preset count never drops below 10, because removal is refused while 10 or fewer
-            // presets exist. This is the same 10 as in the label text built in CreateComponents.
-            if (MainForm.mCurrentProjectSettings.KaraokeLayouts.Count <= 10) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void ButtonRemoveKaraokeLayout_Click(object oSender, EventArgs oEvent) {
+            // The preset count never drops below NUM_DEFAULT_KARAOKE_LAYOUTS, because removal is
+            // refused while that many or fewer presets exist.
+            if (MainForm.mCurrentProjectSettings.KaraokeLayouts.Count <= ProjectSettings.NUM_DEFAULT_KARAOKE_LAYOUTS) {
                 MainForm.mLogWriter.ShowLogMessage(
                     TraceEventType.Warning,
-                    "字幕位置設定を " + 10 + " 個以下に減らすことはできません。");
+                    "字幕位置設定を " + ProjectSettings.NUM_DEFAULT_KARAOKE_LAYOUTS + " 個以下に減らすことはできません。");
                 return;
             }
 
@@ -203,8 +201,8 @@ namespace Elvelio.NkmShared {
         /// 「保存」ボタンがクリックされた時の処理を行います。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void ButtonSave_Click(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void ButtonSave_Click(object oSender, EventArgs oEvent) {
             try {
                 // FileName is cleared so the dialog does not offer the previously used file name.
                 MainForm.SaveKaraokeLayoutDialog.FileName = null;
@@ -217,7 +215,7 @@ namespace Elvelio.NkmShared {
 
                 // The version string is written into the in-memory preset as well as into the
                 // saved file.
-                MainForm.mCurrentProjectSettings.KaraokeLayouts[aPageIndex].AppVer = "Ver 7.21";
+                MainForm.mCurrentProjectSettings.KaraokeLayouts[aPageIndex].AppVer = NkmCommon.APP_VER;
                 NkmCommon.Serialize(
                     MainForm.SaveKaraokeLayoutDialog.FileName,
                     MainForm.mCurrentProjectSettings.KaraokeLayouts[aPageIndex]);
@@ -232,18 +230,18 @@ namespace Elvelio.NkmShared {
         /// 「前行追随」チェック ボックスの CheckedChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void CheckBoxContinuous_CheckedChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void CheckBoxContinuous_CheckedChanged(object oSender, EventArgs oEvent) {
             var aSrcCheckBox = (CheckBox)oSender;
             var aPageIndex = FindSubPage(aSrcCheckBox);
 
             if (MainForm.mCurrentProjectSettings.KaraokeLayouts[aPageIndex].Continuous == aSrcCheckBox.Checked) {
                 return;
             }
-            // Only the tenth preset (index 9) asks for confirmation, and only when the option is
-            // being turned off. The message states that automatic style application depends on it
-            // staying on.
-            if (aPageIndex == 9 && !aSrcCheckBox.Checked && MessageBox.Show(
+            // Only the continuous preset (LAYOUT_INDEX_CONTINUOUS) asks for confirmation, and only
+            // when the option is being turned off. The message states that automatic style
+            // application depends on it staying on.
+            if (aPageIndex == NkmCommon.LAYOUT_INDEX_CONTINUOUS && !aSrcCheckBox.Checked && MessageBox.Show(
                 "この前行追随を OFF にすると、自動スタイル適用が正常に動作しなくなります。OFF にしてよろしいですか？",
                 "警告",
                 MessageBoxButtons.YesNo,
@@ -263,8 +261,8 @@ namespace Elvelio.NkmShared {
         /// 「ルビ配置」コンボ ボックスの SelectedIndexChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void ComboBoxRubyAlignment_SelectedIndexChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void ComboBoxRubyAlignment_SelectedIndexChanged(object oSender, EventArgs oEvent) {
             var aSrcComboBox = (ComboBox)oSender;
             var aPageIndex = FindSubPage(aSrcComboBox);
 
@@ -282,8 +280,8 @@ namespace Elvelio.NkmShared {
         /// 「スマート水平配置」コンボ ボックスの SelectedIndexChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void ComboBoxSmartHorizon_SelectedIndexChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void ComboBoxSmartHorizon_SelectedIndexChanged(object oSender, EventArgs oEvent) {
             var aSrcComboBox = (ComboBox)oSender;
             var aPageIndex = FindSubPage(aSrcComboBox);
 
@@ -586,8 +584,8 @@ namespace Elvelio.NkmShared {
         /// サブページにある何らかのラジオ ボタンの CheckedChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void RadioButtonLayout_CheckedChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void RadioButtonLayout_CheckedChanged(object oSender, EventArgs oEvent) {
             var aSrcRadioButton = (RadioButton)oSender;
             var aPageIndex = FindSubPage(aSrcRadioButton);
 
@@ -632,8 +630,8 @@ namespace Elvelio.NkmShared {
         /// 「水平余白」テキスト ボックスの TextChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void TextBoxHorizontalMargin_TextChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void TextBoxHorizontalMargin_TextChanged(object oSender, EventArgs oEvent) {
             UpdateProjectSettingsFromTextBoxIfNeeded(HORIZONTAL_MARGIN_SPECIFIER, oSender);
         }
 
@@ -641,8 +639,8 @@ namespace Elvelio.NkmShared {
         /// 「字幕位置設定の名称」テキスト ボックスの TextChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void TextBoxLayoutSettingsName_TextChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void TextBoxLayoutSettingsName_TextChanged(object oSender, EventArgs oEvent) {
             var aSrcTextBox = (TextBox)oSender;
             var aPageIndex = FindSubPage(aSrcTextBox);
 
@@ -662,8 +660,8 @@ namespace Elvelio.NkmShared {
         /// 「歌詞間隔」テキスト ボックスの TextChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void TextBoxLyricsInterval_TextChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void TextBoxLyricsInterval_TextChanged(object oSender, EventArgs oEvent) {
             UpdateProjectSettingsFromTextBoxIfNeeded(LYRICS_INTERVAL_SPECIFIER, oSender);
         }
 
@@ -671,8 +669,8 @@ namespace Elvelio.NkmShared {
         /// 「ルビ行間隔」テキスト ボックスの TextChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void TextBoxRubyInterval_TextChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void TextBoxRubyInterval_TextChanged(object oSender, EventArgs oEvent) {
             UpdateProjectSettingsFromTextBoxIfNeeded(RUBY_INTERVAL_SPECIFIER, oSender);
         }
 
@@ -680,8 +678,8 @@ namespace Elvelio.NkmShared {
         /// 「歌詞とルビの間隔」テキスト ボックスの TextChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void TextBoxRubyMargin_TextChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void TextBoxRubyMargin_TextChanged(object oSender, EventArgs oEvent) {
             UpdateProjectSettingsFromTextBoxIfNeeded(RUBY_MARGIN_SPECIFIER, oSender);
         }
 
@@ -689,8 +687,8 @@ namespace Elvelio.NkmShared {
         /// 「垂直余白」テキスト ボックスの TextChanged イベントを処理します。
         /// </summary>
         /// <param name="oSender">イベント送信元オブジェクト。</param>
-        /// <param name="eEvent">イベント データ。</param>
-        private void TextBoxVerticalMargin_TextChanged(object oSender, EventArgs eEvent) {
+        /// <param name="oEvent">イベント データ。</param>
+        private void TextBoxVerticalMargin_TextChanged(object oSender, EventArgs oEvent) {
             UpdateProjectSettingsFromTextBoxIfNeeded(VERTICAL_MARGIN_SPECIFIER, oSender);
         }
 
@@ -702,13 +700,13 @@ namespace Elvelio.NkmShared {
             // A Continuous preset is placed right after the previous line. Its position buttons,
             // horizontal margin, smart horizontal placement and vertical margin are therefore
             // disabled, while the spacing controls stay enabled.
-            var aVisible = !MainForm.mCurrentProjectSettings.KaraokeLayouts[oKaraokeLayoutIndex].Continuous;
-            foreach (var x in mRadioButtonLayouts[oKaraokeLayoutIndex]) {
-                x.Enabled = aVisible;
+            var aEnabled = !MainForm.mCurrentProjectSettings.KaraokeLayouts[oKaraokeLayoutIndex].Continuous;
+            foreach (var aRadioButton in mRadioButtonLayouts[oKaraokeLayoutIndex]) {
+                aRadioButton.Enabled = aEnabled;
             }
-            mTextBoxHorizontalMargins[oKaraokeLayoutIndex].Enabled = aVisible;
-            mComboBoxSmartHorizons[oKaraokeLayoutIndex].Enabled = aVisible;
-            mTextBoxVerticalMargins[oKaraokeLayoutIndex].Enabled = aVisible;
+            mTextBoxHorizontalMargins[oKaraokeLayoutIndex].Enabled = aEnabled;
+            mComboBoxSmartHorizons[oKaraokeLayoutIndex].Enabled = aEnabled;
+            mTextBoxVerticalMargins[oKaraokeLayoutIndex].Enabled = aEnabled;
         }
 
         /// <summary>
@@ -822,7 +820,7 @@ namespace Elvelio.NkmShared {
             "右下"
         };                                                          // 字幕位置オプションのラベル名
 
-        private const int NUM_LYAOUT_OPTIONS = 9;
+        private const int NUM_LAYOUT_OPTIONS = 9;
         /// <summary>
         /// The grid is 3 by 3, so the square of this value must equal the number of entries in
         /// LAYOUT_OPTION_LABELS.

@@ -23,7 +23,7 @@ namespace Elvelio.NkmShared {
             EndTime,
         }
 
-        // ルビタブの高さ
+        // ルビタブの行の高さ
         private int mRowHeight;
 
         // ルビタブに使用する書式
@@ -254,10 +254,10 @@ namespace Elvelio.NkmShared {
             mLyricsStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
             mLyricsStyle.WrapMode = DataGridViewTriState.NotSet;
             mRubyStyle = new DataGridViewCellStyle();
-            // Dividing by the same 1.5 gives the reading the unscaled default size.
+            // Dividing by the same scale gives the reading the unscaled default size.
             mRubyStyle.Font = new Font(
                 System.Windows.Forms.Control.DefaultFont.FontFamily,
-                System.Windows.Forms.Control.DefaultFont.Size * LYRICS_FONT_SIZE_SCALE / 1.5f);
+                System.Windows.Forms.Control.DefaultFont.Size * LYRICS_FONT_SIZE_SCALE / LYRICS_FONT_SIZE_SCALE);
             mRubyStyle.BackColor = Color.DarkSlateBlue;
             mRubyStyle.ForeColor = Color.White;
             // The selection colour matches the background, so ruby cells never look selected.
@@ -309,12 +309,12 @@ namespace Elvelio.NkmShared {
             MainForm.TextBoxRuby.Text = NkmCommon.RubyPartsToString(wExistRubyInfo.RubyParts);
 
             // 表示開始位置と表示終了位置
-            if (0 < wExistRubyInfo.BeginTime && wExistRubyInfo.BeginTime < 5999990) {
-                // A time is shown only if it is greater than 0 and less than 5999990. Anything
-                // else leaves the box blank.
+            if (0 < wExistRubyInfo.BeginTime && wExistRubyInfo.BeginTime < NkmCommon.TIME_TAG_TIME_MAX) {
+                // A time is shown only if it is greater than 0 and less than TIME_TAG_TIME_MAX.
+                // Anything else leaves the box blank.
                 MainForm.TextBoxRubyBeginTime.Text = NkmCommon.TimeToTimeTag(wExistRubyInfo.BeginTime);
             }
-            if (0 < wExistRubyInfo.EndTime && wExistRubyInfo.EndTime < 5999990) {
+            if (0 < wExistRubyInfo.EndTime && wExistRubyInfo.EndTime < NkmCommon.TIME_TAG_TIME_MAX) {
                 MainForm.TextBoxRubyEndTime.Text = NkmCommon.TimeToTimeTag(wExistRubyInfo.EndTime);
             }
             // Focus and SelectAll let typing replace the shown reading, and Enter applies it.
@@ -489,31 +489,31 @@ namespace Elvelio.NkmShared {
             // The search starts at the old end column, so the current selection is skipped. When a
             // row has nothing left, the search moves two rows down and starts again at column 0.
             while (0 <= oRowIndex && oRowIndex < MainForm.DataGridViewLyrics.Rows.Count) {
-                int wColBegin1 = oColEnd;
-                int wColEnd1;
-                GetNextKanjiByCell(oRowIndex, ref wColBegin1, out wColEnd1);
-                int wColBegin2 = oColEnd;
-                int wColEnd2;
-                GetNextKanjiByExistsRuby(oRowIndex, ref wColBegin2, out wColEnd2);
-                if (wColBegin1 < 0 && wColBegin2 < 0) {
+                int wCellColBegin = oColEnd;
+                int wCellColEnd;
+                GetNextKanjiByCell(oRowIndex, ref wCellColBegin, out wCellColEnd);
+                int wRubyColBegin = oColEnd;
+                int wRubyColEnd;
+                GetNextKanjiByExistsRuby(oRowIndex, ref wRubyColBegin, out wRubyColEnd);
+                if (wCellColBegin < 0 && wRubyColBegin < 0) {
                     oRowIndex += 2;
                     oColEnd = 0;
                     continue;
                 }
                 // Of the two candidates, the one that starts earlier wins. On a tie, the applied
                 // reading wins, because it spans the whole kanji text stored for it.
-                if (wColBegin1 < 0) {
-                    oColBegin = wColBegin2;
-                    oColEnd = wColEnd2;
-                } else if (wColBegin2 < 0) {
-                    oColBegin = wColBegin1;
-                    oColEnd = wColEnd1;
-                } else if (wColBegin2 <= wColBegin1) {
-                    oColBegin = wColBegin2;
-                    oColEnd = wColEnd2;
+                if (wCellColBegin < 0) {
+                    oColBegin = wRubyColBegin;
+                    oColEnd = wRubyColEnd;
+                } else if (wRubyColBegin < 0) {
+                    oColBegin = wCellColBegin;
+                    oColEnd = wCellColEnd;
+                } else if (wRubyColBegin <= wCellColBegin) {
+                    oColBegin = wRubyColBegin;
+                    oColEnd = wRubyColEnd;
                 } else {
-                    oColBegin = wColBegin1;
-                    oColEnd = wColEnd1;
+                    oColBegin = wCellColBegin;
+                    oColEnd = wCellColEnd;
                 }
                 break;
             }
@@ -585,30 +585,30 @@ namespace Elvelio.NkmShared {
             // rows up and starts from the last column. The row index drops below zero after the
             // first lyrics row, and the caller treats that as not found.
             while (oRowIndex >= 0) {
-                int wColBegin1 = oColBegin;
-                int wColEnd1;
-                GetPrevKanjiByCell(oRowIndex, ref wColBegin1, out wColEnd1);
-                int wColBegin2 = oColBegin;
-                int wColEnd2;
-                GetPrevKanjiByExistsRuby(oRowIndex, ref wColBegin2, out wColEnd2);
-                if (wColBegin1 < 0 && wColBegin2 < 0) {
+                int wCellColBegin = oColBegin;
+                int wCellColEnd;
+                GetPrevKanjiByCell(oRowIndex, ref wCellColBegin, out wCellColEnd);
+                int wRubyColBegin = oColBegin;
+                int wRubyColEnd;
+                GetPrevKanjiByExistsRuby(oRowIndex, ref wRubyColBegin, out wRubyColEnd);
+                if (wCellColBegin < 0 && wRubyColBegin < 0) {
                     oRowIndex -= 2;
                     oColBegin = MainForm.DataGridViewLyrics.Columns.Count;
                     continue;
                 } 
                 // Here the later start wins. On a tie, the applied reading wins.
-                if (wColBegin1 < 0) {
-                    oColBegin = wColBegin2;
-                    oColEnd = wColEnd2;
-                } else if (wColBegin2 < 0) {
-                    oColBegin = wColBegin1;
-                    oColEnd = wColEnd1;
-                } else if (wColBegin2 >= wColBegin1) {
-                    oColBegin = wColBegin2;
-                    oColEnd = wColEnd2;
+                if (wCellColBegin < 0) {
+                    oColBegin = wRubyColBegin;
+                    oColEnd = wRubyColEnd;
+                } else if (wRubyColBegin < 0) {
+                    oColBegin = wCellColBegin;
+                    oColEnd = wCellColEnd;
+                } else if (wRubyColBegin >= wCellColBegin) {
+                    oColBegin = wRubyColBegin;
+                    oColEnd = wRubyColEnd;
                 } else {
-                    oColBegin = wColBegin1;
-                    oColEnd = wColEnd1;
+                    oColBegin = wCellColBegin;
+                    oColEnd = wCellColEnd;
                 }
                 break;
             }
@@ -763,9 +763,9 @@ namespace Elvelio.NkmShared {
                     // 歌詞情報詳細を更新
                     int wIndex = -1;
                     foreach (KaraokeStyle wTmpStyle in wTmpProjectSettings.KaraokeStyles) {
-                        // Existing entries whose Kind is neither Karaoke nor Empty are stepped
-                        // over and left in place. For example, with existing kinds [Karaoke,
-                        // other, Karaoke] and two loaded lines, the lines are written to indexes 0
+                        // Existing entries whose Kind is neither Lyrics nor Empty are stepped
+                        // over and left in place. For example, with existing kinds [Lyrics,
+                        // other, Lyrics] and two loaded lines, the lines are written to indexes 0
                         // and 2.
                         wIndex = LoadLyricsIfNeededNextIndex(wIndex + 1);
                         KaraokeStyle wKaraokeStyle = MainForm.mCurrentProjectSettings.KaraokeStyles[wIndex];
@@ -859,8 +859,8 @@ namespace Elvelio.NkmShared {
                 // works for either one.
                 MainForm.DataGridViewLyrics.Rows[wLyricsIndex].HeaderCell.Value = iStyle.ToString();
                 for (int iCol = 0; iCol < wCombiningCharacters.Count; iCol++) {
-                    // A character that starts with 0xE000 is shown without that first char.
-                    if (!String.IsNullOrEmpty(wCombiningCharacters[iCol]) && wCombiningCharacters[iCol][0] == 0xE000) {
+                    // An emoji entry (EMOJI_SPECIFIER + kanji) is shown without the specifier.
+                    if (!String.IsNullOrEmpty(wCombiningCharacters[iCol]) && wCombiningCharacters[iCol][0] == NkmCommon.EMOJI_SPECIFIER) {
                         MainForm.DataGridViewLyrics.Rows[wLyricsIndex].Cells[iCol].Value = wCombiningCharacters[iCol].Substring(1);
                     } else {
                         MainForm.DataGridViewLyrics.Rows[wLyricsIndex].Cells[iCol].Value = wCombiningCharacters[iCol];
