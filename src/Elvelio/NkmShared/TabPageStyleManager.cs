@@ -6,8 +6,6 @@ using System.Windows.Forms;
 
 using NicoKaraMaker.Properties;
 
-using NkmCommon = Elvelio.NkmShared.NkmCommon;
-
 namespace Elvelio.NkmShared
 {
     /// <summary>
@@ -181,7 +179,7 @@ namespace Elvelio.NkmShared
                 // usable is selected.
                 int aSelectedRow = this.SelectedRow();
 
-                // Any kind other than Normal passes this check, including Empty. Empty rows are
+                // Any kind other than Lyrics passes this check, including Empty. Empty rows are
                 // hidden, so they are normally not selectable.
                 if (aSelectedRow < 0 ||
                     this.MainForm.mCurrentProjectSettings.KaraokeStyles[aSelectedRow].Kind == LyricsLineKind.Lyrics)
@@ -766,7 +764,7 @@ namespace Elvelio.NkmShared
                 }
                 else
                 {
-                    // A selected line that is not Normal, whether the other break kind or an empty
+                    // A selected line that is not Lyrics, whether the other break kind or an empty
                     // line, is changed in place, so no row is added.
                     this.MainForm.mCurrentProjectSettings.KaraokeStyles[aSelectedRow].Kind = oLyricsLineKind;
                 }
@@ -796,7 +794,7 @@ namespace Elvelio.NkmShared
                 {
                     // A missing key, or any other failure during the lookup, is swallowed, and the
                     // first breaker is used instead.
-                    if (aCandidate.ID == this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings["LastSelectedLineBreaker"])
+                    if (aCandidate.ID == this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings[NkmCommon.AUTO_STYLE_SETTINGS_LAST_SELECTED_LINE_BREAKER])
                     {
                         aLineBreaker = aCandidate;
                         break;
@@ -830,7 +828,7 @@ namespace Elvelio.NkmShared
                 {
                     // As with breakers, a failed lookup falls back to the first stylist.
                     // CreateComponents registers one.
-                    if (aCandidate.ID == this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings["LastSelectedLineStylist"])
+                    if (aCandidate.ID == this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings[NkmCommon.AUTO_STYLE_SETTINGS_LAST_SELECTED_LINE_STYLIST])
                     {
                         aLineStylist = aCandidate;
                         break;
@@ -908,7 +906,7 @@ namespace Elvelio.NkmShared
             {
                 // A copy is taken before the dialog opens because the dialog is handed the live
                 // settings dictionary and may change it while open.
-                SortedDictionary<string, string> oldAutoStyleSettings =
+                SortedDictionary<string, string> aOldAutoStyleSettings =
                     new SortedDictionary<string,string>(this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings);
 
                 aFormAutoLine.AddOnType = oAddOnType;
@@ -931,7 +929,7 @@ namespace Elvelio.NkmShared
                     // back. Clearing first also removes keys the dialog added, so the settings end
                     // up exactly as they were before.
                     this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings.Clear();
-                    foreach (var aDictionaryElement in oldAutoStyleSettings)
+                    foreach (var aDictionaryElement in aOldAutoStyleSettings)
                     {
                         this.MainForm.mNicoKaraMakerSettings.AutoStyleSettings[aDictionaryElement.Key] = aDictionaryElement.Value;
                     }
@@ -953,16 +951,16 @@ namespace Elvelio.NkmShared
         private int TimeFromCell(DataGridViewCell oCell)
         {
             int aTime;
-            // A negative result means no time tag was found at the start of the trimmed cell text.
+            // A negative result means no time tag was found in the trimmed cell text.
             if (NkmCommon.FindTimeTag(oCell.Value.ToString().Trim(), 0, out aTime) < 0)
             {
                 throw new Exception("タイムタグ形式で入力して下さい。");
             }
-            // Only 0 to 5999990 ms, both ends included, is accepted. Anything outside throws
-            // before the model is touched.
-            if (aTime < 0 || aTime > 5999990)
+            // Only TIME_TAG_TIME_MIN to TIME_TAG_TIME_MAX ms, both ends included, is accepted.
+            // Anything outside throws before the model is touched.
+            if (aTime < NkmCommon.TIME_TAG_TIME_MIN || aTime > NkmCommon.TIME_TAG_TIME_MAX)
             {
-                throw new Exception("タイムタグは " + 0.ToString() + "～" + 5999990.ToString() + " ミリ秒の範囲にして下さい。");
+                throw new Exception("タイムタグは " + NkmCommon.TIME_TAG_TIME_MIN + "～" + NkmCommon.TIME_TAG_TIME_MAX + " ミリ秒の範囲にして下さい。");
             }
             return aTime;
         }

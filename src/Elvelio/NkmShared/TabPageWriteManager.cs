@@ -93,7 +93,7 @@ namespace Elvelio.NkmShared
         /// The equality guard means setting the box from UpdateComponents does not mark the project
         /// dirty unless the value really differs.
         /// </summary>
-        public void CheckBoxDoubleFrame_CheckedChanged(object sender, EventArgs e)
+        public void CheckBoxDoubleFrame_CheckedChanged(object oSender, EventArgs oEventArgs)
         {
             if (MainForm.mCurrentProjectSettings.DoubleFrame == MainForm.CheckBoxDoubleFrame.Checked)
             {
@@ -153,7 +153,7 @@ namespace Elvelio.NkmShared
             }
         }
 
-        public void ComboBoxDestFormat_SelectedIndexChanged(object sender, EventArgs e)
+        public void ComboBoxDestFormat_SelectedIndexChanged(object oSender, EventArgs oEventArgs)
         {
             // UpdateComponents sets SelectedIndex too. This guard keeps that, and the change made
             // from the text box handler, from marking the project dirty again.
@@ -336,7 +336,7 @@ namespace Elvelio.NkmShared
                 // letter, such as a relative or network path, leaves the drive lines out.
                 DriveInfo lDriveInfo = new DriveInfo(new string(MainForm.mCurrentProjectSettings.DestMoviePath[0], 1));
                 MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ドライブの種類：" + lDriveInfo.DriveType.ToString());
-                MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ファイルシステム：" + lDriveInfo.DriveFormat.ToString());
+                MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先ファイルシステム：" + lDriveInfo.DriveFormat);
                 MainForm.mLogWriter.ShowLogMessage(TRACE_EVENT_TYPE_STATUS, "  出力先空き容量：" + lDriveInfo.AvailableFreeSpace.ToString("#,0") + " バイト");
             }
             catch (Exception) { }
@@ -373,7 +373,7 @@ namespace Elvelio.NkmShared
         {
             try
             {
-                MainForm.mCurrentProjectSettings.AppVer = "Ver 7.21";
+                MainForm.mCurrentProjectSettings.AppVer = NkmCommon.APP_VER;
                 // Relative paths are stored next to the absolute ones so that opening the project
                 // can pick either through SelectPath.
                 MainForm.mCurrentProjectSettings.SourceMovieRelativePath = Common.MakeRelativePath(Path.GetDirectoryName(MainForm.mCurrentProjectSettings.ProjectPath), MainForm.mCurrentProjectSettings.SourceMoviePath);
