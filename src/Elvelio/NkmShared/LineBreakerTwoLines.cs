@@ -33,11 +33,11 @@ namespace Elvelio.NkmShared
 		{
 			// These keys and defaults must match UpdateComponents and the TextChanged handlers, or
 			// the panel shows values this method does not use.
-			int aPreTime = AutoStyleSetting("PreTime", 1000);
-			int aPostTime = AutoStyleSetting("PostTime", 250);
-			int aIntervalTime = AutoStyleSetting("IntervalTime", 250);
+			int aPreTime = AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME, NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT);
+			int aPostTime = AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME, NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME_DEFAULT);
+			int aIntervalTime = AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME, NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME_DEFAULT);
 			int aConsecutiveCount = 0;
-			int aPrevLineIndex = -1;
+			int aPrevLineIndexInFile = -1;
 
 			for (int i = 0; i < oProjectSettings.KaraokeStyles.Count; i++)
 			{
@@ -48,9 +48,9 @@ namespace Elvelio.NkmShared
 					if (!oProjectSettings.KaraokeLayouts[oProjectSettings.KaraokeStyles[i].KaraokeLayoutIndex].Continuous)
 					{
 						// Several style entries from one file line count as one line.
-						if (oProjectSettings.KaraokeStyles[i].LineIndexInFile != aPrevLineIndex)
+						if (oProjectSettings.KaraokeStyles[i].LineIndexInFile != aPrevLineIndexInFile)
 						{
-							aPrevLineIndex = oProjectSettings.KaraokeStyles[i].LineIndexInFile;
+							aPrevLineIndexInFile = oProjectSettings.KaraokeStyles[i].LineIndexInFile;
 							int aPrev = oProjectSettings.PrevLineIndexWithoutEmpty(i);
 							// The gap is measured from the end of the ContinuousLineIndex of the
 							// previous non-empty entry, and only when that entry is lyrics.
@@ -60,7 +60,7 @@ namespace Elvelio.NkmShared
 							{
 								oProjectSettings.KaraokeStyles.Insert(i, ParagraphBreakKaraokeStyle());
 								aConsecutiveCount = 0;
-								aPrevLineIndex = -1;
+								aPrevLineIndexInFile = -1;
 							}
 							else
 							{
@@ -70,7 +70,7 @@ namespace Elvelio.NkmShared
 								{
 									oProjectSettings.KaraokeStyles.Insert(i, PageBreakKaraokeStyle());
 									aConsecutiveCount = 0;
-									aPrevLineIndex = -1;
+									aPrevLineIndexInFile = -1;
 								}
 								else
 								{
@@ -201,13 +201,13 @@ namespace Elvelio.NkmShared
 		/// </summary>
 		public override void UpdateComponents()
 		{
-			mTextBoxPreTime.Text = AutoStyleSetting("PreTime", 1000).ToString();
+			mTextBoxPreTime.Text = AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME, NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT).ToString();
 			UpdateLabelPreTimeTag();
 
-			mTextBoxPostTime.Text = AutoStyleSetting("PostTime", 250).ToString();
+			mTextBoxPostTime.Text = AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME, NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME_DEFAULT).ToString();
 			UpdateLabelPostTimeTag();
 
-			mTextBoxIntervalTime.Text = AutoStyleSetting("IntervalTime", 250).ToString();
+			mTextBoxIntervalTime.Text = AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME, NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME_DEFAULT).ToString();
 			UpdateLabelIntervalTimeTag();
 
 			UpdateLabelTotalTime();
@@ -219,9 +219,9 @@ namespace Elvelio.NkmShared
 			// Empty, non-numeric or out-of-range text parses as 0, and that 0 is then stored as
 			// the setting.
 			int.TryParse(mTextBoxPreTime.Text, out aValue);
-			if (AutoStyleSetting("PreTime", 1000) != aValue)
+			if (AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME, NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME_DEFAULT) != aValue)
 			{
-				AutoStyleSettings["PreTime"] = aValue.ToString();
+				AutoStyleSettings[NkmCommon.AUTO_STYLE_SETTINGS_PRE_TIME] = aValue.ToString();
 				UpdateLabelPreTimeTag();
 				UpdateLabelTotalTime();
 			}
@@ -231,9 +231,9 @@ namespace Elvelio.NkmShared
 		{
 			int aValue;
 			int.TryParse(mTextBoxPostTime.Text, out aValue);
-			if (AutoStyleSetting("PostTime", 250) != aValue)
+			if (AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME, NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME_DEFAULT) != aValue)
 			{
-				AutoStyleSettings["PostTime"] = aValue.ToString();
+				AutoStyleSettings[NkmCommon.AUTO_STYLE_SETTINGS_POST_TIME] = aValue.ToString();
 				UpdateLabelPostTimeTag();
 				UpdateLabelTotalTime();
 			}
@@ -243,9 +243,9 @@ namespace Elvelio.NkmShared
 		{
 			int aValue;
 			int.TryParse(mTextBoxIntervalTime.Text, out aValue);
-			if (AutoStyleSetting("IntervalTime", 250) != aValue)
+			if (AutoStyleSetting(NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME, NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME_DEFAULT) != aValue)
 			{
-				AutoStyleSettings["IntervalTime"] = aValue.ToString();
+				AutoStyleSettings[NkmCommon.AUTO_STYLE_SETTINGS_INTERVAL_TIME] = aValue.ToString();
 				UpdateLabelIntervalTimeTag();
 				UpdateLabelTotalTime();
 			}
@@ -278,18 +278,18 @@ namespace Elvelio.NkmShared
 		/// </summary>
 		private void UpdateLabelTotalTime()
 		{
-			int aValue = 0;
-			int aValue2;
+			int aTotal = 0;
+			int aValue;
 
-			int.TryParse(mTextBoxPreTime.Text, out aValue2);
-			aValue += aValue2;
-			int.TryParse(mTextBoxPostTime.Text, out aValue2);
-			aValue += aValue2;
-			int.TryParse(mTextBoxIntervalTime.Text, out aValue2);
-			aValue += aValue2;
+			int.TryParse(mTextBoxPreTime.Text, out aValue);
+			aTotal += aValue;
+			int.TryParse(mTextBoxPostTime.Text, out aValue);
+			aTotal += aValue;
+			int.TryParse(mTextBoxIntervalTime.Text, out aValue);
+			aTotal += aValue;
 
-			mLabelTotalTime.Text = aValue.ToString();
-			mLabelTotalTimeTag.Text = NkmCommon.TimeToTimeTag(aValue);
+			mLabelTotalTime.Text = aTotal.ToString();
+			mLabelTotalTimeTag.Text = NkmCommon.TimeToTimeTag(aTotal);
 		}
 	}
 }

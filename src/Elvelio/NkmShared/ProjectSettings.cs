@@ -12,7 +12,7 @@ namespace Elvelio.NkmShared
     /// <summary>
     /// Saved with XmlSerializer; properties marked XmlIgnore live only while the project is open.
     /// Lines in KaraokeStyles refer to KaraokeLayouts by index. The line-grouping methods treat a
-    /// Normal line whose layout is Continuous as belonging to the line before it.
+    /// Lyrics line whose layout is Continuous as belonging to the line before it.
     /// </summary>
     public class ProjectSettings
     {
@@ -105,8 +105,8 @@ namespace Elvelio.NkmShared
 
         /// <summary>
         /// Returns the last line of the run of continuous-layout lines that follows oLineIndex,
-        /// skipping Empty lines between them. Example: Normal, Empty, continuous Normal, Normal
-        /// gives 2 for index 0. Trailing Empty lines are never included. Every Normal line's
+        /// skipping Empty lines between them. Example: Lyrics, Empty, continuous Lyrics, Lyrics
+        /// gives 2 for index 0. Trailing Empty lines are never included. Every Lyrics line's
         /// KaraokeLayoutIndex must be valid in KaraokeLayouts.
         /// </summary>
         public int ContinuousLineIndex(int oLineIndex)
@@ -135,9 +135,9 @@ namespace Elvelio.NkmShared
         }
 
         /// <summary>
-        /// Counts Normal lines with a non-continuous layout from oTopLineIndex up to, not
+        /// Counts Lyrics lines with a non-continuous layout from oTopLineIndex up to, not
         /// including, the next page or paragraph break. Continuation lines are thus counted with
-        /// the line they follow. Example: Normal, continuous Normal, Empty, Normal, PageBreak gives
+        /// the line they follow. Example: Lyrics, continuous Lyrics, Empty, Lyrics, PageBreak gives
         /// 2. Returns 0 if oTopLineIndex is a break or past the end.
         /// </summary>
         public int CountPageLinesWithoutContinuous(int oTopLineIndex)
@@ -183,25 +183,23 @@ namespace Elvelio.NkmShared
 
                 for (int i = 0; i < NUM_DEFAULT_KARAOKE_FONTS; i++)
                 {
-                    // Slot order: 0 to 2 are the after colours (main char, main edge, shadow
-                    // char), and 3 to 5 are the matching before colours.
-                    KaraokeFonts[i].BrushInfos[0]
+                    KaraokeFonts[i].BrushInfos[(int)ColorTabs.MainCharAfter]
                                         = ps.KaraokeFonts[i].MainCharAfterColor;
-                    KaraokeFonts[i].BrushInfos[1]
+                    KaraokeFonts[i].BrushInfos[(int)ColorTabs.MainEdgeAfter]
                                         = ps.KaraokeFonts[i].MainEdgeAfterColor;
-                    KaraokeFonts[i].BrushInfos[2]
+                    KaraokeFonts[i].BrushInfos[(int)ColorTabs.ShadowCharAfter]
                                         = ps.KaraokeFonts[i].ShadowCharAfterColor;
-                    KaraokeFonts[i].BrushInfos[3]
+                    KaraokeFonts[i].BrushInfos[(int)ColorTabs.MainCharBefore]
                                         = ps.KaraokeFonts[i].MainCharBeforeColor;
-                    KaraokeFonts[i].BrushInfos[4]
+                    KaraokeFonts[i].BrushInfos[(int)ColorTabs.MainEdgeBefore]
                                         = ps.KaraokeFonts[i].MainEdgeBeforeColor;
-                    KaraokeFonts[i].BrushInfos[5]
+                    KaraokeFonts[i].BrushInfos[(int)ColorTabs.ShadowCharBefore]
                                         = ps.KaraokeFonts[i].ShadowCharBeforeColor;
 
                     // Every size is reset to -1 first, the value the defaults give to slots 1, 2,
                     // 4 and 5. This has to come before the copies below, or it would wipe the
                     // sizes written into slots 0 and 3.
-                    for (int j = 0; j < 6; j++)
+                    for (int j = 0; j < (int)FontFaceTabs.End; j++)
                     {
                         KaraokeFonts[i].FontInfos[j].CharSize = -1;
                         KaraokeFonts[i].FontInfos[j].EdgeSize = -1;
@@ -209,17 +207,17 @@ namespace Elvelio.NkmShared
 
                     // Old lyrics settings go to slot 0 and old ruby sizes to slot 3.
                     // CreateKaraokeFont fills the same slots with 40/10 and 18/10.
-                    KaraokeFonts[i].FontInfos[0].FontName
+                    KaraokeFonts[i].FontInfos[(int)FontFaceTabs.LyricKanji].FontName
                         = ps.KaraokeFonts[i].FontName;
-                    KaraokeFonts[i].FontInfos[0].FontStyle
+                    KaraokeFonts[i].FontInfos[(int)FontFaceTabs.LyricKanji].FontStyle
                         = ps.KaraokeFonts[i].FontStyle;
-                    KaraokeFonts[i].FontInfos[0].CharSize
+                    KaraokeFonts[i].FontInfos[(int)FontFaceTabs.LyricKanji].CharSize
                         = ps.KaraokeFonts[i].LyricsCharSize;
-                    KaraokeFonts[i].FontInfos[0].EdgeSize
+                    KaraokeFonts[i].FontInfos[(int)FontFaceTabs.LyricKanji].EdgeSize
                         = ps.KaraokeFonts[i].LyricsEdgeSize;
-                    KaraokeFonts[i].FontInfos[3].CharSize
+                    KaraokeFonts[i].FontInfos[(int)FontFaceTabs.RubyKanji].CharSize
                         = ps.KaraokeFonts[i].RubyCharSize;
-                    KaraokeFonts[i].FontInfos[3].EdgeSize
+                    KaraokeFonts[i].FontInfos[(int)FontFaceTabs.RubyKanji].EdgeSize
                         = ps.KaraokeFonts[i].RubyEdgeSize;
                 }
             }
@@ -245,10 +243,10 @@ namespace Elvelio.NkmShared
         }
 
         /// <summary>
-        /// Walks back from the line before oLineIndex, skipping Empty lines and continuous Normal
+        /// Walks back from the line before oLineIndex, skipping Empty lines and continuous Lyrics
         /// lines. It returns the first other line, which may be a break. Returns -1 when nothing
-        /// qualifies, so callers must check before indexing. Example: Normal, continuous Normal,
-        /// Empty, Normal gives 0 for index 3.
+        /// qualifies, so callers must check before indexing. Example: Lyrics, continuous Lyrics,
+        /// Empty, Lyrics gives 0 for index 3.
         /// </summary>
         public int PrevLineIndexWithoutEmpty(int oLineIndex)
         {
@@ -282,10 +280,10 @@ namespace Elvelio.NkmShared
         }
 
         /// <summary>
-        /// Returns the first non-continuous Normal line of the page or paragraph holding
+        /// Returns the first non-continuous Lyrics line of the page or paragraph holding
         /// oLineIndex, searching back to the previous break. Falls back to oLineIndex when there is
         /// none, even if that line is Empty, continuous or a break. Example: PageBreak, Empty,
-        /// Normal, continuous Normal, Normal gives 2 for index 4.
+        /// Lyrics, continuous Lyrics, Lyrics gives 2 for index 4.
         /// CountPageLinesWithoutContinuous(2) then gives 2.
         /// </summary>
         public int TopLineIndex(int oLineIndex)
@@ -842,7 +840,7 @@ namespace Elvelio.NkmShared
 
             // Keeps the shared margin of 45 but measured from the top, with SmartHorizon off and a
             // ruby margin of 1.
-            case 8:
+            case NkmCommon.LAYOUT_INDEX_CREDITS:
                 kl.Name = "曲情報";
                 kl.SmartHorizon = SmartHorizon.None;
                 kl.VerticalAlignment = VerticalLayoutAlignment.Top;
@@ -850,8 +848,8 @@ namespace Elvelio.NkmShared
                 break;
 
             // This is the only default layout with Continuous set. The line methods above treat
-            // Normal lines using it as part of the preceding line.
-            case 9:
+            // Lyrics lines using it as part of the preceding line.
+            case NkmCommon.LAYOUT_INDEX_CONTINUOUS:
                 kl.Name = "前行追随";
                 kl.Continuous = true;
                 break;

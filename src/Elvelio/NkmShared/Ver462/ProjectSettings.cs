@@ -161,13 +161,13 @@ namespace Elvelio.NkmShared.Ver462
             int ret = oLineIndex;
 
             // Scans forward from the line after oLineIndex, reusing the parameter as the cursor.
-            // Continuous Normal lines move the result on, and Empty lines are passed over without
-            // moving it. Any other line ends the scan. Example with 0 Normal, 1 continuous, 2
-            // Empty, 3 continuous, 4 Normal: ContinuousLineIndex(0) returns 3.
+            // Continuous Lyrics lines move the result on, and Empty lines are passed over without
+            // moving it. Any other line ends the scan. Example with 0 Lyrics, 1 continuous, 2
+            // Empty, 3 continuous, 4 Lyrics: ContinuousLineIndex(0) returns 3.
             for (oLineIndex = oLineIndex + 1; oLineIndex < KaraokeStyles.Count; oLineIndex++)
             {
-                // Kind is tested first, and && stops there, so only Normal lines need a
-                // KaraokeLayoutIndex inside KaraokeLayouts. An out-of-range index on a Normal line
+                // Kind is tested first, and && stops there, so only Lyrics lines need a
+                // KaraokeLayoutIndex inside KaraokeLayouts. An out-of-range index on a Lyrics line
                 // throws ArgumentOutOfRangeException from the list indexer. The same holds in the
                 // other three line-scanning methods.
                 if ((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics) && (KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))
@@ -177,7 +177,7 @@ namespace Elvelio.NkmShared.Ver462
                 }
                 else if (KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Empty)
                 {
-                    // A non-continuous Normal line, a page break or a paragraph break ends the
+                    // A non-continuous Lyrics line, a page break or a paragraph break ends the
                     // scan here. Empty lines match neither branch, so the loop goes on past them.
                     break;
                 }
@@ -195,9 +195,9 @@ namespace Elvelio.NkmShared.Ver462
             int ret = 0;
 
             // Counting starts at oTopLineIndex itself and runs to the next page or paragraph
-            // break, or to the end of the list. Only non-continuous Normal lines count; Empty and
-            // continuous lines add nothing. Example with 0 Normal, 1 continuous, 2 Empty, 3
-            // Normal, 4 PageBreak: CountPageLinesWithoutContinuous(0) returns 2.
+            // break, or to the end of the list. Only non-continuous Lyrics lines count; Empty and
+            // continuous lines add nothing. Example with 0 Lyrics, 1 continuous, 2 Empty, 3
+            // Lyrics, 4 PageBreak: CountPageLinesWithoutContinuous(0) returns 2.
             for (; oTopLineIndex < KaraokeStyles.Count; oTopLineIndex++)
             {
                 // If the start line is itself a break, the result is 0.
@@ -247,7 +247,7 @@ namespace Elvelio.NkmShared.Ver462
 
             for (; oLineIndex >= 0; oLineIndex--)
             {
-                // Empty lines and continuous Normal lines are skipped. The first other line stops
+                // Empty lines and continuous Lyrics lines are skipped. The first other line stops
                 // the walk, including page and paragraph breaks.
                 if ((KaraokeStyles[oLineIndex].Kind != LyricsLineKind.Empty) && (!((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.Lyrics) && (KaraokeLayouts[KaraokeStyles[oLineIndex].KaraokeLayoutIndex].Continuous))))
                 {
@@ -285,17 +285,17 @@ namespace Elvelio.NkmShared.Ver462
         /// <param name="oLineIndex">行番号(0～)</param>
         public int TopLineIndex(int oLineIndex)
         {
-            // If no non-continuous Normal line comes before oLineIndex back to the break or the
+            // If no non-continuous Lyrics line comes before oLineIndex back to the break or the
             // start, oLineIndex itself is returned. This happens even when it is a continuous
             // line.
             int ret = oLineIndex;
 
             oLineIndex -= 1;
 
-            // Walks backward from the line before oLineIndex, and every non-continuous Normal line
+            // Walks backward from the line before oLineIndex, and every non-continuous Lyrics line
             // moves the result up. Empty and continuous lines are skipped, and the first page or
-            // paragraph break ends the walk. Example with 0 PageBreak, 1 Normal, 2 continuous, 3
-            // Normal: TopLineIndex(3) returns 1.
+            // paragraph break ends the walk. Example with 0 PageBreak, 1 Lyrics, 2 continuous, 3
+            // Lyrics: TopLineIndex(3) returns 1.
             for (; oLineIndex >= 0; oLineIndex--)
             {
                 if ((KaraokeStyles[oLineIndex].Kind == LyricsLineKind.PageBreak) || (KaraokeStyles[oLineIndex].Kind == LyricsLineKind.ParagraphBreak))
@@ -320,16 +320,16 @@ namespace Elvelio.NkmShared.Ver462
             // The collection is disposed on leaving the block, including on the early return.
             using (InstalledFontCollection collection = new InstalledFontCollection())
             {
-                System.Drawing.FontFamily[] verify = collection.Families;
+                System.Drawing.FontFamily[] families = collection.Families;
 
                 // The outer loop walks the preference list, so the earliest preferred name that is
                 // installed wins, whatever order the installed families come in.
                 foreach (string prefer in NkmCommon.PREFERRED_FONTS)
                 {
-                    foreach (System.Drawing.FontFamily found in verify)
+                    foreach (System.Drawing.FontFamily family in families)
                     {
                         // Exact, case-sensitive match against the family name.
-                        if (prefer == found.Name)
+                        if (prefer == family.Name)
                         {
                             return prefer;
                         }
