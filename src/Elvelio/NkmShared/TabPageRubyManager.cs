@@ -254,10 +254,10 @@ namespace Elvelio.NkmShared {
             mLyricsStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
             mLyricsStyle.WrapMode = DataGridViewTriState.NotSet;
             mRubyStyle = new DataGridViewCellStyle();
-            // Dividing by the same scale gives the reading the unscaled default size.
+            // The reading keeps the unscaled default size.
             mRubyStyle.Font = new Font(
                 System.Windows.Forms.Control.DefaultFont.FontFamily,
-                System.Windows.Forms.Control.DefaultFont.Size * LYRICS_FONT_SIZE_SCALE / LYRICS_FONT_SIZE_SCALE);
+                System.Windows.Forms.Control.DefaultFont.Size);
             mRubyStyle.BackColor = Color.DarkSlateBlue;
             mRubyStyle.ForeColor = Color.White;
             // The selection colour matches the background, so ruby cells never look selected.
