@@ -344,7 +344,6 @@ namespace NicoKaraMaker
             DataGridViewStyle.EditingControlShowing += tStyleManager.DataGridViewStyle_EditingControlShowing;
             DataGridViewStyle.SortCompare += tStyleManager.DataGridViewStyle_SortCompare;
 
-
             TabPageWriteManager tWriteManager = WriteManager();
             ButtonBrowseDestMovie.Click += tWriteManager.ButtonBrowseDestMovie_Click;
             ButtonSaveProject.Click += tWriteManager.ButtonSaveProject_Click;
