@@ -86,11 +86,6 @@ namespace NicoKaraMaker.Tests
             Assert.True(tAnswered);
         }
 
-        private static IEnumerable<Control> AllControls(Control oParent)
-        {
-            return oParent.Controls.Cast<Control>().SelectMany(oChild => new[] { oChild }.Concat(AllControls(oChild)));
-        }
-
         /// <summary>
         /// The grid's visible rows, each as its show begin, show end and layout (or other columns).
         /// </summary>
@@ -130,7 +125,7 @@ namespace NicoKaraMaker.Tests
             mForm.mCurrentProjectSettings.KaraokeStyles.Insert(1, NkmCommon.AnalyzeLyricsLine("[00:02:00]か[00:02:50]", 0));
 
             ClickAndAnswer(mForm.ButtonAutoStyle,
-                    oDialog => AllControls(oDialog).OfType<RadioButton>().Single(oRadio => oRadio.Text == "上部").Checked = true, true);
+                    oDialog => ControlTree.Descendants(oDialog).OfType<RadioButton>().Single(oRadio => oRadio.Text == "上部").Checked = true, true);
 
             // The followed line stays until its continuation has been sung.
             Assert.Equal(new[]
@@ -149,7 +144,7 @@ namespace NicoKaraMaker.Tests
         {
             OpenStyleTab("[00:01:00]あ[00:02:00]\r\n\r\n[00:02:00]い[00:03:00]\r\n\r\n\r\n[00:03:00]う[00:04:00]\r\n");
 
-            ClickAndAnswer(mForm.ButtonAutoBreak, oDialog => AllControls(oDialog).OfType<ListBox>().Single().SelectedIndex = 1, true);
+            ClickAndAnswer(mForm.ButtonAutoBreak, oDialog => ControlTree.Descendants(oDialog).OfType<ListBox>().Single().SelectedIndex = 1, true);
 
             // One empty line makes a page break, two a paragraph break (the empty rows are hidden).
             Assert.Equal(new[] { "あ", "（ページ区切り）", "い", "（段落区切り）", "う" }, Grid(TabPageStyleManager.StyleColumns.Lyrics));
@@ -164,8 +159,8 @@ namespace NicoKaraMaker.Tests
             // The stylist's panel stores its defaults as it opens; then the user changes them.
             ClickAndAnswer(mForm.ButtonAutoStyle, oDialog =>
             {
-                AllControls(oDialog).OfType<RadioButton>().Single(oRadio => oRadio.Text == "上部").Checked = true;
-                AllControls(oDialog).OfType<TextBox>().First().Text = "9999";
+                ControlTree.Descendants(oDialog).OfType<RadioButton>().Single(oRadio => oRadio.Text == "上部").Checked = true;
+                ControlTree.Descendants(oDialog).OfType<TextBox>().First().Text = "9999";
             }, false);
 
             Assert.Equal(new[] { new KeyValuePair<string, string>("IntervalTime", "500") }, mForm.mNicoKaraMakerSettings.AutoStyleSettings);

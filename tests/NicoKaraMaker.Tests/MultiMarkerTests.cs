@@ -41,12 +41,7 @@ namespace NicoKaraMaker.Tests
             mForm.TabControlFont.SelectedIndex = oFont;
             Application.DoEvents();
             oBrushInfo = mForm.mCurrentProjectSettings.KaraokeFonts[oFont].BrushInfos[0];
-            return Descendants(mForm.TabControlFont.TabPages[oFont]).OfType<MultiMarker>().First();
-        }
-
-        private static IEnumerable<Control> Descendants(Control oParent)
-        {
-            return oParent.Controls.Cast<Control>().SelectMany(oChild => new[] { oChild }.Concat(Descendants(oChild)));
+            return ControlTree.Descendants(mForm.TabControlFont.TabPages[oFont]).OfType<MultiMarker>().First();
         }
 
         /// <summary>Raises the control's own mouse handler oName at (8, oY) with the left button.</summary>
@@ -91,7 +86,7 @@ namespace NicoKaraMaker.Tests
             // 標準配色's main colour, switched to its gradient of Gray, Blue, Blue at 0, 0.5, 1.
             BrushInfo tBrushInfo;
             MultiMarker tMarker = ShowFont(0, out tBrushInfo);
-            Descendants(tMarker.Parent).OfType<RadioButton>().Single(oRadio => oRadio.Text == "グラデーション").Checked = true;
+            ControlTree.Descendants(tMarker.Parent).OfType<RadioButton>().Single(oRadio => oRadio.Text == "グラデーション").Checked = true;
             Assert.Equal(BrushType.Gradient, tBrushInfo.Type);
 
             Drag(tMarker, 0, 50);
@@ -110,7 +105,7 @@ namespace NicoKaraMaker.Tests
             // Select the Aqua marker, then choose a point away from every marker.
             Drag(tMarker, 120, 120);
             Drag(tMarker, 40, 40);
-            Descendants(tMarker.Parent).OfType<Button>().Single(oButton => mForm.ToolTipMain.GetToolTip(oButton) == "マーカーを追加").PerformClick();
+            ControlTree.Descendants(tMarker.Parent).OfType<Button>().Single(oButton => mForm.ToolTipMain.GetToolTip(oButton) == "マーカーを追加").PerformClick();
 
             Assert.Equal(new List<float> { 0f, 40f / 171, 0.5f, 0.7f, 0.9f, 1f }, tBrushInfo.GradientPositions);
             AssertColors(tBrushInfo.GradientColors, Color.Blue, Color.Aqua, Color.Blue, Color.Aqua, Color.Blue, Color.Blue);
